@@ -1,0 +1,34 @@
+using System;
+
+namespace Norvatec.FlowGate500.Domain.Math
+{
+    /// <summary>
+    /// BitHelper Class, can be used to convert bits.
+    /// </summary>
+    public static class BitHelper
+    {
+        #region Public Methods
+
+        /// <summary>
+        /// Method that determines if the supplied bit in the supplied class is set to true.
+        /// Supported types are: Int16,Int32,Int64,UInt16,UInt32,UInt64
+        /// </summary>
+        /// <param name="bitSource">Source of the bit value.</param>
+        /// <param name="bitPosition">Bit position in source.</param>
+        public static bool IsBitSet(
+            object bitSource,
+            int bitPosition)
+        {
+            // Negative signed inputs make Convert.ToUInt64 throw an OverflowException instead of
+            // being read as two's complement bits.
+            UInt64 valueToEvaluate = Convert.ToUInt64(bitSource);
+            UInt64 bit = 1;
+            // Put the 1 value on the correct position.
+            bit <<= bitPosition;
+            // Make the and compare
+            return ((valueToEvaluate & bit) == bit);
+        }
+
+        #endregion Public Methods
+    }
+}

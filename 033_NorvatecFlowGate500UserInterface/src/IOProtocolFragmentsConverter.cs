@@ -1,0 +1,70 @@
+using System;
+using System.Windows.Data;
+using Norvatec.FlowGate500.Infrastructure.Trace;
+
+namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
+{
+    /// <summary>
+    /// Splits a serial protocol string such as "8N1" into one character per fragment: "DataBits"
+    /// gives "8", "ParityBit" gives "N", "StopBit" gives "2"'s position character, here "1".
+    /// </summary>
+    public class IOProtocolFragmentsConverter : IValueConverter
+    {
+        #region Methods
+
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // A null value throws here, before the emptiness check below is reached.
+            string protocolString = value.ToString();
+            // For strings shorter than two characters only the fallback return value becomes
+            // "8N1"; the substring below still reads the short string, fails, and the catch
+            // returns "8N1".
+            if (protocolString.Length < 2)
+            {
+                value = "8N1";
+            }
+            if (String.IsNullOrEmpty(protocolString))
+            {
+                throw new NotSupportedException("ProtocolFragmentsConverter value must not be empty.");
+            }
+
+            // Any failure, including an unknown or null parameter or a string too short for the
+            // requested position, returns the value unchanged instead of throwing to the binding.
+            try
+            {
+                switch (parameter.ToString())
+                {
+                    case "DataBits":
+                        {
+                            return protocolString.Substring(0, 1);
+                        }
+                    case "ParityBit":
+                        {
+                            return protocolString.Substring(1, 1);
+                        }
+                    case "StopBit":
+                        {
+                            return protocolString.Substring(2, 1);
+                        }
+                    default:
+                        break;
+                }
+                throw new NotSupportedException("ProtocolFragmentsConverter parameter must not be empty.");
+            }
+            catch
+            {
+                return value;
+            }
+        }
+
+        /// <summary>
+        /// One-way in effect: the edited fragment is handed back as is.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value;
+        }
+
+        #endregion Methods
+    }
+}
