@@ -47,7 +47,27 @@ namespace Norvatec.FlowGate500.Infrastructure.Trace
             }
         }
 
-       
+        /// <summary>
+        /// Level enums of the callers are handed on as their int code.
+        /// </summary>
+        [Conditional("TRACE")]
+        public static void Trace(Enum level, string @class, string method, string message)
+        {
+            Trace(Convert.ToInt32(level), @class, method, message);
+        }
+
+        public enum Domain { None = 1, UserInterface }
+
         #endregion Methods
     }
+
+    public enum TraceLevel { Fatal = 1, Error, Info }
+
+    public enum TraceFilterLevel { Warn = 1 }
+
+    public enum TracingLevel { SYSTEM = 1, INFORMATION }
+
+    public enum SeverityLevel { Error = 1 }
+
+    public enum Category { Exception = 1 }
 }

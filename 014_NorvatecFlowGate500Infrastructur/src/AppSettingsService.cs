@@ -320,14 +320,14 @@ namespace Norvatec.FlowGate500.Infrastructure.AppSettings
             StringCollection parameterNames = new StringCollection
                 {
                     "ModbusType",
-                    "SlaveAdress",
+                    "SlaveAddress",
                     "PortName",
-                    "Baudrate",
+                    "BaudRate",
                     "DataBits",
                     "Parity",
                     "StopBits",
                     "NormalTimeoutInMS",
-                    "ExtratimeoutInMS",
+                    "ExtraTimeoutInMS",
                     "SerialOverModem"
                 };
 
