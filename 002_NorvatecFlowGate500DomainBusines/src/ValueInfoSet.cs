@@ -328,7 +328,7 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
                         {
                             if (double.Parse(this.value.ToString()) < this.Min)
                             {
-                                result = "VALIDATION_ERROR_VALUE_TOO_HIGH";
+                                result = "VALIDATION_ERROR_VALUE_TOO_SMALL";
                             }
                         }
                         catch (Exception)
@@ -406,10 +406,10 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
 
         private bool GetIsWritable()
         {
-            // Write authorization is always required. Config mode adds Mode == CONFIG, and the
+            // Write authorization is always required. Config mode adds Mode == Configuration, and the
             // open lock adds !IsLocked. The result is computed on every read and never cached.
             return (this.IsWriteAuthorized) 
-                   && (!this.IsWriteConfigModeRequired || (this.IsWriteConfigModeRequired && this.meterStatus.Mode == MeterMode.CONFIG))
+                   && (!this.IsWriteConfigModeRequired || (this.IsWriteConfigModeRequired && this.meterStatus.Mode == MeterMode.Configuration))
                    && (!this.IsWriteOpenLockRequired || (this.IsWriteOpenLockRequired && !this.meterStatus.IsLocked));
         }
 
@@ -420,7 +420,7 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
             if (args.PropertyName == "Mode" || args.PropertyName == "IsLocked")
             {
                 this.RaisePropertyChanged("IsWritable");
-                this.RaisePropertyChanged("IsReadable");
+                this.RaisePropertyChanged("IsReadOnly");
             }
         }
 

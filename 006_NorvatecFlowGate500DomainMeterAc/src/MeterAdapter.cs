@@ -101,9 +101,9 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
         public MeterAction ConnectAction()
         {
-            MeterManager.GetConnectionSettings(ConnectionType.ModbusSerial);
+            object[] settings = this.commDriver.Settings ?? MeterManager.GetConnectionSettings(ConnectionType.ModbusSerial);
 
-            if (this.TryConnectToDevice(this.commDriver.Settings, ConnectingUser, this.UserPassword))
+            if (this.TryConnectToDevice(settings, ConnectingUser, this.UserPassword))
             {
                 return MeterAction.SynchronizeRegisters;
             }
@@ -536,7 +536,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         /// <returns></returns>
         public ExecutionStatus DownloadRegisters(IList<string> registerSelection)
         {
-            this.execCommand = DeviceCommand.DownloadRegisterIdentList;
+            this.execCommand = DeviceCommand.AppDownloadSelectedRegisterCollection;
             this.execParameters = new object[] { registerSelection };
 
             this.Action = MeterAction.ExecuteCommand;
@@ -555,7 +555,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         /// <returns></returns>
         public ExecutionStatus DownloadRegisters(RegisterGroup registerCollection)
         {
-            this.execCommand = DeviceCommand.DownloadRegistersByGroup;
+            this.execCommand = DeviceCommand.AppDownloadFixRegisterCollection;
             this.execParameters = new object[] { registerCollection };
 
             this.Action = MeterAction.ExecuteCommand;
@@ -661,7 +661,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
             // The date is given as ddMMyyyy and the time as HHmmss. Both must be cached; a bad
             // value throws FormatException in the conversion.
-            return (DateTime)this.TranslateFromCacheToGuiValue(ValueConversionType.FL500DateTime, value);
+            return (DateTime)this.TranslateFromCacheToGuiValue(ValueConversionType.Fl500DataTime, value);
         }
 
         /// <summary>
@@ -719,7 +719,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         /// <returns>The resulting archive after retrieval.</returns>
         public Archive GetMeterArchive(ArchiveType archiveType)
         {
-            this.execCommand = DeviceCommand.DownloadArchive;
+            this.execCommand = DeviceCommand.AppDownloadArchiv;
             // The archive type is passed together with the literal 10 as the command parameters,
             // the same pair used by the other archive commands.
             this.execParameters = new object[] { archiveType, 10 };
@@ -738,7 +738,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         /// <returns>The resulting archive info object after retrieval.</returns>
         public ArchiveInfo GetMeterArchiveInfo(ArchiveType archiveType)
         {
-            this.execCommand = DeviceCommand.DownloadArchiveInfo;
+            this.execCommand = DeviceCommand.AppGetArchivInfo;
             this.execParameters = new object[] { archiveType, 10 };
 
             this.Action = MeterAction.ExecuteCommand;
@@ -758,7 +758,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         /// <returns>The path signal received from the device.</returns>
         public PathSignal GetMeterPathSignal(int signalNumber)
         {
-            this.execCommand = DeviceCommand.DownloadPathSignal;
+            this.execCommand = DeviceCommand.AppReadUltraSonicSignal;
             // The signal number is sent as a string.
             this.execParameters = new object[] { Convert.ToString(signalNumber) };
 
@@ -775,7 +775,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         /// </returns>
         public Archive GetMeterTranslatedArchive(ArchiveType archive)
         {
-            this.execCommand = DeviceCommand.DownloadTranslatedArchive;
+            this.execCommand = DeviceCommand.AppDownloadTranslatedArchiv;
             this.execParameters = new object[] { archive, 10 };
 
             this.Action = MeterAction.ExecuteCommand;
@@ -812,7 +812,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         /// <returns>The metered item.</returns>
         public RegisterInfoSet GetSingleMeterValue(string name)
         {
-            this.execCommand = DeviceCommand.DownloadRegisterByName;
+            this.execCommand = DeviceCommand.AppReadSingleRegister;
             this.execParameters = new object[] { name };
 
             this.Action = MeterAction.ExecuteCommand;
@@ -833,7 +833,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
             // Returns null rather than an empty list when there are no standard read registers. A
             // null collection from the driver would throw in the foreach.
             IList<string> result = null;
-            var regInfoSetCollection = this.deviceDriver.GetCachedRegisterInfoSetCollection(RegisterGroup.StandardRead);
+            var regInfoSetCollection = this.deviceDriver.GetCachedRegisterInfoSetCollection(RegisterGroup.StandardReadTable);
 
             foreach (RegisterInfoSet regInfoSet in regInfoSetCollection)
             {
@@ -856,7 +856,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         {
             // Returns null both for a null collection and for an empty one.
             IList<string> result = null;
-            var regInfoSetCollection = this.deviceDriver.GetCachedRegisterInfoSetCollection(RegisterGroup.TemporaryRead);
+            var regInfoSetCollection = this.deviceDriver.GetCachedRegisterInfoSetCollection(RegisterGroup.TemporaryReadTable);
 
             if (regInfoSetCollection == null)
             {
@@ -937,7 +937,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         /// <param name="value">The value.</param>
         public RegisterInfoSet SetSingleMeterValue(string name, object value)
         {
-            this.execCommand = DeviceCommand.UploadRegisterByName;
+            this.execCommand = DeviceCommand.AppWriteSingleRegister;
             this.execParameters = new object[] { name, value };
 
             this.Action = MeterAction.ExecuteCommand;
@@ -1001,8 +1001,8 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
             {
                 switch (unitConversionType)
                 {
-                    case UnitConversionType.CounterCache:
-                    case UnitConversionType.CounterInput:
+                    case UnitConversionType.Fl500CounterVm:
+                    case UnitConversionType.Fl500CounterVb:
                         guiUnit = this.deviceDriver.GetCounterUnit();
                         break;
                 }
@@ -1026,7 +1026,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
             {
                 switch (valueConversionType)
                 {
-                    case ValueConversionType.FL500Time:
+                    case ValueConversionType.Fl500Time:
 
                         try
                         {
@@ -1044,7 +1044,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
                         break;
 
-                    case ValueConversionType.FL500ShortTime:
+                    case ValueConversionType.Fl500TimeHHMM:
 
                         try
                         {
@@ -1060,7 +1060,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
                         result = tmpDate;
                         break;
 
-                    case ValueConversionType.FL500Date:
+                    case ValueConversionType.Fl500Date:
                         // Accepts only 7 or 8 characters, because a day below 10 loses its leading
                         // zero. For example, 1012024 is padded to "01012024", which is 1 January
                         // 2024.
@@ -1084,7 +1084,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
                         break;
 
-                    case ValueConversionType.FL500DateTime:
+                    case ValueConversionType.Fl500DataTime:
                         // The value must be an object array of date and time. Unlike the
                         // single-part cases, a bad part throws here instead of returning MinValue.
                         var dtArr = (object[]) value;
@@ -1110,8 +1110,8 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
                         }
 
                         break;
-                    case ValueConversionType.CounterCache:
-                    case ValueConversionType.CounterInput:
+                    case ValueConversionType.Fl500CounterVm:
+                    case ValueConversionType.Fl500CounterVb:
                         result = this.FormatCounterValue(valueConversionType, value);
                         break;
                 }
@@ -1134,7 +1134,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
             {
                 switch (valueConversionType)
                 {
-                    case ValueConversionType.FL500Time:
+                    case ValueConversionType.Fl500Time:
                         try
                         {
                             var tmpDateTime = DateTime.Parse(Convert.ToString(value));
@@ -1152,7 +1152,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
                         break;
 
-                    case ValueConversionType.FL500ShortTime:
+                    case ValueConversionType.Fl500TimeHHMM:
                         try
                         {
                             var tmpDateTime = DateTime.Parse(Convert.ToString(value));
@@ -1168,7 +1168,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
                         break;
 
-                    case ValueConversionType.FL500Date:
+                    case ValueConversionType.Fl500Date:
                         try
                         {
                             var tmpDateTime = DateTime.Parse(Convert.ToString(value));
@@ -1185,8 +1185,8 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
                         break;
 
-                    case ValueConversionType.CounterCache:
-                    case ValueConversionType.CounterInput:
+                    case ValueConversionType.Fl500CounterVm:
+                    case ValueConversionType.Fl500CounterVb:
                         result = this.ReformatCounterValue(valueConversionType, value);
                         break;
                 }
@@ -1335,7 +1335,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         /// <returns></returns>
         public bool WriteValueList(IList<object[]> registerNewValueList)
         {
-            this.execCommand = DeviceCommand.UploadRegisterValueList;
+            this.execCommand = DeviceCommand.AppWriteValueList;
             this.execParameters = new object[] { registerNewValueList };
 
             this.Action = MeterAction.ExecuteCommand;

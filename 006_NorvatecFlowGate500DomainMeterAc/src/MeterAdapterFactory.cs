@@ -3,6 +3,7 @@ using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
 using Norvatec.FlowGate500.Driver.Contracts;
 using Norvatec.FlowGate500.Driver.Service;
+using Norvatec.Floswic500.Driver.Comm.Modbus;
 
 namespace Norvatec.FlowGate500.Domain.MeterAccess
 {

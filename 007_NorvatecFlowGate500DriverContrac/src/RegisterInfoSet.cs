@@ -148,9 +148,9 @@ namespace Norvatec.FlowGate500.Driver.Contracts
         {
             get
             {
-                // The register counts as readable if any one of the five read levels is granted.
+                // The register counts as readable if any one of the six read levels is granted.
                 RegisterAccessFlags registerAccessReadFlags = RegisterAccessFlags.ReadAdmin | RegisterAccessFlags.ReadFactory |
-                            RegisterAccessFlags.ReadGuest | RegisterAccessFlags.ReadOwner | RegisterAccessFlags.ReadService;
+                            RegisterAccessFlags.ReadGuest | RegisterAccessFlags.ReadOwner | RegisterAccessFlags.ReadService | RegisterAccessFlags.ReadUser;
 
                 if ((Access & registerAccessReadFlags) != 0)
                 {

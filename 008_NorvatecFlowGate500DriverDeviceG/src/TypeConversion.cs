@@ -1,5 +1,5 @@
-using Norvatec.FlowGate500.Infrastructure.Global;
-using Norvatec.FlowGate500.Infrastructure.Global.Names;
+using Norvatec.FlowGate500.Infrastructure.GlobalTypes;
+using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Norvatec.FlowGate500.Infrastructure.Trace;
 using System;
 using System.Linq;
@@ -246,7 +246,7 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
             }
             catch (Exception exc)
             {
-                Tracer.Trace(TraceLevel.error, "TypeConversation", "ConvertStringToObject", "Wert wurde nicht konvertiert:" + value + " " + exc.Message);
+                Tracer.Trace(TraceLevel.Error, "TypeConversation", "ConvertStringToObject", "Wert wurde nicht konvertiert:" + value + " " + exc.Message);
             }
             return null;
         }
@@ -405,7 +405,7 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
             }
             catch (Exception exc)
             {
-                Tracer.Trace(TraceLevel.error, "TypeConversation", "OjectToByteArray", "Wert wurde nicht konvertiert:" + (string)value + " " + exc.Message);
+                Tracer.Trace(TraceLevel.Error, "TypeConversation", "OjectToByteArray", "Wert wurde nicht konvertiert:" + (string)value + " " + exc.Message);
             }
 
 

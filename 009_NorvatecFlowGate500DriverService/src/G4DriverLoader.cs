@@ -73,10 +73,11 @@ namespace Norvatec.FlowGate500.Driver.Service
             foreach (var file in driverFiles)
             {
                 IDeviceDriver driver = new G4Driver();
-                // Each file is parsed as it is yielded, so a bad file stops the enumeration after
-                // the drivers before it have been returned.
-                driver.LoadDrvFile(file.FullName);
-                yield return driver;
+                // Each file is parsed as it is yielded; a file that does not load yields no driver.
+                if (driver.LoadDrvFile(file.FullName))
+                {
+                    yield return driver;
+                }
             }
         }
         #endregion

@@ -95,12 +95,19 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
             }
         }
 
+        /// <summary>
+        /// When set, it is asked for the file name in place of the open and save file dialogs:
+        /// initial folder, proposed file name (null when opening) and extensions in, the chosen
+        /// file name or string.Empty out.
+        /// </summary>
+        public static Func<string, string, IEnumerable<string>, string> FileNameDialog { get; set; }
+
         public static string StatusRecommendationsFilePath
         {
             get 
             {
-                // Relative path, resolved against the current working directory.
-                return "StatusRecommendations.xml";
+                // Shipped beside the program, whatever the current working directory is.
+                return Path.Combine(AppContext.BaseDirectory, "StatusRecommendations.xml");
             }
         }
 
@@ -124,10 +131,7 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
         /// </returns>
         public static string CreateMetersRootDirectory(string path)
         {
-            // The check uses the path already in the settings, not the new one; the new path is
-            // stored first in line 133 and then checked again, so the return value reflects the
-            // new path.
-            if (!IsMetersRootDirectoryExists)
+            if (!Directory.Exists(path))
             {
                 // Try to create
                 Directory.CreateDirectory(path);
@@ -578,7 +582,7 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
                     {
                         // if zip selectes we have to create the files before we can zip it
                         Dictionary<string, string> fileNames = new Dictionary<string, string>();
-                        string outputpath = new FileInfo(fileName).DirectoryName + @"\";
+                        string outputpath = new FileInfo(fileName).DirectoryName + Path.DirectorySeparatorChar;
                         foreach (DataTable dataTable in dataSet.Tables)
                         {
                             TableStoreInstruction inst = new TableStoreInstruction();
@@ -894,8 +898,22 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
         /// <returns>the selected filename when a file selected otherwise string.Empty.</returns>
         private static string GetFileNameFromOpenFileDialog(string metersRootPath, int serialNumber, IList<string> extensions)
         {
-            OpenFileDialog dlgLoad = new OpenFileDialog();
             string initalPath = GetFileDialogInitialPath(metersRootPath, GetMeterFolderName(serialNumber));
+            if (FileNameDialog != null)
+            {
+                return FileNameDialog(initalPath, null, extensions);
+            }
+            return ShowOpenFileDialog(initalPath, extensions);
+        }
+
+        /// <summary>
+        /// Shows the open file dialog; a method of its own, so that no WPF type is loaded while
+        /// FileNameDialog is set.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static string ShowOpenFileDialog(string initalPath, IList<string> extensions)
+        {
+            OpenFileDialog dlgLoad = new OpenFileDialog();
 
             // Throws for an empty extension list; the first extension becomes the default.
             dlgLoad.DefaultExt = extensions[0];
@@ -924,8 +942,22 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
         /// <returns>The Filename when a is selected otherwise string.Empty.</returns>
         private static string GetFileNameFromSaveFileDialog(string metersRootPath, int serialNumber, string proposalFileName, IEnumerable<string> extensions)
         {
-            SaveFileDialog dlgSave = new SaveFileDialog();
             string initalPath = GetFileDialogInitialPath(metersRootPath, GetMeterFolderName(serialNumber));
+            if (FileNameDialog != null)
+            {
+                return FileNameDialog(initalPath, proposalFileName, extensions);
+            }
+            return ShowSaveFileDialog(initalPath, serialNumber, proposalFileName, extensions);
+        }
+
+        /// <summary>
+        /// Shows the save file dialog; a method of its own, so that no WPF type is loaded while
+        /// FileNameDialog is set.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static string ShowSaveFileDialog(string initalPath, int serialNumber, string proposalFileName, IEnumerable<string> extensions)
+        {
+            SaveFileDialog dlgSave = new SaveFileDialog();
 
             dlgSave.Filter = CreateExtensionFilter(extensions);
             dlgSave.CheckPathExists = true;
@@ -1163,7 +1195,7 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
                     }
                     // The host name comes from DNS; a failure there ends the save without an
                     // archive and is only traced.
-                    zip.Comment = string.Format("This zip archive was created by the FLOWgate5400 '{0}'", Dns.GetHostName());
+                    zip.Comment = string.Format("This zip archive was created by the FLOWgate500 '{0}'", Dns.GetHostName());
                     zip.Save(ZipOutputArchivName);
                 }
             }

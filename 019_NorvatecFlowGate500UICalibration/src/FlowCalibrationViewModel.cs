@@ -2363,7 +2363,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         {
             // Writing needs an unlocked meter that is in EnhancedMaintenance mode. That mode is
             // what TrySetMaintenanceMode(true) requests.
-            var canWriteCoefficients = !this.meter.Status.IsLocked && this.meter.Mode == MeterMode.EnhancedMaintenance;
+            var canWriteCoefficients = !this.meter.Status.IsLocked && this.meter.Mode == MeterMode.Calibration;
             return canWriteCoefficients;
         }
 
@@ -2806,7 +2806,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         {
             bool success = false;
 
-            var prevCfgMode = this.meter.Mode == MeterMode.EnhancedMaintenance;
+            var prevCfgMode = this.meter.Mode == MeterMode.Calibration;
             // As with calibration mode, the meter is only asked when the state differs. The event
             // is raised only for an actual request, so the view can report a failed transition.
             var anyChange = on ^ prevCfgMode;

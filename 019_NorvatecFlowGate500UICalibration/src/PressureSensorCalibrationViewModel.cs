@@ -650,7 +650,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         private bool SetFactoryDefaultCanExecute(object obj)
         {
             var isSetupUnlocked = !meter.IsLocked;
-            var isMeterInOnlineMode = meter.Mode == MeterMode.OnlineMeasuring;
+            var isMeterInOnlineMode = meter.Mode == MeterMode.Normal;
 
             // Factory defaults can be written only in online measuring mode with setup unlocked.
             return isMeterInOnlineMode && isSetupUnlocked;

@@ -66,7 +66,7 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels
             meter.ChangeConfigMode();
             // Mode is read back from the meter after the change rather than toggled locally, so
             // the flag follows what the meter reports.
-            IsConfigModeActive = meter.Mode == MeterMode.Config;
+            IsConfigModeActive = meter.Mode == MeterMode.Configuration;
         }
 
         #endregion

@@ -44,7 +44,7 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels
 
             // The starting value is set before the handler is attached, so the view is right even
             // if the status never changes.
-            this.ConfigModeEnabled = this.meter.Status.Mode == Domain.BusinessLogic.Meter.Contracts.MeterMode.ConfigurationMode;
+            this.ConfigModeEnabled = this.meter.Status.Mode == Domain.BusinessLogic.Meter.Contracts.MeterMode.Configuration;
 
             // add eventhandler for binding
             this.meter.Status.PropertyChanged += new PropertyChangedEventHandler(this.Status_PropertyChanged); 
@@ -59,7 +59,7 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels
         {
             // Any status property change leads to a fresh check of the mode; the setter drops
             // notifications when the result is unchanged.
-            this.ConfigModeEnabled = this.meter.Status.Mode == Domain.BusinessLogic.Meter.Contracts.MeterMode.ConfigurationMode;
+            this.ConfigModeEnabled = this.meter.Status.Mode == Domain.BusinessLogic.Meter.Contracts.MeterMode.Configuration;
         }
 
 
@@ -130,7 +130,7 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels
         {
             // Only the request to switch to measurement mode goes out here; ConfigModeEnabled is
             // updated later through the status PropertyChanged handler.
-            this.meter.ChangeModeTo(Domain.BusinessLogic.Meter.Contracts.MeterMode.MeasurementMode);
+            this.meter.ChangeModeTo(Domain.BusinessLogic.Meter.Contracts.MeterMode.Normal);
         }
 
         /// <summary>

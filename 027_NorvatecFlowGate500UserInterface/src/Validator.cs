@@ -41,7 +41,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Base
                     }
                     else 
                     {
-                        valid = !Validation.GetHasError(parent);
+                        valid = valid && !Validation.GetHasError(parent);
                     }
                 }
             }

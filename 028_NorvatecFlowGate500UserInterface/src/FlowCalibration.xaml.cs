@@ -16,7 +16,7 @@ using Norvatec.FlowGate500.UserInterface.UserStory.Base.Resources;
 using Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Reports;
 using Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources;
 using Norvatec.FlowGate500.UserInterface.UserStory.Overview;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer;
 
 

@@ -6,7 +6,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using MigraDoc.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel;
     using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
     using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer;
     using Norvatec.FlowGate500.Infrastructure.GlobalTypes;

@@ -19,7 +19,7 @@ using Norvatec.FlowGate500.UI.ParameterModification.ViewModels;
 using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Resources;
 using System.Windows.Forms;
 using System.Diagnostics;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 
 
 namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
@@ -242,7 +242,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
             Document doc = report.CreateDocument();
 
             // The document is shown in the overlay preview, which is hidden until this call.
-            this.ParameterChangeReportScreen.SetDocument(doc, DocumentPreviewWindow.Doctype.Databook, "DatabookReport", 0);
+            this.ParameterChangeReportScreen.SetDocument(doc, DocumentPreviewWindow.Doctype.DataBook, "DatabookReport", 0);
 
             this.ParameterChangeReportScreen.Visibility = System.Windows.Visibility.Visible;
         }

@@ -205,7 +205,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ViewModel
             return meter.Disconnect();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             // Disposes the meter but does not unsubscribe from its events.
             if (Meter != null)
@@ -233,10 +233,10 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ViewModel
             // The flag is taken from the meter's mode after the switch rather than toggled
             // locally. This keeps it in line with the device even if the change did not take
             // effect.
-            IsMaintenanceModeActive = Meter.Mode == MeterMode.CONFIGURATION;
+            IsMaintenanceModeActive = Meter.Mode == MeterMode.Configuration;
         }
 
-        public ExecutionStatus ExecuteMeterCommand(DeviceCommand devCommand, object para)
+        public ExecutionStatus ExecuteMeterCommand(DeviceCommand devCommand, object para = null)
         {
             return meter.ExecuteMeterCommand(devCommand, para);
         }

@@ -134,6 +134,12 @@ namespace Norvatec.FlowGate500.UserInterface.ViewModel.Contracts
                 Default = valueInfoSet.Default,
                 IsWritable = valueInfoSet.IsWritable,
                 IsReadOnly = valueInfoSet.IsReadOnly,
+                IsReadAuthorized = valueInfoSet.IsReadAuthorized,
+                IsWriteAuthorized = valueInfoSet.IsWriteAuthorized,
+                IsWriteConfigModeRequired = valueInfoSet.IsWriteConfigModeRequired,
+                IsWriteOpenLockRequired = valueInfoSet.IsWriteOpenLockRequired,
+                ReadAccessRoles = valueInfoSet.ReadAccessRoles,
+                WriteAccessRoles = valueInfoSet.WriteAccessRoles,
                 Length = valueInfoSet.Length,
                 FifoData = valueInfoSet.FifoData
             };

@@ -1,23 +1,24 @@
 using System;
 using System.IO;
 using System.Windows;
-using MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes;
 using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.Resources;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Norvatec.FlowGate500.Infrastructure.Trace;
-using Table = MigraDoc.DocumentObjectModel.Tables.Table;
-using Image = MigraDoc.DocumentObjectModel.Shapes.Image;
-using Section = MigraDoc.DocumentObjectModel.Section;
-using Row = MigraDoc.DocumentObjectModel.Tables.Row;
-using Document = MigraDoc.DocumentObjectModel.Document;
-using Colors = MigraDoc.DocumentObjectModel.Colors;
-using ParagraphAlignment = MigraDoc.DocumentObjectModel.ParagraphAlignment;
-using Font = MigraDoc.DocumentObjectModel.Font;
-using Unit = MigraDoc.DocumentObjectModel.Unit;
-using VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment;
-using RowHeightRule = MigraDoc.DocumentObjectModel.Tables.RowHeightRule;
-using Paragraph = MigraDoc.DocumentObjectModel.Paragraph;
-using Column = MigraDoc.DocumentObjectModel.Tables.Column;
+using Table = MigraDocCore.DocumentObjectModel.Tables.Table;
+using Image = MigraDocCore.DocumentObjectModel.Shapes.Image;
+using Section = MigraDocCore.DocumentObjectModel.Section;
+using Row = MigraDocCore.DocumentObjectModel.Tables.Row;
+using Document = MigraDocCore.DocumentObjectModel.Document;
+using Colors = MigraDocCore.DocumentObjectModel.Colors;
+using ParagraphAlignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment;
+using Font = MigraDocCore.DocumentObjectModel.Font;
+using Unit = MigraDocCore.DocumentObjectModel.Unit;
+using VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment;
+using RowHeightRule = MigraDocCore.DocumentObjectModel.Tables.RowHeightRule;
+using Paragraph = MigraDocCore.DocumentObjectModel.Paragraph;
+using Column = MigraDocCore.DocumentObjectModel.Tables.Column;
+using ImageSource = MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource;
 
 namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtilities
 {
@@ -48,6 +49,16 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
             DataBook,
             [IODescription("CartridgeReport")]
             CartridgeReport
+        }
+
+        /// <summary>
+        /// MigraDocCore reads images through ImageSource.ImageSourceImpl; it is set once here.
+        /// </summary>
+        static NorvatecStandardReportHeader()
+        {
+            if (ImageSource.ImageSourceImpl == null) {
+                ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+            }
         }
 
         /// <summary>
@@ -158,7 +169,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
                 column.Format.Alignment = alignment;
                 column.Format.Font.Size = (Unit)fontSize;
                 column.Format.Font.Name = fontName;
-                column.Format.OutlineLevel = MigraDoc.DocumentObjectModel.OutlineLevel.BodyText;
+                column.Format.OutlineLevel = MigraDocCore.DocumentObjectModel.OutlineLevel.BodyText;
             }
             return table;
         }
@@ -175,13 +186,8 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
                 double fontSizeText = 9.0;
                 string fontNameText = "Arial";
 
-				// Derives the logo path by replacing the executable's file name in its full path,
-				// e.g. C:\APP\HMI.EXE becomes C:\APP\Images\ReportLogo.png. Both strings are
-				// upper-cased first so the match ignores case.
-				string strSource = System.Windows.Application.ResourceAssembly.GetName().Name + ".exe";
-				String rootPath = System.Windows.Application.ResourceAssembly.Location.ToUpper();
-				strSource = strSource.ToUpper();
-				rootPath = rootPath.Replace(strSource, @"Images\ReportLogo.png");
+				// The logo lies in Images\ReportLogo.png beside the program.
+				String rootPath = Path.Combine(AppContext.BaseDirectory, "Images", "ReportLogo.png");
 
                 //logo, heading, date  with logo --------------------------------------------------------------------
                 Table tableTitle = section.AddTable();
@@ -192,14 +198,14 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
                     colTitle.Format.Alignment = ParagraphAlignment.Center;
                     Row rowTitle = tableTitle.AddRow();
                     rowTitle.Shading.Color = Colors.White;
-                    MigraDoc.DocumentObjectModel.Tables.Cell cellTitle = rowTitle.Cells[0];
+                    MigraDocCore.DocumentObjectModel.Tables.Cell cellTitle = rowTitle.Cells[0];
                     cellTitle.Format.Alignment = ParagraphAlignment.Center;
                     // The logo is optional. When the file is absent, the title row is simply left
                     // without an image.
                     if (new FileInfo(rootPath).Exists) {
                         Paragraph imageParagraph = cellTitle.AddParagraph();
                         imageParagraph.Format.Alignment = ParagraphAlignment.Center;
-                        Image img = imageParagraph.AddImage(rootPath);
+                        Image img = imageParagraph.AddImage(ImageSource.FromFile(rootPath));
                         img.Width = "3.8cm";
                         imageParagraph.Format.SpaceAfter = Unit.FromCentimeter(.20);
                     }
@@ -227,7 +233,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
                 paragraphDeviceName.Format.Font.Bold = false;
                 paragraphDeviceName.Format.Font.Name = "Arial";
                 paragraphDeviceName.Format.Alignment = ParagraphAlignment.Left;
-                paragraphDeviceName.Format.OutlineLevel = MigraDoc.DocumentObjectModel.OutlineLevel.BodyText;
+                paragraphDeviceName.Format.OutlineLevel = MigraDocCore.DocumentObjectModel.OutlineLevel.BodyText;
 
                 paragraphDeviceName.AddText(DocumentPreViewerText.repHeadIdentification);
 
@@ -465,7 +471,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
         /// <param name="document"> MigraDoc document tree this style will be set on. </param>
         static void SetupDocumentStyle(Document document)
         {
-            MigraDoc.DocumentObjectModel.Style style;
+            MigraDocCore.DocumentObjectModel.Style style;
 
             //Default style--------------------------------------------------------------------------------------
             style = document.Styles["Normal"];
@@ -475,7 +481,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
             style.Font.Color = Colors.Black;
             // Body text outline level keeps these styles out of the document outline and
             // bookmarks.
-            style.ParagraphFormat.OutlineLevel = MigraDoc.DocumentObjectModel.OutlineLevel.BodyText;
+            style.ParagraphFormat.OutlineLevel = MigraDocCore.DocumentObjectModel.OutlineLevel.BodyText;
 
             //Heading1 ------------------------------------------------------------------------------------------
             style = document.Styles["Heading1"];
@@ -485,7 +491,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
             style.Font.Color = Colors.Black;
             style.ParagraphFormat.SpaceBefore = Unit.FromMillimeter(3);
             style.ParagraphFormat.SpaceAfter = Unit.FromMillimeter(3);
-            style.ParagraphFormat.OutlineLevel = MigraDoc.DocumentObjectModel.OutlineLevel.BodyText;
+            style.ParagraphFormat.OutlineLevel = MigraDocCore.DocumentObjectModel.OutlineLevel.BodyText;
 
             //Heading2 ------------------------------------------------------------------------------------------
             style = document.Styles["Heading2"];
@@ -495,7 +501,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
             style.Font.Color = Colors.Black;
             style.ParagraphFormat.SpaceBefore = Unit.FromMillimeter(3);
             style.ParagraphFormat.SpaceAfter = Unit.FromMillimeter(3);
-            style.ParagraphFormat.OutlineLevel = MigraDoc.DocumentObjectModel.OutlineLevel.BodyText;
+            style.ParagraphFormat.OutlineLevel = MigraDocCore.DocumentObjectModel.OutlineLevel.BodyText;
 
             //Heading3 ------------------------------------------------------------------------------------------
             style = document.Styles["Heading3"];
@@ -505,7 +511,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
             style.Font.Color = Colors.Black;
             style.ParagraphFormat.SpaceBefore = Unit.FromMillimeter(3);
             style.ParagraphFormat.SpaceAfter = Unit.FromMillimeter(3);
-            style.ParagraphFormat.OutlineLevel = MigraDoc.DocumentObjectModel.OutlineLevel.BodyText;
+            style.ParagraphFormat.OutlineLevel = MigraDocCore.DocumentObjectModel.OutlineLevel.BodyText;
 
             //Header-Footer--------------------------------------------------------------------------------------
             style = document.Styles["Heading9"];
@@ -515,7 +521,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtiliti
             style.Font.Color = Colors.Gray;
             style.ParagraphFormat.SpaceBefore = Unit.FromMillimeter(1);
             style.ParagraphFormat.SpaceAfter = Unit.FromMillimeter(1);
-            style.ParagraphFormat.OutlineLevel = MigraDoc.DocumentObjectModel.OutlineLevel.BodyText;
+            style.ParagraphFormat.OutlineLevel = MigraDocCore.DocumentObjectModel.OutlineLevel.BodyText;
         }
         #endregion
     }

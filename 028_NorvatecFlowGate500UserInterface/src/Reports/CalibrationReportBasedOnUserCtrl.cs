@@ -1,7 +1,7 @@
 namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Reports
 {
     using System.Windows.Controls;
-    using MigraDoc.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel;
 
     /// <summary>
     /// CalibrationReportBasedOnUserCtrl

@@ -4,8 +4,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Reports
     using System.Collections.Generic;
     using System.Data;
 
-    using MigraDoc.DocumentObjectModel;
-    using MigraDoc.DocumentObjectModel.Tables;
+    using MigraDocCore.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel.Tables;
 
     using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtilities;
     using Norvatec.FlowGate500.UserInterface.UserStory.Base;

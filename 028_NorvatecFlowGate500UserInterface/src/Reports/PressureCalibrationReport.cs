@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtilities;
 using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.Resources;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtilities;
 using Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels;
 using Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources;

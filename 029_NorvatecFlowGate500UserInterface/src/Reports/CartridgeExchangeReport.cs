@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer;
 using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtilities;
 using Norvatec.FlowGate500.Infrastructure.GlobalTypes;
 using Norvatec.FlowGate500.UserInterface.UserStory.CarExchange.Resources;
-using Document = MigraDoc.DocumentObjectModel.Document;
-using Style = MigraDoc.DocumentObjectModel.Style;
+using Document = MigraDocCore.DocumentObjectModel.Document;
+using Style = MigraDocCore.DocumentObjectModel.Style;
 using Norvatec.FlowGate500.UserInterface.UserStory.ViewModel;
 
 namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange.Reports
