@@ -1,8 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.IO.Compression;
-using System.Linq;
 using System.Text;
 using System.Threading;
 using MigraDocCore.DocumentObjectModel;
@@ -56,7 +56,7 @@ namespace FlowGate500.Tests
         {
             string root = NewRoot();
             FileStorageService.FileNameDialog = (folder, proposal, extensions) => Path.Combine(root, "Diagnostic.zip");
-            var instructions = new System.Collections.Generic.Dictionary<string, TableStoreInstruction>
+            var instructions = new Dictionary<string, TableStoreInstruction>
             {
                 { "Registers", new TableStoreInstruction { FileExtension = "csv", ListSeperator = ';' } }
             };

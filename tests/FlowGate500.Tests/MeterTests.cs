@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading;
+using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
+using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
+using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
+using Norvatec.FlowGate500.Domain.Security;
+using Norvatec.FlowGate500.Driver.Contracts;
+using Norvatec.FlowGate500.Infrastructure.AppSettings;
+using Norvatec.FlowGate500.Infrastructure.GlobalNames;
+using Xunit;
+
+namespace FlowGate500.Tests
+{
+    /// <summary>
+    /// The meter as the program builds it (MeterFactory), on a virtual cable to the meter stand-in.
+    /// </summary>
+    [Collection("AppSettings")]
+    public class MeterTests
+    {
+        private static IMeter CreateMeter(MeterStandIn standIn, Users user, string password)
+        {
+            AppSettingsService.Init();
+            AppSettingsService.AppSettings[Names.PortName].Value = standIn.AppPort;
+            return MeterFactory.CreateFlowsic500ModbusMeter(new User { ID = (int)user }, password);
+        }
+
+        [Fact]
+        public void Connect_LogsInWithTheRightPassword_AndRefusesAWrongOne()
+        {
+            using var standIn = new MeterStandIn();
+            using (IMeter refused = CreateMeter(standIn, Users.Maintenance, "1234"))
+            {
+                Assert.True(refused.Connect().HasFlag(MeterConnectionResult.ChangePasswordError));
+                Assert.False(refused.IsConnected);
+            }
+
+            using IMeter meter = CreateMeter(standIn, Users.Maintenance, "2222");
+            Assert.Equal(MeterConnectionResult.None, meter.Connect());
+            Assert.True(meter.IsConnected);
+            Assert.Equal(MeterMode.Normal, meter.Mode);
+        }
+
+        [Fact]
+        public void ConnectedMeter_ReadsContinuously_WritesValues_ExecutesCommands_AndReadsArchives()
+        {
+            using var standIn = new MeterStandIn();
+            using IMeter meter = CreateMeter(standIn, Users.AnyOwner, "4444");
+            Assert.Equal(MeterConnectionResult.None, meter.Connect());
+            meter.CreateAllValues(true);
+
+            // Continuous reading delivers the flow rate into the values.
+            var delivered = new ManualResetEventSlim();
+            meter.Values.ItemPropertyChanged += (sender, e) =>
+            {
+                if (((IValueInfoSet)sender).Key == RegKey.REG_FLOWRATE_ACTUAL && e.PropertyName == "Value")
+                    delivered.Set();
+            };
+            meter.SetupReadAlwaysValues(new List<string> { RegKey.REG_FLOWRATE_ACTUAL });
+            Assert.True(delivered.Wait(TimeSpan.FromSeconds(10)));
+            Assert.NotNull(meter.Values[RegKey.REG_FLOWRATE_ACTUAL].Value);
+
+            // A parameter written through the meter reads back changed and is logged.
+            Assert.True(meter.WriteValues(new List<object[]> { new object[] { RegKey.REG_DEVICE_TAG, "Station 7" } }));
+            Assert.Equal("Station 7", meter.GetActualValueFromDevice(RegKey.REG_DEVICE_TAG));
+            ArchiveInfo info = meter.GetMeterArchiveInfo(ArchiveType.ParameterLogbook);
+            Assert.True(info.EntryCount >= 1);
+            Archive archive = meter.GetMeterTranslatedArchive(ArchiveType.ParameterLogbook);
+            Assert.Equal(info.EntryCount, archive.EntriesTable.Rows.Count);
+
+            // Mode change to configuration and back.
+            meter.ChangeModeTo(MeterMode.Configuration);
+            Assert.Equal(MeterMode.Configuration, meter.Mode);
+            Assert.True(meter.SetConfigMode(false));
+            Assert.Equal(MeterMode.Normal, meter.Mode);
+
+            // A device command takes effect: the counter reset zeroes the counters.
+            Assert.NotEqual(0.0, Convert.ToDouble(meter.GetActualValueFromDevice(RegKey.REG_COUNTER_VM)));
+            Assert.Equal(0, meter.ExecuteMeterCommand(DeviceCommand.CounterResetAll).ReturnedError);
+            Assert.Equal(0.0, Convert.ToDouble(meter.GetActualValueFromDevice(RegKey.REG_COUNTER_VM)));
+        }
+
+        [Fact]
+        public void ValueInfoSet_ValidatesRangeAndFormat()
+        {
+            var value = new ValueInfoSet(new MeterStatus()) { Type = typeof(ushort), Min = 10, Max = 100 };
+            value.Value = "101";
+            Assert.Equal("VALIDATION_ERROR_VALUE_TOO_HIGH", value["Value"]);
+            value.Value = "9";
+            Assert.Equal("VALIDATION_ERROR_VALUE_TOO_SMALL", value["Value"]);
+            value.Value = "-1";
+            Assert.Equal("VALIDATION_ERROR_INVALID_FORMAT", value["Value"]);
+            value.Value = "50";
+            Assert.Null(value["Value"]);
+        }
+
+        [Fact]
+        public void ValueInfoSet_IsWritable_FollowsAuthorisationModeAndLock()
+        {
+            var status = new MeterStatus();
+            var value = new ValueInfoSet(status) { IsWriteAuthorized = true, IsWriteConfigModeRequired = true, IsWriteOpenLockRequired = true };
+            var changed = new List<string>();
+            value.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            Assert.False(value.IsWritable);
+            status.Mode = MeterMode.Configuration;
+            Assert.True(value.IsWritable);
+            Assert.Contains("IsWritable", changed);
+            Assert.Contains("IsReadOnly", changed);
+            status.IsLocked = true;
+            Assert.False(value.IsWritable);
+            value.IsWriteOpenLockRequired = false;
+            Assert.True(value.IsWritable);
+            value.IsWriteAuthorized = false;
+            Assert.False(value.IsWritable);
+        }
+
+        [Fact]
+        public void MeterStatus_NotifiesOnlyChanges_ExceptIsConnectedAndIsLocked()
+        {
+            var status = new MeterStatus();
+            var changed = new List<string>();
+            ((INotifyPropertyChanged)status).PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            status.Mode = MeterMode.Normal;
+            status.IsConnected = true;
+            status.IsConnected = true;
+            status.IsLocked = false;
+            Assert.Equal(new[] { "ConnectionState", "IsConnected", "IsConnected", "IsLocked" }, changed);
+            Assert.Equal(MeterConnectionState.CONNECTED, status.ConnectionState);
+        }
+    }
+}
