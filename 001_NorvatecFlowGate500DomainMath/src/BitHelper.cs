@@ -16,7 +16,7 @@ namespace Norvatec.FlowGate500.Domain.Math
         /// <param name="bitSource">Source of the bit value.</param>
         /// <param name="bitPosition">Bit position in source.</param>
         public static bool IsBitSet(
-            object bitSource,
+            this object bitSource,
             int bitPosition)
         {
             // Negative signed inputs make Convert.ToUInt64 throw an OverflowException instead of

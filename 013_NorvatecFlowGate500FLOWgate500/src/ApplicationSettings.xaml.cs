@@ -232,7 +232,8 @@ namespace Norvatec.FlowGate500.FLOWgate500
         private string userLanguage;
 
         /// <summary>
-        /// Keys are what UserLanguage stores, and the values are the names shown in the combo box.
+        /// Values are the language tags UserLanguage stores; the keys, translated, are shown in the
+        /// combo box.
         /// </summary>
         public IDictionary<string, string> AvailableLanguages
         {

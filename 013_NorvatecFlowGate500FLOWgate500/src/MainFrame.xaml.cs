@@ -15,6 +15,7 @@ namespace Norvatec.FlowGate500.FLOWgate500
     using UserInterface.Login;
     using UserInterface.Navigation;
     using UserInterface.UserStory.Base;
+    using ViewBase = UserInterface.UserStory.Base.ViewBase;
     using UserInterface.UserStory.ViewModel;
     using UserInterface.ViewModel;
     using UserInterface.MainToolBar;
@@ -117,6 +118,11 @@ namespace Norvatec.FlowGate500.FLOWgate500
 
         private void ButtonAppSettings_Click(object sender, RoutedEventArgs e)
         {
+            if (this.CurrentView != null && !this.CurrentView.Stop())
+            {
+                return;
+            }
+
             this.Body.Children.Clear();
             this.Body.DataContext = AppSettingsService.AppSettings;
             var item = new ApplicationSettings(this);
@@ -314,6 +320,7 @@ namespace Norvatec.FlowGate500.FLOWgate500
         {
             if (meterViewModel != null)
             {
+                this.viewModel.MeterConnectionError -= this.ViewModelOnMeterConnectionError;
                 this.viewModel.MeterConnectionError += this.ViewModelOnMeterConnectionError;
                 // The connection-error prompt and the meter binding are set up only once a meter
                 // view model exists.
@@ -495,8 +502,12 @@ namespace Norvatec.FlowGate500.FLOWgate500
         {
             if (view != null)
             {
+                // A view is shown again and again; its handlers are added once.
+                view.NavigateToHome -= this.UserStoryOnNavigateToHome;
                 view.NavigateToHome += this.UserStoryOnNavigateToHome;
+                view.NavigationStackAdd -= this.UserStoryOnNavigationStackAdd;
                 view.NavigationStackAdd += this.UserStoryOnNavigationStackAdd;
+                view.NavigationStackRemove -= this.UserStoryOnNavigationStackRemove;
                 view.NavigationStackRemove += this.UserStoryOnNavigationStackRemove;
                 // Wait cursor while the view is swapped in, reset at the end of this block.
                 Mouse.OverrideCursor = Cursors.Wait;

@@ -105,6 +105,7 @@ namespace Norvatec.FlowGate500.Infrastructure.AppSettings
 
         public static bool StoreDeviceSettings()
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
             TextWriter writer = new StreamWriter(settingsFile);
             HandleEncryptedData(EncryptionMode.Encrypt);
             serializer.Serialize(writer, deviceInfos);

@@ -35,15 +35,24 @@ namespace Norvatec.FlowGate500.UI.Archive.ViewModel
         public ArchiveType ArchiveType { get; set; }
 
         /// <summary>
-        /// Gets data
+        /// Gets or sets data; setting it offers the whole table's date range
         /// </summary>
         public DataTable Data
         {
-            // Nothing in this class assigns the field, so this returns null until it is set
-            // elsewhere, and GetDataTable then throws.
             get
             {
                 return this.data;
+            }
+
+            set
+            {
+                this.data = value;
+                var dates = value.AsEnumerable().Select(row => row.Field<DateTime>("colDATE_TIME")).ToList();
+                if (dates.Any())
+                {
+                    this.DateOldestEntry = dates.Min();
+                    this.DateNewestEntry = dates.Max();
+                }
             }
         }
 
@@ -96,22 +105,22 @@ namespace Norvatec.FlowGate500.UI.Archive.ViewModel
 
             switch (archivType)
             {
-                case ArchiveType.EventLogBook:
+                case ArchiveType.EventLogbook:
                     archive = "EventLogBook";
                     break;
-                case ArchiveType.MetrologyLogBook:
+                case ArchiveType.MetrologyLogbook:
                     archive = "MetrologyLogBook";
                     break;
-                case ArchiveType.ParameterLogBook:
+                case ArchiveType.ParameterLogbook:
                     archive = "ParameterLogBook";
                     break;
-                case ArchiveType.MeasPeriodArchiv:
+                case ArchiveType.MeasurementPeriodArchive:
                     archive = "MeasPeriodArchiv";
                     break;
-                case ArchiveType.DailyArchiv:
+                case ArchiveType.DailyArchive:
                     archive = "DailyArchiv";
                     break;
-                case ArchiveType.MonthlyArchiv:
+                case ArchiveType.MonthlyArchive:
                     archive = "MonthlyArchiv";
                     break;
                 default:

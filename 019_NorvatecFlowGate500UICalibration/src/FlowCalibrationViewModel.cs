@@ -1615,7 +1615,8 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
             measPoints[0] = 0;
             measDeviation[0] = 0;
 
-            // sort table to get again the highest Qact at the first row
+            // sort table to get again the lowest Qact at the first row (the virtual Qmin point and the
+            // verification take their deviation from it)
             this.CalibrationPointsTable.AutoSort = true;
             this.CalibrationPointsTable.SortPointRows();
 
@@ -2029,6 +2030,15 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
             }
         }
 
+        private void OnCalibrationModeChangeTrial(ModeChangeTrialEventArgs e)
+        {
+            EventHandler<ModeChangeTrialEventArgs> handler = this.CalibrationModeChangeTrial;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
         private void OnConfigModeChangeTrial(ModeChangeTrialEventArgs e)
         {
             EventHandler<ModeChangeTrialEventArgs> handler = this.ConfigModeChangeTrial;
@@ -2266,7 +2276,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
 
             // After deleting, the selection stays on the same index unless that index now lies
             // past the end. Then it moves back by one.
-            if (tmpDataGridIndex > this.calibrationPointsTable.Rows.Count)
+            if (tmpDataGridIndex >= this.calibrationPointsTable.Rows.Count)
             {
                 this.DataGridCalibrationPointsSelectedIndex = tmpDataGridIndex - 1;
             }
@@ -2618,7 +2628,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
             // Get all values since last flow.
             // Attention: This assumes, that all diagnostic information is located after flow in the eeprom
             // Fetch all data after flow rate actual in the cache
-            var infoCollection = this.dataProvider.GetMeter().GetCachedRegisterInfoSetCollection(RegisterGroup.Setup);
+            var infoCollection = this.dataProvider.GetMeter().GetCachedRegisterInfoSetCollection(RegisterGroup.MeasureValues);
 
             var registerIdsForRecord = new List<string>();
             int diagnosticOffset = -1;
@@ -2793,6 +2803,12 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
 
             this.IsBusy = false;
 
+            // raised last, so that the view's answer (retry, undo, start or stop the flow calibration) decides
+            if (anyChange)
+            {
+                this.OnCalibrationModeChangeTrial(new ModeChangeTrialEventArgs { IsChangeSucceeded = ret, ToModeOn = on });
+            }
+
             return ret;
         }
 
@@ -2958,7 +2974,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
             int tmpDataGridIndex = this.DataGridVerificationSelectedIndex;
             this.VerificationPointsTable.DeletePointRow(tmpDataGridIndex);
 
-            if (tmpDataGridIndex > this.VerificationPointsTable.Rows.Count)
+            if (tmpDataGridIndex >= this.VerificationPointsTable.Rows.Count)
             {
                 this.DataGridVerificationSelectedIndex = tmpDataGridIndex - 1;
             }

@@ -56,7 +56,15 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
 
         public static string FormatTerm(float coefficient, String variable)
         {
-            var result = FormatCoefficient(coefficient) + variable;
+            var result = FormatCoefficient(coefficient);
+            // A zero is written without a sign; it gets one here, or "+1.0000" and "0/Q" would
+            // read as 1.00000/Q.
+            if (!result.StartsWith("+") && !result.StartsWith("-"))
+            {
+                result = "+" + result;
+            }
+
+            result += variable;
             return result;
         }
     }

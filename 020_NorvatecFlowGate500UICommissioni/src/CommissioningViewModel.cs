@@ -9,6 +9,8 @@ namespace Norvatec.FlowGate500.UI.Commissioning.ViewModel
 
     public class CommissioningViewModel : ViewModelContainerBase, IDisposable, INotifyPropertyChanged
     {
+        private readonly DataProvider dataProvider;
+
         public CommissioningViewModel() : base()
         {
             this.dataProvider = new DataProvider();

@@ -180,6 +180,12 @@ namespace Norvatec.FlowGate500.UI.Diagnosis.ViewModels
         {
         }
 
+        public override void StartDataBinding(string userStoryName)
+        {
+            base.StartDataBinding(userStoryName);
+            dataProvider.StartDataBinding(userStoryName);
+        }
+
         public ExecutionStatus DownloadRegisters(IList <string> registerInfoSetSelection)
         {
             return Meter.ReadRegistersFromDeviceToCache(registerInfoSetSelection);
@@ -266,11 +272,11 @@ namespace Norvatec.FlowGate500.UI.Diagnosis.ViewModels
             // The timezone register is narrowed to a 16-bit value and treated as whole hours. A
             // value that does not fit in Int16 makes Convert throw.
             int timezoneHourOffset = Convert.ToInt16(Meter.GetActualValueFromDevice(RegKey.REG_RTC_TIMEZONE));
-            // The reset time is rebuilt from Unix seconds read from the device plus the timezone
-            // offset in whole hours. For example, a timestamp of 86400 and an offset of 2 give
-            // 1970-01-02 02:00. The DateTime is built with unspecified kind, so it is the meter's
-            // local wall time and is not converted again.
-            DateTime resetDate = new DateTime(1970, 1, 1).AddSeconds(Convert.ToInt32(timestamp) + (timezoneHourOffset * 3600));
+            // The meter hands the reset register over as the DateTime of its Unix seconds; the
+            // timezone offset in whole hours is added. For example, a timestamp of 86400 and an
+            // offset of 2 give 1970-01-02 02:00. The DateTime has unspecified kind, so it is the
+            // meter's local wall time and is not converted again.
+            DateTime resetDate = Convert.ToDateTime(timestamp).AddHours(timezoneHourOffset);
             // This sets Value on the existing ValueInfo, so the property setter's equality check
             // is skipped. The change notification is raised by hand to refresh bindings.
             LastEventSummaryReset.Value = resetDate;

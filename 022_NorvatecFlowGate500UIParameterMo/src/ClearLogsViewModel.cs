@@ -268,41 +268,38 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels
             // call does not resend it.
             if (this.ClearEventsLog)
             {
-                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.ClearEventLog);
+                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.Log1Clear);
                 this.ClearEventsLog = false;
             }
 
             if (this.ClearMetrologyLog)
             {
-                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.ClearMetrologyLog);
+                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.Log3Clear);
                 this.ClearMetrologyLog = false;
             }
 
             if (this.ClearParameterLog)
             {
-                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.ClearParameterLog);
+                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.Log2Clear);
                 this.ClearParameterLog = false;
             }
 
-            // The measurement period flag sends ClearDailyArchive and the daily flag below sends
-            // ClearMeasurementPeriodArchive; which archive each checkbox clears follows these
-            // commands.
             if (this.ClearMeasurmentPeriodArchive)
             {
-                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.ClearDailyArchive);
+                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.Log4Clear);
                 this.ClearMeasurmentPeriodArchive = false;
             }
 
             if (this.ClearDailyArchive)
             {
-                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.ClearMeasurementPeriodArchive);
+                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.Log5Clear);
                 this.ClearDailyArchive = false;
             }
 
             // The field is read directly here, unlike the other flags, which use their properties.
             if (this.clearMonthlyArchive)
             {
-                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.ClearMonthlyArchive);
+                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.Log6Clear);
                 this.ClearMonthlyArchive = false;
             }
         }

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Norvatec.FlowGate500.UserInterface.ViewModelBase;
+using Norvatec.FlowGate500.UserInterface.ViewModel.Contracts;
 
 namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels
 {

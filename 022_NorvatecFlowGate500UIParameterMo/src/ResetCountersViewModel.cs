@@ -143,7 +143,7 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels
         {
             // This sends the reset command straight to the meter and goes around writeValues, so
             // unsaved counter edits stay pending afterwards.
-            this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.ResetCounterAll, null);
+            this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.CounterResetAll, null);
         }
 
         /// <summary>

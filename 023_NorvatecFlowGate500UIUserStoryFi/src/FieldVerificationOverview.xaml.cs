@@ -19,6 +19,7 @@ using Norvatec.FlowGate500.UserInterface.UserStory.Base;
 using Norvatec.FlowGate500.UserInterface.UserStory.Contracts;
 using Norvatec.FlowGate500.UserInterface.UserStory.Overview;
 using Norvatec.FlowGate500.UserInterface.ViewModelBase;
+using ViewBase = Norvatec.FlowGate500.UserInterface.UserStory.Base.ViewBase;
 
 namespace Norvatec.FlowGate500.UI.UserStory.FieldVerification
 {
@@ -211,10 +212,9 @@ namespace Norvatec.FlowGate500.UI.UserStory.FieldVerification
       /// <param name="displayIndex">Index to display.</param>
       public void StoreFieldVerificationDataColumnOrder(string columnName, int displayIndex)
       {
-        // The key is "DataColumn" followed by the column name. It lives in the Session section, so
-        // the order holds for the session.
+        // The key is "DataColumn" followed by the column name, in the FieldVerification section.
         SectionSetting fieldVerificationColumnOrder = new SectionSetting("DataColumn" + columnName, displayIndex, null);
-        ApplicationSettingsService.CurrentApplicationSettings.SetSetting(ApplicationSettings.Section.Session, fieldVerificationColumnOrder);
+        ApplicationSettingsService.CurrentApplicationSettings.SetSetting(ApplicationSettings.Section.FieldVerification, fieldVerificationColumnOrder);
       }
 
       /// <summary>
@@ -544,7 +544,7 @@ namespace Norvatec.FlowGate500.UI.UserStory.FieldVerification
         foreach (DataGridColumn column in this.FieldVerificationData.Columns)
         {
           SectionSetting setting = ApplicationSettingsService.CurrentApplicationSettings
-            .GetSetting(ApplicationSettings.Section.Session, "DataColumn" + (string)column.Header);
+            .GetSetting(ApplicationSettings.Section.FieldVerification, "DataColumn" + DataGridUtil.GetName(column));
 
           if (setting != null && setting.SettingsValue != null)
           {
@@ -597,6 +597,7 @@ namespace Norvatec.FlowGate500.UI.UserStory.FieldVerification
       {
         // The view model binds only once the control is loaded.
         this.StartDataBinding(this.userStoryName);
+        this.SetFieldVerificationDataColumnsOrder();
       }
 
       /// <summary>

@@ -14,14 +14,15 @@ using Norvatec.FlowGate500.Infrastructure.Trace;
 using Norvatec.FlowGate500.UserInterface.UserStory.Archive.Resources;
 using Norvatec.FlowGate500.UserInterface.UserStory.Base;
 using Norvatec.FlowGate500.UserInterface.UserStory.ViewModel;
+using ViewBase = Norvatec.FlowGate500.UserInterface.UserStory.Base.ViewBase;
 
 namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 {
     public partial class ArchiveOverview : ViewBase
     {
-        private readonly Dictionary<ArchiveType, Driver.Contracts.Archive> archives;
+        private readonly Dictionary<ArchiveType, Driver.Contracts.Archive> archives = new Dictionary<ArchiveType, Driver.Contracts.Archive>();
         private Driver.Contracts.Archive actualArchive;
-        private Dictionary<ArchiveType, ArchiveInfo> archiveInfos;
+        private Dictionary<ArchiveType, ArchiveInfo> archiveInfos = new Dictionary<ArchiveType, ArchiveInfo>();
         private Thread downloadArchiveThread;
         
         private bool downloadCanceled;
@@ -29,7 +30,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
         private int logbooksDownloaded;
 
         private int previousEntriesDownloaded;
-        private RemainingTimeCalculator remainingTimeCalculator;
+        private RemainingTimeCalculator remainingTimeCalculator = new RemainingTimeCalculator();
         private ArchiveType selectedType;
         private UIElement uiElementLockBookView;
 
@@ -214,7 +215,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             // is stopped by the cancel handler, not by this flag.
             if (!downloadCanceled)
             {
-                DownloadArchive ( ArchiveType.HourlyArchive );
+                DownloadArchive ( ArchiveType.MeasurementPeriodArchive );
             }
 
             if (!downloadCanceled)
@@ -224,10 +225,10 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
             if (!downloadCanceled)
             {
-                DownloadArchive ( ArchiveType.MontlyArchive );
+                DownloadArchive ( ArchiveType.MonthlyArchive );
             }
 
-            // After a cancel, the progress screen is hidden here because the All event that would
+            // After a cancel, the progress screen is hidden here because the ExecuteDeviceCommand event that would
             // hide it does not finish the run.
             if (downloadCanceled)
             {
@@ -258,9 +259,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             // unchanged.
             if (result == 0)
             {
-                MeterViewModel.ExecuteMeterCommand(DeviceCommand.Check_ClearDailyArchiveLogBook);
-                MeterViewModel.ExecuteMeterCommand(DeviceCommand.Check_ClearHourlyArchiveLogBook);
-                MeterViewModel.ExecuteMeterCommand(DeviceCommand.Check_ClearMontlyArchiveLogBook);
+                MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log5Clear);
+                MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log4Clear);
+                MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log6Clear);
                 // The tiles are reloaded so they show the emptied archives.
                 LoadArchiveInfo();
             }
@@ -279,8 +280,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             // The maximum is the sum of the three entry counts, matching the combined position the
             // download-all handler reports.
             ProgressBar.ProgressBarMaximum = archiveInfos[ArchiveType.DailyArchive].EntryCount +
-                                             archiveInfos[ArchiveType.HourlyArchive].EntryCount +
-                                             archiveInfos[ArchiveType.MontlyArchive].EntryCount;
+                                             archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryCount +
+                                             archiveInfos[ArchiveType.MonthlyArchive].EntryCount;
             ProgressBar.Show ();
 
             var thread = new Thread ( DownloadAllArchives )
@@ -294,7 +295,6 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
             downloadCanceled = false;
             selectedType = archiveType;
-            MeterViewModel.MeterOnChanged += MeterEventHandler;
             if (archiveInfos[archiveType] != null)
             {
                 // A tile without archive info keeps the previous maximum of the progress bar.
@@ -330,8 +330,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             try
             {
                 archiveInfos[ArchiveType.DailyArchive] = MeterViewModel.GetMeterArchiveInfo(ArchiveType.DailyArchive);
-                archiveInfos[ArchiveType.MontlyArchive] = MeterViewModel.GetMeterArchiveInfo(ArchiveType.MontlyArchive);
-                archiveInfos[ArchiveType.HourlyArchive] = MeterViewModel.GetMeterArchiveInfo(ArchiveType.HourlyArchive);
+                archiveInfos[ArchiveType.MonthlyArchive] = MeterViewModel.GetMeterArchiveInfo(ArchiveType.MonthlyArchive);
+                archiveInfos[ArchiveType.MeasurementPeriodArchive] = MeterViewModel.GetMeterArchiveInfo(ArchiveType.MeasurementPeriodArchive);
 
                 if (archiveInfos[ArchiveType.DailyArchive] != null)
                 {
@@ -342,19 +342,19 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                     ProgressTextDailyArchive.Text = archiveInfos[ArchiveType.DailyArchive].EntryCount.ToString(CultureInfo.InvariantCulture) +
                                             "/" + archiveInfos[ArchiveType.DailyArchive].EntryMaximal.ToString(CultureInfo.InvariantCulture);
                 }
-                if (archiveInfos[ArchiveType.HourlyArchive] != null)
+                if (archiveInfos[ArchiveType.MeasurementPeriodArchive] != null)
                 {
-                    ProgressbarMeasurementPeriodArchive.Maximum = archiveInfos[ArchiveType.HourlyArchive].EntryMaximal;
-                    ProgressbarMeasurementPeriodArchive.Value = archiveInfos[ArchiveType.HourlyArchive].EntryCount;
-                    ProgressTextMeasurementPeriodArchive.Text = archiveInfos[ArchiveType.HourlyArchive].EntryCount.ToString(CultureInfo.InvariantCulture) +
-                                            "/" + archiveInfos[ArchiveType.HourlyArchive].EntryMaximal.ToString(CultureInfo.InvariantCulture);
+                    ProgressbarMeasurementPeriodArchive.Maximum = archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryMaximal;
+                    ProgressbarMeasurementPeriodArchive.Value = archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryCount;
+                    ProgressTextMeasurementPeriodArchive.Text = archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryCount.ToString(CultureInfo.InvariantCulture) +
+                                            "/" + archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryMaximal.ToString(CultureInfo.InvariantCulture);
                 }
-                if (archiveInfos[ArchiveType.MontlyArchive] != null)
+                if (archiveInfos[ArchiveType.MonthlyArchive] != null)
                 {
-                    ProgressbarMonthlyArchive.Maximum = archiveInfos[ArchiveType.MontlyArchive].EntryMaximal;
-                    ProgressbarMonthlyArchive.Value = archiveInfos[ArchiveType.MontlyArchive].EntryCount;
-                    ProgressTextMonthlyArchive.Text = archiveInfos[ArchiveType.MontlyArchive].EntryCount.ToString(CultureInfo.InvariantCulture) +
-                                            "/" + archiveInfos[ArchiveType.MontlyArchive].EntryMaximal.ToString(CultureInfo.InvariantCulture);
+                    ProgressbarMonthlyArchive.Maximum = archiveInfos[ArchiveType.MonthlyArchive].EntryMaximal;
+                    ProgressbarMonthlyArchive.Value = archiveInfos[ArchiveType.MonthlyArchive].EntryCount;
+                    ProgressTextMonthlyArchive.Text = archiveInfos[ArchiveType.MonthlyArchive].EntryCount.ToString(CultureInfo.InvariantCulture) +
+                                            "/" + archiveInfos[ArchiveType.MonthlyArchive].EntryMaximal.ToString(CultureInfo.InvariantCulture);
                 }
 
             }
@@ -368,14 +368,14 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
         private void MeasurementPeriodArchiveClicked(object sender, MouseButtonEventArgs e)
         {
-            HandleTileClick(ArchiveType.HourlyArchive);
+            HandleTileClick(ArchiveType.MeasurementPeriodArchive);
         }
 
         private void MeterEventHandler(object sender, OnDriverEventArgs e)
         {
             switch (e.EventAction)
             {
-                case EventActions.ReadTrendData:
+                case EventActions.ReadArchiv:
                     if (e.EventActionResult == EventActionResults.InProgress)
                     {
                         if (e.Params != null)
@@ -390,11 +390,11 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                             IsBusy = true;
                         }
                     }
-                    if (e.EventActionResult == EventActionResults.Ok)
+                    if (e.EventActionResult == EventActionResults.Done)
                     {
                         if (!downloadCanceled)
                         {
-                            // The logbook is opened only by the next All event, and only when the
+                            // The logbook is opened only by the next ExecuteDeviceCommand event, and only when the
                             // read finished without a cancel.
                             CanUpdateLogBook = true;
                         }
@@ -409,7 +409,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                         IsBusy = false;
                     }
                     break;
-                case EventActions.All:
+                case EventActions.ExecuteDeviceCommand:
                     if (CanUpdateLogBook)
                     {
                         // Unsubscribing here makes each tile click open the logbook once.
@@ -432,7 +432,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
         {
             switch (e.EventAction)
             {
-                case EventActions.ReadTrendData:
+                case EventActions.ReadArchiv:
                     if (e.EventActionResult == EventActionResults.InProgress)
                     {
                         if (e.Params != null)
@@ -449,14 +449,14 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                             // An archive whose info could not be read adds 0 to the total instead
                             // of failing.
                             totalCount += archiveInfos[ArchiveType.DailyArchive] == null ? 0 : archiveInfos[ArchiveType.DailyArchive].EntryCount;
-                            totalCount += archiveInfos[ArchiveType.HourlyArchive] == null ? 0 : archiveInfos[ArchiveType.HourlyArchive].EntryCount;
-                            totalCount += archiveInfos[ArchiveType.MontlyArchive] == null ? 0 : archiveInfos[ArchiveType.MontlyArchive].EntryCount;
+                            totalCount += archiveInfos[ArchiveType.MeasurementPeriodArchive] == null ? 0 : archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryCount;
+                            totalCount += archiveInfos[ArchiveType.MonthlyArchive] == null ? 0 : archiveInfos[ArchiveType.MonthlyArchive].EntryCount;
 
                             SetProgressBarProgress(actualPosition, totalCount);
                         }
                         IsBusy = true;
                     }
-                    if (e.EventActionResult == EventActionResults.Ok)
+                    if (e.EventActionResult == EventActionResults.Done)
                     {
                         if (!this.downloadCanceled)
                         {
@@ -479,14 +479,14 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 			    this.CanUpdateLogBook = true;
 			}
                         IsBusy = false;
-                        // On an error the counters go back to zero, so a later Ok or All event
+                        // On an error the counters go back to zero, so a later Done or ExecuteDeviceCommand event
                         // cannot finish the run with offsets carried over from this one.
                         logbooksDownloaded = 0;
                         previousEntriesDownloaded = 0;
                         entriesDownloaded = 0;
                     }
                     break;
-                case EventActions.All:
+                case EventActions.ExecuteDeviceCommand:
                     // The download-all run is finished only after the three archives (measurement
                     // period, daily, monthly) have each reported Ok, so the handler unsubscribes
                     // and hides the progress screen only at a count of three or more.
@@ -506,7 +506,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
         private void MonthlyArchiveClicked(object sender, MouseButtonEventArgs e)
         {
-            HandleTileClick(ArchiveType.MontlyArchive);
+            HandleTileClick(ArchiveType.MonthlyArchive);
         }
 
         private void ProgressBarOnOnProgressBarMessage(object sender, EventArgs eventArgs)
@@ -520,13 +520,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                 logbooksDownloaded = 0;
                 previousEntriesDownloaded = 0;
                 CanUpdateLogBook = false;
-                // The driver is asked to stop before the thread is aborted, so the device read
-                // ends as well as the local thread.
+                // The driver is asked to stop; the download thread then ends after the block being
+                // read.
                 MeterViewModel.CancelArchiveDownload();
-                if (downloadArchiveThread != null)
-                {
-                    downloadArchiveThread.Abort();
-                }
                 ProgressBar.Hide();
             }
         }
@@ -569,10 +565,10 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                 case ArchiveType.DailyArchive:
                     title = ArchiveText.DailyArchiveTitle;
                     break;
-                case ArchiveType.HourlyArchive:
+                case ArchiveType.MeasurementPeriodArchive:
                     title = ArchiveText.MeasurementPeriodArchiveTitle;
                     break;
-                case ArchiveType.MontlyArchive:
+                case ArchiveType.MonthlyArchive:
                     title = ArchiveText.MonthlyArchiveTitle;
                     break;
             }

@@ -356,7 +356,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
         private void CustodyLogbookClicked(object sender, MouseButtonEventArgs e)
         {
-            HandleTileClick(ArchiveType.Custody);
+            HandleTileClick(ArchiveType.MetrologyLogbook);
         }
 
         /// <summary>
@@ -371,17 +371,17 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             // in which progress offsets build up.
             if (!downloadCanceled)
             {
-                DownloadArchive(ArchiveType.Events);
+                DownloadArchive(ArchiveType.EventLogbook);
             }
 
             if (!downloadCanceled)
             {
-                DownloadArchive(ArchiveType.Custody);
+                DownloadArchive(ArchiveType.MetrologyLogbook);
             }
 
             if (!downloadCanceled)
             {
-                DownloadArchive(ArchiveType.Parameters);
+                DownloadArchive(ArchiveType.ParameterLogbook);
             }
 
             if (downloadCanceled)
@@ -426,7 +426,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
         private void EventLogbookClicked(object sender, MouseButtonEventArgs e)
         {
-            HandleTileClick(ArchiveType.Events);
+            HandleTileClick(ArchiveType.EventLogbook);
         }
 
         /// <summary>
@@ -445,9 +445,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             // Index 0 is the first button, "yes".
             if (result == 0)
             {
-                MeterViewModel.ExecuteMeterCommand(DeviceCommand.ClearLog1, null);
-                MeterViewModel.ExecuteMeterCommand(DeviceCommand.ClearLog2, null);
-                MeterViewModel.ExecuteMeterCommand(DeviceCommand.ClearLog3, null);
+                MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log1Clear, null);
+                MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log2Clear, null);
+                MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log3Clear, null);
                 // Reloads the fill bars so they show the cleared state.
                 LoadArchiveInfo();
             }
@@ -472,13 +472,12 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
             // Assumes archiveInfos and all three entries are non-null. A missing entry here
             // throws, while the progress handler treats null as zero entries.
-            ProgressBar.ProgressBarMaximum = archiveInfos[(int)ArchiveType.Events].EntryCount
-                                             + archiveInfos[(int)ArchiveType.Parameters].EntryCount
-                                             + archiveInfos[(int)ArchiveType.Custody].EntryCount;
+            ProgressBar.ProgressBarMaximum = archiveInfos[(int)ArchiveType.EventLogbook].EntryCount
+                                             + archiveInfos[(int)ArchiveType.ParameterLogbook].EntryCount
+                                             + archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryCount;
             ProgressBar.Show();
 
-            // Not stored in downloadArchiveThread, so cancel cannot abort this thread. It relies
-            // on downloadCanceled and CancelArchiveDownload instead.
+            // Cancel relies on downloadCanceled and CancelArchiveDownload to stop this thread.
             var actThread = new Thread(DownloadAllArchives)
             {
                 Name = "DownloadAll",
@@ -522,7 +521,6 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
                 ProgressBar.Show();
                 
-                // Stored so the cancel handler can abort it.
                 downloadArchiveThread = new Thread(() =>
                     {
                         DownloadArchive(archiveType);
@@ -561,29 +559,29 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                     archiveInfos[i] = MeterViewModel.GetMeterArchiveInfo((ArchiveType)i);
                 }
 
-                if (archiveInfos[(int)ArchiveType.Events] != null)
+                if (archiveInfos[(int)ArchiveType.EventLogbook] != null)
                 {
-                    ProgressbarEventLogbook.Maximum = archiveInfos[(int)ArchiveType.Events].EntryMaximal;
-                    ProgressbarEventLogbook.Value = archiveInfos[(int)ArchiveType.Events].EntryCount;
+                    ProgressbarEventLogbook.Maximum = archiveInfos[(int)ArchiveType.EventLogbook].EntryMaximal;
+                    ProgressbarEventLogbook.Value = archiveInfos[(int)ArchiveType.EventLogbook].EntryCount;
                     // Invariant culture keeps the count/maximum text free of group separators.
-                    ProgressTextEventLogbook.Text = archiveInfos[(int)ArchiveType.Events].EntryCount.ToString(CultureInfo.InvariantCulture) + 
-                                                    @"/" + archiveInfos[(int)ArchiveType.Events].EntryMaximal.ToString(CultureInfo.InvariantCulture);
+                    ProgressTextEventLogbook.Text = archiveInfos[(int)ArchiveType.EventLogbook].EntryCount.ToString(CultureInfo.InvariantCulture) + 
+                                                    @"/" + archiveInfos[(int)ArchiveType.EventLogbook].EntryMaximal.ToString(CultureInfo.InvariantCulture);
                 }
 
-                if (archiveInfos[(int)ArchiveType.Custody] != null)
+                if (archiveInfos[(int)ArchiveType.MetrologyLogbook] != null)
                 {
-                    ProgressbarCustodyLogbook.Maximum = archiveInfos[(int)ArchiveType.Custody].EntryMaximal;
-                    ProgressbarCustodyLogbook.Value = archiveInfos[(int)ArchiveType.Custody].EntryCount;
-                    ProgressTextCustodyLogbook.Text = archiveInfos[(int)ArchiveType.Custody].EntryCount.ToString(CultureInfo.InvariantCulture) + 
-                                                      @"/" + archiveInfos[(int)ArchiveType.Custody].EntryMaximal.ToString(CultureInfo.InvariantCulture);
+                    ProgressbarCustodyLogbook.Maximum = archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryMaximal;
+                    ProgressbarCustodyLogbook.Value = archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryCount;
+                    ProgressTextCustodyLogbook.Text = archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryCount.ToString(CultureInfo.InvariantCulture) + 
+                                                      @"/" + archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryMaximal.ToString(CultureInfo.InvariantCulture);
                 }
 
-                if (archiveInfos[(int)ArchiveType.Parameters] != null)
+                if (archiveInfos[(int)ArchiveType.ParameterLogbook] != null)
                 {
-                    ProgressbarParameterLogbook.Maximum = archiveInfos[(int)ArchiveType.Parameters].EntryMaximal;
-                    ProgressbarParameterLogbook.Value = archiveInfos[(int)ArchiveType.Parameters].EntryCount;
-                    ProgressTextParameterLogbook.Text = archiveInfos[(int)ArchiveType.Parameters].EntryCount.ToString(CultureInfo.InvariantCulture) + 
-                                                        @"/" + archiveInfos[(int)ArchiveType.Parameters].EntryMaximal.ToString(CultureInfo.InvariantCulture);
+                    ProgressbarParameterLogbook.Maximum = archiveInfos[(int)ArchiveType.ParameterLogbook].EntryMaximal;
+                    ProgressbarParameterLogbook.Value = archiveInfos[(int)ArchiveType.ParameterLogbook].EntryCount;
+                    ProgressTextParameterLogbook.Text = archiveInfos[(int)ArchiveType.ParameterLogbook].EntryCount.ToString(CultureInfo.InvariantCulture) + 
+                                                        @"/" + archiveInfos[(int)ArchiveType.ParameterLogbook].EntryMaximal.ToString(CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception ex)
@@ -604,9 +602,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
         private void MeterEventHandler(object sender, OnDriverEventArgs e)
         {
             // This can be raised off the UI thread. Only the completion path uses the Dispatcher.
-            if (e.EventAction == EventActions.CommandExecute)
+            if (e.EventAction == EventActions.ReadArchiv)
             {
-                if (e.EventActionResult == EventActionResults.Progress)
+                if (e.EventActionResult == EventActionResults.InProgress)
                 {
                     if (e.Params != null)
                     {
@@ -630,8 +628,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                 {
                     if (!downloadCanceled)
                     {
-                        // Done only arms the completion. The view opens on the next NoAction
-                        // event.
+                        // Done only arms the completion. The view opens on the next
+                        // ExecuteDeviceCommand event.
                         CanUpdateLogBook = true;
                     }
 
@@ -645,9 +643,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                     IsBusy = false;
                 }
             }
-            else if (e.EventAction == EventActions.NoAction)
+            else if (e.EventAction == EventActions.ExecuteDeviceCommand)
             {
-                // NoAction after a successful Done ends the single download. The handler
+                // ExecuteDeviceCommand after a successful Done ends the single download. The handler
                 // unsubscribes, so later meter idle events do nothing.
                 if (CanUpdateLogBook)
                 {
@@ -674,9 +672,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
         private void MeterEventHandlerDownloadAll(object sender, OnDriverEventArgs e)
         {
-            if (e.EventAction == EventActions.CommandExecute)
+            if (e.EventAction == EventActions.ReadArchiv)
             {
-                if (e.EventActionResult == EventActionResults.Progress)
+                if (e.EventActionResult == EventActionResults.InProgress)
                 {
                     if (e.Params != null)
                     {
@@ -687,13 +685,13 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                         // Sums the device counts, with null treated as 0. For example, counts of
                         // 120, 40 and 10 give 170 across all three logbooks.
                         var totallCount = 0
-                                          + (archiveInfos[(int)ArchiveType.Events] == null ? 0 : archiveInfos[(int)ArchiveType.Events].EntryCount)
-                                          + (archiveInfos[(int)ArchiveType.Parameters] == null
+                                          + (archiveInfos[(int)ArchiveType.EventLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.EventLogbook].EntryCount)
+                                          + (archiveInfos[(int)ArchiveType.ParameterLogbook] == null
                                                  ? 0
-                                                 : archiveInfos[(int)ArchiveType.Parameters].EntryCount)
-                                          + (archiveInfos[(int)ArchiveType.Custody] == null
+                                                 : archiveInfos[(int)ArchiveType.ParameterLogbook].EntryCount)
+                                          + (archiveInfos[(int)ArchiveType.MetrologyLogbook] == null
                                                  ? 0
-                                                 : archiveInfos[(int)ArchiveType.Custody].EntryCount);
+                                                 : archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryCount);
 
                         SetProgressBarProgress(receivedCount, totallCount);
                     }
@@ -733,7 +731,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                     entriesDownloaded = 0;
                 }
             }
-            else if (e.EventAction == EventActions.NoAction)
+            else if (e.EventAction == EventActions.ExecuteDeviceCommand)
             {
                 // Completes only after three Done events. The counter resets on error or cancel,
                 // so a partial run leaves the handler subscribed until the next Download All.
@@ -762,7 +760,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
         private void ParameterLogbookClicked(object sender, MouseButtonEventArgs e)
         {
-            HandleTileClick(ArchiveType.Parameters);
+            HandleTileClick(ArchiveType.ParameterLogbook);
         }
 
         /// <summary>
@@ -783,15 +781,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                 logbooksDownloaded = 0;
                 previousEntriesDownloaded = 0;
                 CanUpdateLogBook = false;
-                // Asks the driver to stop first. The abort then ends a single-logbook download
-                // thread if one exists.
+                // Asks the driver to stop; a download thread then ends after the block being read.
                 MeterViewModel.CancelArchiveDownload();
-                if (downloadArchiveThread != null)
-                {
-                    // Thread.Abort, as on .NET Framework. It may also target a thread that has
-                    // already finished, which is harmless.
-                    downloadArchiveThread.Abort();
-                }
 
                 ProgressBar.Hide();
             }
@@ -852,13 +843,13 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             var headerString = string.Empty;
             switch (archiveType)
             {
-                case ArchiveType.Events:
+                case ArchiveType.EventLogbook:
                     headerString = ArchiveText.EventLogbookTitle;
                     break;
-                case ArchiveType.Custody:
+                case ArchiveType.MetrologyLogbook:
                     headerString = ArchiveText.CustodyLogbookTitle;
                     break;
-                case ArchiveType.Parameters:
+                case ArchiveType.ParameterLogbook:
                     headerString = ArchiveText.ParameterLogbookTitle;
                     break;
             } 

@@ -13,9 +13,12 @@ using Norvatec.FlowGate500.UserInterface.UserStory.ViewModel;
 using System.Windows.Controls;
 using System.Data;
 using Norvatec.FlowGate500.UserInterface.UserStory.Archive.Resources;
+using ViewBase = Norvatec.FlowGate500.UserInterface.UserStory.Base.ViewBase;
 
 namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 {
+    using Archive = Norvatec.FlowGate500.Driver.Contracts.Archive;
+
     /// <summary>
     /// Interaction logic for LogbookView.xaml
     /// </summary>
@@ -145,16 +148,16 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 			// Any other archive type leaves the toolbar header unchanged.
 			switch (archiveType)
 			{
-				case ArchiveType.EVENTARCHIV:
-				case ArchiveType.VERIFICATION_TYPE_ARCHIV:
-				case ArchiveType.CHANGE_TYPE_ARCHIV:
+				case ArchiveType.MonthlyArchive:
+				case ArchiveType.DailyArchive:
+				case ArchiveType.MeasurementPeriodArchive:
 					{
 						ArchiveCommandToolbar.ToolbarAHeader = ArchiveText.ToolbarHeaderArchiveManagement;
 						break;
 					}
-				case ArchiveType.MEASUREMENTARCHIV:
-				case ArchiveType.MEASUREMENTARCHIV_INT:
-				case ArchiveType.MEASUREMENTARCHIV_YEAR:
+				case ArchiveType.EventLogbook:
+				case ArchiveType.ParameterLogbook:
+				case ArchiveType.MetrologyLogbook:
 					{
 						ArchiveCommandToolbar.ToolbarAHeader = ArchiveText.ToolbarAHeader;
 						break;
@@ -180,19 +183,19 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 		{
 			switch (archive)
 			{
-			    case ArchiveType.MEASUREMENTARCHIV:
-			        // Register mapping: event is log 6, change log 4, verification log 5. Keep it
-			        // in step with the delete commands in ExecuteClear.
+			    case ArchiveType.EventLogbook:
+			        // Log numbers: logbooks are logs 1-3, archives logs 4-6 (measurement period,
+			        // daily, monthly). Keep it in step with the delete commands in ExecuteClear.
 			        return MeterViewModel.MeterValues[RegKey.CMD_LOG1_CLEAR].IsWritable;
-			    case ArchiveType.MEASUREMENTARCHIV_INT:
+			    case ArchiveType.ParameterLogbook:
 			        return MeterViewModel.MeterValues[RegKey.CMD_LOG2_CLEAR].IsWritable;
-			    case ArchiveType.MEASUREMENTARCHIV_YEAR:
+			    case ArchiveType.MetrologyLogbook:
 			        return MeterViewModel.MeterValues[RegKey.CMD_LOG3_CLEAR].IsWritable;
-			    case ArchiveType.EVENTARCHIV:
+			    case ArchiveType.MonthlyArchive:
 			        return MeterViewModel.MeterValues[RegKey.CMD_LOG6_CLEAR].IsWritable;
-			    case ArchiveType.CHANGE_TYPE_ARCHIV:
+			    case ArchiveType.MeasurementPeriodArchive:
 			        return MeterViewModel.MeterValues[RegKey.CMD_LOG4_CLEAR].IsWritable;
-			    case ArchiveType.VERIFICATION_TYPE_ARCHIV:
+			    case ArchiveType.DailyArchive:
 			        return MeterViewModel.MeterValues[RegKey.CMD_LOG5_CLEAR].IsWritable;
 			    default:
 			        return false;
@@ -249,23 +252,23 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 			{
 				switch (currentArchive)
 				{
-				    case ArchiveType.MEASUREMENTARCHIV:
-				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.CMD_DELETE_ARCHIVE_1, null);
+				    case ArchiveType.EventLogbook:
+				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log1Clear, null);
 				        break;
-				    case ArchiveType.MEASUREMENTARCHIV_INT:
-				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.CMD_DELETE_ARCHIVE_2, null);
+				    case ArchiveType.ParameterLogbook:
+				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log2Clear, null);
 				        break;
-				    case ArchiveType.MEASUREMENTARCHIV_YEAR:
-				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.CMD_DELETE_ARCHIVE_3, null);
+				    case ArchiveType.MetrologyLogbook:
+				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log3Clear, null);
 				        break;
-				    case ArchiveType.EVENTARCHIV:
-				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.CMD_DELETE_ARCHIVE_6, null);
+				    case ArchiveType.MonthlyArchive:
+				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log6Clear, null);
 				        break;
-				    case ArchiveType.CHANGE_TYPE_ARCHIV:
-				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.CMD_DELETE_ARCHIVE_4, null);
+				    case ArchiveType.MeasurementPeriodArchive:
+				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log4Clear, null);
 				        break;
-				    case ArchiveType.VERIFICATION_TYPE_ARCHIV:
-				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.CMD_DELETE_ARCHIVE_5, null);
+				    case ArchiveType.DailyArchive:
+				        MeterViewModel.ExecuteMeterCommand(DeviceCommand.Log5Clear, null);
 				        break;
 				}
 			}
@@ -325,17 +328,16 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
             switch (currentArchive)
             {
-                case ArchiveType.MEASUREMENTARCHIV:
-                case ArchiveType.MEASUREMENTARCHIV_INT:
-                case ArchiveType.MEASUREMENTARCHIV_YEAR:
+                case ArchiveType.EventLogbook:
+                case ArchiveType.ParameterLogbook:
+                case ArchiveType.MetrologyLogbook:
                 
-                 // Measurement archives export at once. All other types show the export control
-                 // first.
+                 // Logbooks export at once. The archives show the export control first.
                  ArchiveExport.ExportArchive();
                     break;
-                case ArchiveType.CHANGE_TYPE_ARCHIV:
-                case ArchiveType.EVENTARCHIV:
-                case ArchiveType.VERIFICATION_TYPE_ARCHIV:
+                case ArchiveType.MeasurementPeriodArchive:
+                case ArchiveType.MonthlyArchive:
+                case ArchiveType.DailyArchive:
                 default:
                     ArchiveExport.Visibility = Visibility.Visible;
                     break;
@@ -364,8 +366,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 		    // disabled while the download runs.
 		    _table.Clear();
 
-			// Reading the archive blocks, so it runs off the UI thread. The grid is rebound later
-			// from MeterEventHandler, not when this thread ends.
+			// Reading the archive blocks, so it runs off the UI thread. The grid is rebound from
+			// MeterEventHandler and again when this thread has the new table.
 			var newThread = new Thread(ReloadArchiv);
 
 			newThread.Start();
@@ -395,8 +397,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 		{
 			switch (e.EventAction)
 			{
-				case EventActions.ET_ProgressBar:
-					if (e.EventActionResult == EventActionResults.ProgressBar)
+				case EventActions.ReadArchiv:
+					if (e.EventActionResult == EventActionResults.InProgress)
 					{
 						CanTableUpdate = false;
 						if (e.Params != null)
@@ -412,7 +414,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 						// disabled until UpdateTable clears it.
 						IsBusy = true;
 					}
-					if (e.EventActionResult == EventActionResults.Ok)
+					if (e.EventActionResult == EventActionResults.Done)
 					{
                         remainingTimeCalculator.Stop();
                         ProgressBar.Hide();
@@ -424,9 +426,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 						CanTableUpdate = true;
 					}
 					break;
-				case EventActions.ET_Registers:
+				case EventActions.ReadRegisterCollection:
 					break;
-				case EventActions.ET_Commands:
+				case EventActions.ExecuteDeviceCommand:
 					// The grid is rebound only on the first command event after a progress Ok or
 					// Error. Unsubscribing then stops later command events from rebinding it
 					// again.
@@ -485,6 +487,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 		{
 			// lese archiv und Bereite table für anzeige vor
 			_table = LoadArchiv(currentArchive);
+			// The driver's last event can reach the grid before the table above is assigned.
+			Dispatcher.BeginInvoke(new Action(UpdateTable));
             // copy Archiv to parentForm archivebuffer
             if (_parentForm is LogbookOverview)
             {

@@ -151,7 +151,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
 		/// Returns true when the story can be closed.
 		/// </summary>
 		/// <returns></returns>
-		public bool Stop()
+		public override bool Stop()
 		{
 			// This detaches and removes any hosted calibration view before the story closes. For a
 			// meter without a volume corrector it also navigates home.

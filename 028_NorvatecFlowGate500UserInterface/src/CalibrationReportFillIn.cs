@@ -14,8 +14,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
 	using Norvatec.FlowGate500.UserInterface.UserStory.Base;
 	#endregion
 
-	#region Using -> UserInterface.ViewModel.Contracts.Version4
-	using Norvatec.FlowGate500.UserInterface.ViewModel.Contracts.Version4;
+	#region Using -> UserInterface.ViewModel.Contracts
+	using Norvatec.FlowGate500.UserInterface.ViewModel.Contracts;
 	#endregion
 
     using System.Windows;

@@ -15,6 +15,8 @@ using Norvatec.FlowGate500.UserInterface.UserStory.Base;
 using Norvatec.FlowGate500.UserInterface.UserStory.Base.Resources;
 using Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Reports;
 using Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources;
+// the view models' assembly has a CalibrationText of its own
+using CalibrationText = Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources.CalibrationText;
 using Norvatec.FlowGate500.UserInterface.UserStory.Overview;
 using MigraDocCore.DocumentObjectModel;
 using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer;
@@ -93,15 +95,18 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
       toolBar.FinishToolBarHeader = CalibrationText.ToolBarHeaderFinish;
       toolBar.FinishFunction1ButtonHeader = CalibrationText.ToolBarButtonFinishReport;
       toolBar.FinishFunction1 = new RelayCommand(param => CreateReportExecuted(), CreateReportCanExecute);
-      toolBar.FinishFunction1ButtonStyle = (Style)Application.Current.Resources["IconButtonReport"];
+      toolBar.FinishFunction1ButtonStyle = (System.Windows.Style)Application.Current.Resources["IconButtonReport"];
 
       toolBar.FinishFunction2ButtonHeader = CalibrationText.BtnClose;
       toolBar.FinishFunction2 = new RelayCommand(param => CloseExecuted(), CloseCanExecute);
-      toolBar.FinishFunction2ButtonStyle = (Style)Application.Current.Resources["IconButtonClose"];
+      toolBar.FinishFunction2ButtonStyle = (System.Windows.Style)Application.Current.Resources["IconButtonClose"];
       toolBar.ToolbarEditVisibility = Visibility.Visible;
 
       // Create ViewModel
       ViewModelParent = new FlowCalibrationViewModel();
+      // The tiles bind to the flow calibration view model, not to the container above them.
+      FlowCalibrationReadingsTile.DataContext = ViewModelParent;
+      FlowCalibrationAdjustmentTile.DataContext = ViewModelParent;
       // Must follow the ViewModel assignment, because it reads and writes ViewModelParent; it runs
       // before PropertyChanged is subscribed, so this first call sets the initial button text.
       UpdateCalibrationButtonText();
@@ -181,9 +186,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
 
     }
 
-    public bool Stop()
+    public override bool Stop()
     {
-      return IsBusy ;
+      return !IsBusy;
     }
 
     #endregion other Methods
@@ -213,7 +218,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
     {
       // The dialog buttons are Cancel then OK, so index 1 (OK) leaves calibration mode. With
       // Cancel the view still closes further down, leaving the meter in calibration mode.
-      if (ViewModelParent.CalibrationStatus == CalibrationStatus.CalibrationModeEnabled)
+      if (ViewModelParent.CalibrationStatus == CalibrationStatus.Calibration)
       {
         int dialogResult = MessageScreen.ShowMessageScreen(CalibrationText.MsgBoxTextDeactivateCalibrationBeforeClose,
                                      MessageType.Warning,
@@ -472,23 +477,24 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
           FlowCalibrationAdjustmentTile.PolynomialSelection.IsEnabled = false;
           break;
 
-        case TransmissionResult.TimeOutOnSync:
+        case TransmissionResult.Failed:
           // Here the button order is Retry then Cancel, the reverse of the other dialogs, so index
-          // 0 means retry and sends the coefficients again.
+          // 0 means retry and sends the coefficients again. The retry is queued: this handler runs
+          // inside the adjustment, which ignores a second call while it is busy.
           if (MessageScreen.ShowMessageScreen(CalibrationText.MsgWriteCoefficientsFailed, MessageType.Error,
                                               CalibrationText.MsgBoxButtonRetry,
                                               CalibrationText.MsgBoxButtonCancel) == 0)
-            ViewModelParent.AdjustCalibration.Execute(null);
+            Dispatcher.BeginInvoke(new Action(() => ViewModelParent.AdjustCalibration.Execute(null)));
           break;
 
-        case TransmissionResult.NoValidSyncResponse:
+        case TransmissionResult.Aborted:
           if (MessageScreen.ShowMessageScreen(CalibrationText.MsgWriteCoefficientsFailed, MessageType.Error,
                                               CalibrationText.MsgBoxButtonRetry,
                                               CalibrationText.MsgBoxButtonCancel) == 0)
-            ViewModelParent.AdjustCalibration.Execute(null);
+            Dispatcher.BeginInvoke(new Action(() => ViewModelParent.AdjustCalibration.Execute(null)));
           break;
 
-        case TransmissionResult.CalculationError:
+        case TransmissionResult.FailedWithInvalidParameters:
           MessageScreen.ShowMessageScreen(CalibrationText.MsgCalculateCoefficientsFailed, MessageType.Error, "OK");
           break;
       }

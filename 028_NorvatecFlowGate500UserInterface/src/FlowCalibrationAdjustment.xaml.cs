@@ -48,7 +48,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
 
                 if (controlVPressed)
                 {
-                    IList<string[]> clipboardData = ClipboardHelper.ParseClipboardData();
+                    List<string[]> clipboardData = ClipboardHelper.ParseClipboardData();
 
                     var selectedColumn = DataGridCalibrationPoints.CurrentColumn.DisplayIndex;
                     // The row index comes from the generated row container of the current item, so

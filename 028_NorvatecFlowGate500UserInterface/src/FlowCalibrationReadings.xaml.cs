@@ -4,6 +4,8 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels;
 using Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources;
+// the view models' assembly has a CalibrationText of its own
+using CalibrationText = Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources.CalibrationText;
 using Norvatec.FlowGate500.UserInterface.Session;
 
 namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
@@ -38,7 +40,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
             {
                 (resourceFind as MessageUserCtrl).Visibility = Visibility.Visible;
                 MessageUserCtrl msgControl = resourceFind as MessageUserCtrl;
-                int val = msgControl.ShowMessageScreen(CalibrationText.MessagePressureSensorReset, MessageType.YesNo, CalibrationText.MsgBoxButtonOK, CalibrationText.MsgBoxButtonCancel, string.Empty, string.Empty, null);
+                int val = msgControl.ShowMessageScreen(CalibrationText.MsgBoxResetCoefficientsOnCalMode, MessageType.YesNo, CalibrationText.MsgBoxButtonOK, CalibrationText.MsgBoxButtonCancel, string.Empty, string.Empty, null);
                 switch (val)
                 {
                     // A result of 0 means the user confirmed with the OK button; any other result

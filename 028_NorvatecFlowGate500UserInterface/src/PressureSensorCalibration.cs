@@ -18,7 +18,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
     /// <summary>
     /// Calibration of the pressure sensor.
     /// </summary>
-    public sealed partial class PressureSensorCalibration
+    public sealed partial class PressureSensorCalibration : INotifyPropertyChanged
     {
         private const string KeyMsgTagCalibrationReportPreview = "MsgCalibrationReportPreview";
 
@@ -36,9 +36,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
             UserStoryName = userStoryName;
             InitializeCommandToolBar();
             // ViewModel is assigned while InitializeComponent connects the XAML, so this check
-            // must stay after it. Only relative sensors show the offset display; otherwise its
-            // visibility is left as the XAML sets it.
-            if (ViewModel.PressureSensorType.Value == PressureSensorType.Relative)
+            // must stay after it. Only relative sensors (type 1, gauge) show the offset display;
+            // otherwise its visibility is left as the XAML sets it.
+            if (Convert.ToInt32(ViewModel.PressureSensorType.Value) == 1)
             {
                 PressureSensorOffset.Visibility = Visibility.Visible;
             }
@@ -197,22 +197,22 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
             CommandToolBar.ToolbarBHeader = CalibrationText.ToolBarHeaderCalibration;
             CommandToolBar.ToolbarBFunction1ButtonHeader = CalibrationText.ToolBarButtonRecordCurrentValue;
             CommandToolBar.ToolbarBFunction1 = new RelayCommand(param => RecordCurrentValueExecuted(), RecordCurrentValueCanExecute);
-            CommandToolBar.ToolbarBFunction1ButtonStyle = (Style)FindResource("IconButtonRecordCurrentValue");
+            CommandToolBar.ToolbarBFunction1ButtonStyle = (System.Windows.Style)FindResource("IconButtonRecordCurrentValue");
 
             // Assigned through the property so PropertyChanged fires. It is created before the
             // toolbar receives it.
             RecordCommandToggle = new RelayCommand(RecordToggleExecuted, RecordToggleCanExecute);
             CommandToolBar.ToolbarBFunction2ButtonHeader = CalibrationText.ToolBarButtonRecord;
             CommandToolBar.ToolbarBFunction2 = RecordCommandToggle;
-            CommandToolBar.ButtonToolbarBFunction2.Style = (Style)FindResource("IconButtonStartRecording");
+            CommandToolBar.ButtonToolbarBFunction2.Style = (System.Windows.Style)FindResource("IconButtonStartRecording");
 
             CommandToolBar.FinishToolBarHeader = CalibrationText.ToolBarHeaderFinish;
             CommandToolBar.FinishFunction1ButtonHeader = CalibrationText.ToolBarButtonFinishReport;
             CommandToolBar.FinishFunction1 = new RelayCommand(param => CreateReportExecuted(), CreateReportCanExecute);
-            CommandToolBar.FinishFunction1ButtonStyle = (Style)FindResource("IconButtonReport");
+            CommandToolBar.FinishFunction1ButtonStyle = (System.Windows.Style)FindResource("IconButtonReport");
             CommandToolBar.FinishFunction2ButtonHeader = CalibrationText.BtnClose;
             CommandToolBar.FinishFunction2 = new RelayCommand(param => CloseExecuted(), CloseCanExecute);
-            CommandToolBar.FinishFunction2ButtonStyle = (Style)FindResource("IconButtonClose");
+            CommandToolBar.FinishFunction2ButtonStyle = (System.Windows.Style)FindResource("IconButtonClose");
 
             CommandToolBar.ToolbarAHeader = CalibrationText.TitlePressureCalibration;
         }

@@ -169,7 +169,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
             thread1.Start();
         }
 
-        public bool Start()
+        public override bool Start()
         {
             Visibility = System.Windows.Visibility.Visible;
             CartridgeExchangeReportScreen.Visibility = System.Windows.Visibility.Collapsed;
@@ -205,7 +205,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
             UploadStatusListBox.Items.Clear();
 
             // load saved configuration data file
-            DataSet dataSet = FileStorageService.Load(-1, PropConfigFileExtension);
+            DataSet dataSet = FileStorageService.Load(-1, new[] { PropConfigFileExtension });
 
             if (dataSet == null)
             {
@@ -287,7 +287,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
 
             // Creates the report Document in WPF world. This document could be bound 
             // to the report user control
-            MigraDoc.DocumentObjectModel.Document doc = report.CreateDocument(MeterViewModel);
+            MigraDocCore.DocumentObjectModel.Document doc = report.CreateDocument(MeterViewModel);
 
             // The doc set to the report user control and making it ready for display
             CartridgeExchangeReportScreen.SetDocument(doc, Domain.Frontend.DocumentPreViewer.DocumentPreviewWindow.Doctype.Report, "CartridgeExchangeReport");
@@ -312,7 +312,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
                 // Battery and clock values are excluded through UploadIgnoreList, since they are
                 // properties of the cartridge itself and not settings.
                 _exchangeKeys.AddRange(from registerInfoSet in
-                                           MeterViewModel.GetCachedRegisterInfoSetCollection(RegisterGroup.UploadConfigurationRegisters)
+                                           MeterViewModel.GetCachedRegisterInfoSetCollection(RegisterGroup.CartridgeReplacement)
                                        where (UploadIgnoreList.Contains(registerInfoSet.Identifier) == false)
                                        select registerInfoSet.Identifier);
 
@@ -320,7 +320,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
                 // is then passed to the store call as the serial number.
                 int serialNumber = -1;
                 RegisterInfoSet registerSetSerialNumber = MeterViewModel.GetCacheValue(RegKey.REG_DEVICE_SERIAL);
-                if (registerSetSerialNumber != null && registerSetSerialNumber.TransitionError == (int)ExecutionStatus.eError.OK)
+                if (registerSetSerialNumber != null && registerSetSerialNumber.TransitionError == 0)
                 {
                     serialNumber = Convert.ToInt32(registerSetSerialNumber.ActualValue);
                 }
@@ -343,7 +343,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
 
                 // Register lesen
                 ExecutionStatus status = MeterViewModel.DownloadRegisters(_exchangeKeys);
-                if (status.ReturnedError == ExecutionStatus.eError.OK)
+                if (status.ReturnedError == 0)
                 {
                     // Nur diese übergebenen Register
                     IList<RegisterInfoSet> registerList = MeterViewModel.GetCachedRegisterInfoSetCollection(_exchangeKeys);
@@ -443,8 +443,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
         {
             switch (e.EventAction)
             {
-                case EventActions.ScanStarted:
-                    IsUploadProgress = (e.EventActionResult == EventActionResults.Started);
+                case EventActions.WriteRegisterCollection when e.EventActionResult != EventActionResults.InProgress:
+                    IsUploadProgress = (e.EventActionResult == EventActionResults.Start);
                     if (IsUploadProgress == false)
                     {
                         Dispatcher.BeginInvoke(new Action(() => {
@@ -453,8 +453,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
                                                           }));
                     }
                     break;
-                case EventActions.LoadDataStarted:
-                    IsDownloadProgress = (e.EventActionResult == EventActionResults.Started);
+                case EventActions.ReadRegisterCollection when e.EventActionResult != EventActionResults.InProgress:
+                    IsDownloadProgress = (e.EventActionResult == EventActionResults.Start);
                     if (IsDownloadProgress == false)
                     {
                         Dispatcher.BeginInvoke(new Action(() => {
@@ -608,7 +608,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
                 // Meter-Units sichern, wird zum Schluss verglichen, ob eine Änderung der Temperatur bzw. Druck dazu geführt hat, dass man im Applikationsmenu die MDE öffnen muss
                 RegisterInfoSet cacheValueMeterBackup = MeterViewModel.GetCacheValue(RegKey.REG_DEVICE_SERIAL);
                 // The serial number read here is stored in a local variable and not used later.
-                if (cacheValueMeterBackup != null && cacheValueMeterBackup.TransitionError == (int)ExecutionStatus.eError.OK)
+                if (cacheValueMeterBackup != null && cacheValueMeterBackup.TransitionError == 0)
                 {
                     int serialNumberBackupMeter = Convert.ToInt32(cacheValueMeterBackup.ActualValue);
                 }
@@ -623,8 +623,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
                 do
                 {
                     // Meterconfigmode starten -> Device in Mode 19
-                    status = (MeterViewModel).ExecuteMeterCommand(DeviceCommand.StartConfigMode);
-                    if (status.ReturnedError != ExecutionStatus.eError.OK)
+                    status = (MeterViewModel).ExecuteMeterCommand(DeviceCommand.ChangeToMaintenanceMode);
+                    if (status.ReturnedError != 0)
                     {
                         repeat = true;
 
@@ -815,7 +815,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
                         {
                             string key = registerTransferInfo.Key;
 
-                            if ((MeterViewModel).GetCacheValue(key).TransitionError != (int)ExecutionStatus.eError.OK)
+                            if ((MeterViewModel).GetCacheValue(key).TransitionError != 0)
                             {
                                 string keyCopy = key;
                                 // Single throws if the same key appears more than once. This would
@@ -865,7 +865,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
 
                 // Config mode is left only after the new cartridge's identification and CRCs have
                 // been read for the report.
-                MeterViewModel.ExecuteMeterCommand(DeviceCommand.StopConfigMode);
+                MeterViewModel.ExecuteMeterCommand(DeviceCommand.ChangeToOperationMode);
 
                 cartridgeDataNew.IsValid = true;
             }

@@ -12,6 +12,7 @@ using Norvatec.FlowGate500.UserInterface.UserStory.Base;
 using Norvatec.FlowGate500.UserInterface.UserStory.Contracts;
 using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Reports;
 using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Resources;
+using ViewBase = Norvatec.FlowGate500.UserInterface.UserStory.Base.ViewBase;
 
 namespace Norvatec.FlowGate500.UserInterface.Commissioning
 {

@@ -18,6 +18,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
     using Norvatec.FlowGate500.Infrastructure.StorageService;
     using Norvatec.FlowGate500.UserInterface.UserStory.Base;
     using Norvatec.FlowGate500.UI.Diagnosis.ViewModels;
+    using ViewBase = Norvatec.FlowGate500.UserInterface.UserStory.Base.ViewBase;
 
     #region Partial class
 
@@ -107,6 +108,14 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
         /// The collection of diagnosis data.
         /// </summary>
         private DataSet DiagnosisData { get; set; }
+
+        /// <summary>
+        /// The view model the XAML declares among the resources.
+        /// </summary>
+        private DiagnosisViewModel ViewModel
+        {
+            get { return (DiagnosisViewModel)Resources["ViewModel"]; }
+        }
 
         /// <summary>
         /// Report if Diagnosis has been cancelled by user.
@@ -503,7 +512,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
 
             switch (registerGroup)
             {
-                case RegisterGroup.RG_ALL:
+                case RegisterGroup.AllRegisters:
                     // The table is added through this.DiagnosisData while columns are added
                     // through the diagnosisData parameter; both name the same DataSet only because
                     // the caller passes this.DiagnosisData.
@@ -522,7 +531,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
             ViewModel.DownloadRegisters(registerGroup);
             diagnosisRegisterCollection = ViewModel.GetCachedRegisterInfoSetCollection(registerGroup);
 
-            // Any group other than RG_ALL leaves the table null, so registers are still downloaded
+            // Any group other than AllRegisters leaves the table null, so registers are still downloaded
             // but nothing is recorded and false is returned.
             if (tableOfDiagnoseRegisters == null || diagnosisRegisterCollection == null)
             {
@@ -592,7 +601,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
             // Each call makes the bar's current segment run from the previous end to that end plus
             // the step, capped at 100; e.g. 1 then 12.5 gives a segment of 1 to 13.5.
             startProgress = this.GetProgress(startProgress, 1);
-            this.DownloadDiagnosisRegisters(this.DiagnosisData, RegisterGroup.RG_ALL);
+            this.DownloadDiagnosisRegisters(this.DiagnosisData, RegisterGroup.AllRegisters);
 
             if (this.IsCanceledByUser)
             {
@@ -619,7 +628,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
             float downloadEventProgress = 67.25f;
 
             startProgress = this.GetProgress(startProgress, downloadEventProgress);
-            this.DownloadArchives(this.DiagnosisData, ArchiveType.ARCH_ERR);
+            this.DownloadArchives(this.DiagnosisData, ArchiveType.EventLogbook);
 
             if (this.IsCanceledByUser)
             {
@@ -627,7 +636,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
             }
 
             startProgress = this.GetProgress(startProgress, 75);
-            this.DownloadArchives(this.DiagnosisData, ArchiveType.ARCH_WARN);
+            this.DownloadArchives(this.DiagnosisData, ArchiveType.ParameterLogbook);
 
             if (this.IsCanceledByUser)
             {
@@ -637,7 +646,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
             // The return value is ignored here and below, so the INFO and EVT segments both start
             // where the WARN segment ended.
             this.GetProgress(startProgress, 87.25f);
-            this.DownloadArchives(this.DiagnosisData, ArchiveType.ARCH_INFO);
+            this.DownloadArchives(this.DiagnosisData, ArchiveType.MetrologyLogbook);
 
             if (this.IsCanceledByUser)
             {
@@ -645,7 +654,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
             }
 
             this.GetProgress(startProgress, 100);
-            this.DownloadArchives(this.DiagnosisData, ArchiveType.ARCH_EVT);
+            this.DownloadArchives(this.DiagnosisData, ArchiveType.MeasurementPeriodArchive);
         }
 
         /// <summary>
@@ -695,8 +704,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
         {
             switch (e.EventAction)
             {
-                case EventActions.OnModFinished:
-                    if (e.EventActionResult == EventActionResults.Successful)
+                case EventActions.ExecuteDeviceCommand:
+                    if (e.EventActionResult == EventActionResults.Done)
                     {
                         this.IsDownloadInProgress = true;
                     }
@@ -706,8 +715,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
                     }
 
                     break;
-                case EventActions.OnProtocolEvent:
-                    if (e.EventActionResult == EventActionResults.ProtocolEventActionModBus)
+                case EventActions.ReadArchiv:
+                    if (e.EventActionResult == EventActionResults.InProgress)
                     {
                         if (e.Params != null)
                         {
@@ -753,7 +762,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
             Stopwatch timer = new Stopwatch();
 
             ////get index of first variable
-            IList<RegisterInfoSet> meterReadingCache = this.ViewModel.GetCachedRegisterInfoSetCollection(RegisterGroup.RG_EST);
+            IList<RegisterInfoSet> meterReadingCache = this.ViewModel.GetCachedRegisterInfoSetCollection(RegisterGroup.ReadDiagnosticRegister);
 
             List<string> columnList = new List<string>();
             int posCounter = -1;
@@ -883,7 +892,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
             Stopwatch timer = new Stopwatch();
 
             ////Collect Variables
-            IList<RegisterInfoSet> variables = this.ViewModel.GetCachedRegisterInfoSetCollection(RegisterGroup.RG_EST);
+            IList<RegisterInfoSet> variables = this.ViewModel.GetCachedRegisterInfoSetCollection(RegisterGroup.ReadDiagnosticRegister);
 
             List<string>[] signalVariables = new List<string>[3] { new List<string>(), new List<string>(), new List<string>() };
             bool tempFindMatchVOG = false;

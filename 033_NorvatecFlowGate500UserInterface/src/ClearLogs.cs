@@ -6,6 +6,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
     using System.Windows.Markup;
     using System.Windows.Media.Animation;
     using Norvatec.FlowGate500.UserInterface.UserStory.Base;
+    using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Resources;
     using Norvatec.FlowGate500.UserInterface.UserStory.Contracts;
     using Norvatec.FlowGate500.UserInterface.ViewModelBase;
 
@@ -21,7 +22,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
         {
             this.InitializeComponent();
 
-            this.Title = Resources.ParameterChangeText.TileHeaderClearLogs;
+            this.Title = ParameterChangeText.TileHeaderClearLogs;
             // The view model is set by InitializeComponent, so this assignment must follow it.
             base.ViewModel = this.ViewModel;
         }

@@ -13,10 +13,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
 	public partial class Communication : IView
 	{
         /// <summary>
-        /// This list is null until the first Loaded event, so the properties and CommitChanges
-        /// below assume the view has been loaded.
+        /// This list is empty until the first Loaded event has chosen the child views.
         /// </summary>
-        private List<IViewPreviewInfo> childviews;
+        private List<IViewPreviewInfo> childviews = new List<IViewPreviewInfo>();
         private readonly string userStoryName = "Communication";
 
 		public Communication()
@@ -51,10 +50,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
 
         public void UserStoryLoaded(object sender, RoutedEventArgs e)
         {
-			// On the first load childviews is still null, so only the container view model is
-			// bound here.
+			// The container reads the I/O type here; the child views chosen for it are bound below.
 			this.StartDataBinding();
-            ViewModel.FinalizeDataBinding();
 
             // An I/O type with no matching case keeps the previous child views, or null on the
             // first load.
@@ -84,38 +81,40 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
                                       this.CommunicationGlobalRS485,
                                       this.CommunicationGlobalImpulse
                                   };
+            this.StartDataBinding();
+            ViewModel.FinalizeDataBinding();
         }
 
         private void SetConfiguration(DeviceTypeKey.IOTypeFeature ioType)
         {
             switch (ioType)
             {
-                case DeviceTypeKey.IOTypeFeature.DOHFPlugB:
+                case DeviceTypeKey.IOTypeFeature.RS485:
                     this.ChildView1 = new CommunicationDOPowerStatus();
                     this.ChildView2 = new CommunicationRS485();
                     break;
 
-                case DeviceTypeKey.IOTypeFeature.DOLFPlugB:
+                case DeviceTypeKey.IOTypeFeature.NF:
                     this.ChildView1 = new CommunicationDOPowerStatus();
                     this.ChildView2 = new CommunicationDOLF();
-                    // Only DOHFPlugB shows the global RS485 panel. The other cases hide it, but it
+                    // Only RS485 shows the global RS485 panel. The other cases hide it, but it
                     // remains in childviews for the checks and for commit.
                     this.CommunicationGlobalRS485.Visibility = Visibility.Collapsed;
                     break;
 
-                case DeviceTypeKey.IOTypeFeature.DOLFEncoder:
+                case DeviceTypeKey.IOTypeFeature.Encoder:
                     this.ChildView1 = new CommunicationDOPowerStatus();
                     this.ChildView2 = new CommunicationDOEncoder();
                     this.CommunicationGlobalRS485.Visibility = Visibility.Collapsed;
                     break;
 
-                case DeviceTypeKey.IOTypeFeature.DOHFPlugElectron:
+                case DeviceTypeKey.IOTypeFeature.HF:
                     this.ChildView1 = new CommunicationDOPowerStatus();
                     this.ChildView2 = new CommunicationDOHF();
                     this.CommunicationGlobalRS485.Visibility = Visibility.Collapsed;
                     break;
 
-                case DeviceTypeKey.IOTypeFeature.DOLFPlugBEncoder:
+                case DeviceTypeKey.IOTypeFeature.ImpulseEncoder:
                     this.ChildView1 = new CommunicationDOLFPlugB();
                     this.ChildView2 = new CommunicationDOEncoder();
                     this.CommunicationGlobalRS485.Visibility = Visibility.Collapsed;
@@ -126,11 +125,6 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
         private void StartDataBinding()
         {
             ViewModel.StartDataBinding(this.userStoryName);
-
-            if (childviews == null)
-            {
-                return;
-            }
 
             foreach (var childview in childviews.Where(childview => childview != null))
             {

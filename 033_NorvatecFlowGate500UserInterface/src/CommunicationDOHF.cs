@@ -6,6 +6,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
     using System.Windows.Markup;
     using System.Windows.Media.Animation;
     using Norvatec.FlowGate500.UserInterface.UserStory.Base;
+    using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Resources;
     using Norvatec.FlowGate500.UserInterface.UserStory.Contracts;
 
     /// <summary>
@@ -30,7 +31,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
         {
             // Preview is a fixed resource text, because this view shows no device values of its
             // own.
-            get { return Resources.ParameterChangeText.TableCommunicationHFPulses; }
+            get { return ParameterChangeText.TableCommunicationHFPulses; }
         }
     }
 }

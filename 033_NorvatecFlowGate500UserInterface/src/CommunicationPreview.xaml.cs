@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using Norvatec.FlowGate500.UI.ParameterModification.ViewModels;
 using Norvatec.FlowGate500.UserInterface.UserStory.Base;
-using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Annotations;
+using Norvatec.FlowGate500.UserInterface.UserStory.Base.Annotations;
 
 namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
 {

@@ -6,6 +6,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
     using System.Windows.Markup;
     using System.Windows.Media.Animation;
     using Norvatec.FlowGate500.UserInterface.UserStory.Base;
+    using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Resources;
     using Norvatec.FlowGate500.UserInterface.UserStory.Contracts;
 
     /// <summary>
@@ -28,7 +29,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
             this.ViewModel.ToogleTestMode();
             // The caption is read after toggling, so it offers "disable" while test mode is on and
             // "enable" while it is off.
-            this.ToggleTestModeButton.Content = this.ViewModel.IsTestModeEnabled ? Resources.ParameterChangeText.ButtonDisableTestmode : Resources.ParameterChangeText.ButtonEnableTestmode;
+            this.ToggleTestModeButton.Content = this.ViewModel.IsTestModeEnabled ? ParameterChangeText.ButtonDisableTestmode : ParameterChangeText.ButtonEnableTestmode;
         }
 
         private void ToogleTestModeCanExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
@@ -51,10 +52,10 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
                 this.OverlayDialog.Visibility = Visibility.Visible;
 
                 int result = this.OverlayDialog.ShowMessageScreen(
-                    Resources.ParameterChangeText.DialogMessageDisableTestMode,
+                    ParameterChangeText.DialogMessageDisableTestMode,
                     MessageType.Question,
-                    Resources.ParameterChangeText.DialogButtonDeactivateTestMode,
-                    Resources.ParameterChangeText.DialogButtonKeepTestModeActivated);
+                    ParameterChangeText.DialogButtonDeactivateTestMode,
+                    ParameterChangeText.DialogButtonKeepTestModeActivated);
 
                 // 0 is taken as the first button, deactivate; any other result leaves test mode
                 // on.
@@ -65,7 +66,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
             }
 
             // The dialog may have changed the state, so the caption is refreshed here as well.
-            this.ToggleTestModeButton.Content = this.ViewModel.IsTestModeEnabled ? Resources.ParameterChangeText.ButtonDisableTestmode : Resources.ParameterChangeText.ButtonEnableTestmode;
+            this.ToggleTestModeButton.Content = this.ViewModel.IsTestModeEnabled ? ParameterChangeText.ButtonDisableTestmode : ParameterChangeText.ButtonEnableTestmode;
             // Always true, so the view is left even when the user keeps test mode active.
             return true;
         }

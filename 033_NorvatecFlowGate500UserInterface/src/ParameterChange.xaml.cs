@@ -10,8 +10,6 @@ using Norvatec.FlowGate500.UserInterface.UserStory.Contracts;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Infrastructure.Trace;
 using Norvatec.FlowGate500.Infrastructure.AppSettings;
-using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts.Data;
-using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Utility.MenuItemCollectionExtention;
 using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Reports;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Norvatec.FlowGate500.UserInterface.UserStory.ViewModel;
@@ -20,6 +18,7 @@ using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Resources;
 using System.Windows.Forms;
 using System.Diagnostics;
 using MigraDocCore.DocumentObjectModel;
+using ViewBase = Norvatec.FlowGate500.UserInterface.UserStory.Base.ViewBase;
 
 
 namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
@@ -46,6 +45,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
 
             this.SetupCommandToolbar.FinishFunction1 = this.WriteToDeviceCommand;
             this.SetupCommandToolbar.FinishFunction3 = this.CloseCommand;
+            this.SetupCommandToolbar.ToolbarAFunction1ButtonHeader = ParameterChangeText.ToolBarButtonChangeConfigMode;
+            this.SetupCommandToolbar.FinishFunction1ButtonHeader = ParameterChangeText.ToolBarButtonWriteToDevice;
+            this.SetupCommandToolbar.FinishFunction3ButtonHeader = ParameterChangeText.ToolBarButtonClose;
             this.UserStoryName = "ParameterChange";
         }
 

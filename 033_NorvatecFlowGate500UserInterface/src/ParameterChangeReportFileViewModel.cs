@@ -5,7 +5,6 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
   using System.Resources;
   using System.Security.Principal;
   using Infrastructure.GlobalNames;
-  using Norvatec.EE.FB05.Domain.Security;
   using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
   using Norvatec.FlowGate500.Driver.Contracts;
   using Norvatec.FlowGate500.UserInterface.Session;

@@ -47,6 +47,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
             this.ParameterChangesToolBar.FinishFunction1 = new RelayCommand(param => ExecuteParameterReport(), p => CanExecuteParameterReport(null));
             this.ParameterChangesToolBar.ToolbarAFunction1 = new RelayCommand(param => ExecuteChangeConfigMode(), p => CanExecuteChangeConfigMode(null));
             this.ParameterChangesToolBar.FinishFunction5 = new RelayCommand(param => ExecuteClose(), p => CanExecuteClose(null));
+            this.ParameterChangesToolBar.FinishFunction1ButtonHeader = ParameterChangeText.DataBookTitle;
+            this.ParameterChangesToolBar.ToolbarAFunction1ButtonHeader = ParameterChangeText.ToolBarButtonChangeConfigMode;
+            this.ParameterChangesToolBar.FinishFunction5ButtonHeader = ParameterChangeText.ToolBarButtonClose;
 
             // Decided once at construction. Only the click area is collapsed; the preview control
             // stays in the grid.
@@ -215,6 +218,37 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
                 {
                     FullyQualifiedClassName = "Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.EVC.VolumeCorrectionEVC"
                 }, ParameterChangeText.TileHeaderVolumeCorrection);
+            }
+        }
+
+        private void ResetCountersLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            this.DisplayStartedChildView(e, () => new ResetCounters(), ParameterChangeText.TileHeaderResetCounters);
+        }
+
+        private void ClearLogsLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            this.DisplayStartedChildView(e, () => new ClearLogs(), ParameterChangeText.TileHeaderClearLogs);
+        }
+
+        private void CommunicationTestLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            this.DisplayStartedChildView(e, () => new CommunicationTest(), ParameterChangeText.TileHeaderCommunicationTest);
+        }
+
+        /// <summary>
+        /// These views do not start their binding when loaded, so it is started here under the
+        /// tiles' name.
+        /// </summary>
+        private void DisplayStartedChildView(MouseButtonEventArgs e, Func<ChildViewBase> createView, string title)
+        {
+            e.Handled = true;
+
+            if (e.ClickCount == 1)
+            {
+                var view = createView();
+                view.StartDataBinding(this.userStoryName);
+                ((ParameterChange)DataContext).DisplayChildView(view, title);
             }
         }
         #endregion Methods

@@ -10,6 +10,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
     using System.Windows.Media.Animation;
     using System.Linq;
     using Norvatec.FlowGate500.UserInterface.UserStory.Base;
+    using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Resources;
     using Norvatec.FlowGate500.UI.ParameterModification.ViewModels.EVC;
     using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.EVC;
     using Norvatec.FlowGate500.UserInterface.UserStory.Contracts;
@@ -26,7 +27,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
         {
             this.InitializeComponent();
 
-            this.Title = Resources.ParameterChangeText.TileHeaderResetCounters;
+            this.Title = ParameterChangeText.TileHeaderResetCounters;
             this.UserStoryName = "ResetCounters";
             // The view model is set by InitializeComponent, so this assignment must follow it.
             base.ViewModel = this.ViewModel;

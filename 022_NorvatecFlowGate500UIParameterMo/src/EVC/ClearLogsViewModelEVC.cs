@@ -195,18 +195,16 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels.EVC
         /// </summary>
         public void ClearLogs()
         {
-            // This flag sends ClearDailyArchive while the daily flag sends
-            // ClearMeasurementPeriodArchive; each checkbox clears what its command names.
             if (this.ClearMeasurmentPeriodArchive)
             {
-                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.ClearDailyArchive);
+                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.Log4Clear);
                 this.ClearMeasurmentPeriodArchive = false;
             }
 
             // Each flag is reset after its command so a second call sends only new selections.
             if (this.ClearDailyArchive)
             {
-                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.ClearMeasurementPeriodArchive);
+                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.Log5Clear);
                 this.ClearDailyArchive = false;
             }
 
@@ -214,7 +212,7 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels.EVC
             // raises the change notice.
             if (this.clearMonthlyArchive)
             {
-                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.ClearMonthlyArchive);
+                this.dataProvider.GetMeter().ExecuteMeterCommand(Driver.Contracts.DeviceCommand.Log6Clear);
                 this.ClearMonthlyArchive = false;
             }
         }

@@ -34,4 +34,18 @@ namespace Norvatec.FlowGate500.UserInterface.Login.Annotations {
         /// </summary>
         WithMembers = 3,
     }
+    
+    /// <summary>
+    /// Marks a method that raises PropertyChanged for the property named in its argument.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute {
+    }
+    
+    /// <summary>
+    /// Marks a parameter that must not be null.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Method)]
+    public sealed class NotNullAttribute : Attribute {
+    }
 }

@@ -10,6 +10,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Reports
     using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtilities;
     using Norvatec.FlowGate500.UserInterface.UserStory.Base;
     using Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources;
+    // the view models' assembly has a CalibrationText of its own
+    using CalibrationText = Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources.CalibrationText;
 
     using UI.CalibrationEVC.ViewModels;
 

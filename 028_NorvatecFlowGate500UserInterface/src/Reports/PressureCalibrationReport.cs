@@ -10,6 +10,8 @@ using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.Resources;
 using Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels;
 using Norvatec.FlowGate500.UserInterface.UserStory.Base;
 using Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources;
+// the view models' assembly has a CalibrationText of its own
+using CalibrationText = Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources.CalibrationText;
 
 namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Reports
 {
@@ -341,10 +343,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Reports
             cell.AddParagraph(CalibrationText.LabelPressureSensorType).Format.Font.Bold = true;
 
             cell = row.Cells[1];
-            // The sensor type value is cast to ushort and used as the key into its Range; a value
-            // with no matching entry makes the lookup fail, so the type must be one the range
-            // defines.
-            string pressureType = this.PressureSensorCalibrationViewModel.PressureSensorType.Range[(ushort)this.PressureSensorCalibrationViewModel.PressureSensorType.Value].Description;
+            // The text of the range item whose key is the sensor type value.
+            string pressureType = new ValueInfoRangeTranslator().GetTranslatedRangeSelection(this.PressureSensorCalibrationViewModel.PressureSensorType);
             cell.AddParagraph(pressureType);
 
             cell = row.Cells[2];
@@ -454,7 +454,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Reports
             // Joins the date part of RtcDate with only the time of day of RtcTime. RtcDate should
             // carry midnight; any time it holds is added on top. For example, a date at 00:00 plus
             // a time of 14:30:00 gives that date at 14:30.
-            norvatecReport.ReportCreateDateTime = this.ReportHeaderViewModel.RtcDate.Value.Add(this.ReportHeaderViewModel.RtcTime.Value.TimeOfDay);
+            norvatecReport.ReportCreateDateTime = ((DateTime)this.ReportHeaderViewModel.RtcDate.Value).Add(((DateTime)this.ReportHeaderViewModel.RtcTime.Value).TimeOfDay);
             norvatecReport.NominalDiameter = this.ReportHeaderViewModel.DeviceTypeDecoded.NominalDiameterCartridge;
             norvatecReport.Device = this.ReportHeaderViewModel.DeviceTypeDecoded.DeviceType;
             norvatecReport.DeviceType = CalibrationText.ReportCalibrationDeviceType;

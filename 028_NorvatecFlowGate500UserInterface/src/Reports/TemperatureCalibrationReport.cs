@@ -5,6 +5,8 @@ using MigraDocCore.DocumentObjectModel.Tables;
 using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.DocumentUtilities;
 using Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels;
 using Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources;
+// the view models' assembly has a CalibrationText of its own
+using CalibrationText = Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Resources.CalibrationText;
 using Norvatec.FlowGate500.Domain.Frontend.DocumentPreViewer.Resources;
 using Norvatec.FlowGate500.Infrastructure.GlobalTypes;
 using Norvatec.FlowGate500.UserInterface.UserStory.Base;
@@ -310,7 +312,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Reports
 
             // The four fractions add up to 1.0, giving label/value pairs across the full page
             // width: 35 % and 15 % per pair.
-            Table tableHeaderNew = standardHeader.AddSimpleTable(section, new[] { 0.35, 0.15, 0.35, 0.15 });
+            Table tableHeaderNew = standardHeader.AddSimpleTable(section, new[] { 0.35, 0.15, 0.35, 0.15 }, ParagraphAlignment.Left, 9, "Arial");
             tableHeaderNew.Borders.Width = Unit.FromPoint(0.01);
             // Transparent borders keep this block looking like a form, not a grid.
             tableHeaderNew.Borders.Color = Colors.Transparent;
@@ -319,12 +321,9 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration.Reports
             Cell cellName = row.Cells[0];
             cellName.AddParagraph(CalibrationText.LabelTemperatureSensorType).Format.Font.Bold = true;
             Cell cellValue = row.Cells[1];
-            // The sensor type value is cast to ushort and used as an index into its Range, so the
-            // shown description follows the stored enumeration value.
-            var sensorType =
-                 TemperatureSensorCalibrationViewModel.TemperatureSensorType.Range[
-                    (ushort)TemperatureSensorCalibrationViewModel.TemperatureSensorType.Value];
-            string description = sensorType.Description;
+            // The text of the range item whose key is the sensor type value.
+            string description = new ValueInfoRangeTranslator().GetTranslatedRangeSelection(
+                TemperatureSensorCalibrationViewModel.TemperatureSensorType);
             cellValue.AddParagraph(description);
             cellName = row.Cells[2];
             cellName.AddParagraph(CalibrationText.LabelTemperatureSensorSerialNumber).Format.Font.Bold =

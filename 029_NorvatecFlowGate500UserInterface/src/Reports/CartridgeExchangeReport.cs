@@ -57,7 +57,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange.Reports
                 {
                     ReportHeadText = CartridgeExchangeText.ReportHeader,
                     NominalDiameter = meterViewModel.GetCacheDeviceTypeKey().NominalDiameterCartridge,
-                    ReportType = NorvatecStandardReportHeader.ReportTypes.CarExchange,
+                    ReportType = NorvatecStandardReportHeader.ReportTypes.CartridgeReport,
                     ReportSubheaderText = CartridgeExchangeText.ReportSubHeader,
                     SerialNumber = int.Parse(cartridgeDataNew.SerialNumber)
                 }; 

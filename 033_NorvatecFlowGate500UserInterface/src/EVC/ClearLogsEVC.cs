@@ -6,6 +6,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.EVC
     using System.Windows.Markup;
     using System.Windows.Media.Animation;
     using Norvatec.FlowGate500.UserInterface.UserStory.Base;
+    using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Resources;
     using Norvatec.FlowGate500.UserInterface.UserStory.Contracts;
 
     /// <summary>
@@ -20,7 +21,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.EVC
         {
             this.InitializeComponent();
 
-            this.Title = Resources.ParameterChangeText.TileHeaderClearLogs;
+            this.Title = ParameterChangeText.TileHeaderClearLogs;
             base.ViewModel = this.ViewModel;
         }
 

@@ -6,6 +6,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.EVC
     using System.Windows.Markup;
     using System.Windows.Media.Animation;
     using Norvatec.FlowGate500.UserInterface.UserStory.Base;
+    using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Resources;
     using Norvatec.FlowGate500.UserInterface.UserStory.Contracts;
 
     /// <summary>
@@ -20,7 +21,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.EVC
         {
             this.InitializeComponent();
 
-            this.Title = Resources.ParameterChangeText.TileHeaderResetCounters;
+            this.Title = ParameterChangeText.TileHeaderResetCounters;
             this.UserStoryName = "ResetCountersEVC";
             // The view model is set by InitializeComponent, so this assignment must follow it.
             base.ViewModel = this.ViewModel;

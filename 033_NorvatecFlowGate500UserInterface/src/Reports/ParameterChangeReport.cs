@@ -7,6 +7,7 @@ using Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Resources;
 using System;
 using System.Data;
 using System.IO;
+using ImageSource = MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource;
 
 namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Reports
 {
@@ -77,7 +78,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Reports
             header.Device = viewModel.DeviceTypeDecoded.DeviceType;
             header.DeviceType = ParameterChangeText.ParameterChangeReportUltrasonicMeter;
             header.DeviceTypeKey = (viewModel.DeviceTypeKey.Value).ToString();
-            header.ReportType = NorvatecStandardReportHeader.ReportTypes.ParameterChange;
+            header.ReportType = NorvatecStandardReportHeader.ReportTypes.ParameterReport;
             // Set some default styles
 
             Style style = document.Styles[StyleNames.Normal];
@@ -473,7 +474,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Reports
                     table,
                     ParameterChangeText.ParameterChangeReportGasHour,
                     viewModel.GasHour.Unit,
-                    string.Format("{0:t}", (DateTime)viewModel.GasHour.Value), ""
+                    (viewModel.GasHour.Value).ToString(), ""
                 );
                 AddRow(
                     table,
@@ -495,7 +496,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Reports
             table = section.AddTable();
 
             table.Borders.Width = Unit.FromPoint(0.2);
-            table.Borders.Color = MigraDoc.DocumentObjectModel.Colors.Black;
+            table.Borders.Color = Colors.Black;
 
             table.AddColumn(
                 Unit.FromMillimeter(this.pageWidth)
@@ -516,18 +517,14 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Reports
         private void AddPageBreak(Section section)
         {
             section.AddPageBreak();
-            string applicationName = System.Windows.Application.ResourceAssembly.GetName().Name + ".exe";
-            // Both the path and the executable name are upper-cased so the replacement matches
-            // regardless of case. The result points to Images\NORVATECLogo.png beside the
-            // executable.
-            string imagePath = (System.Windows.Application.ResourceAssembly.Location).ToUpper();
-            imagePath = imagePath.Replace((applicationName).ToUpper(), @"Images\NORVATECLogo.png");
+            // The logo lies in Images\NORVATECLogo.png beside the program.
+            string imagePath = Path.Combine(AppContext.BaseDirectory, "Images", "NORVATECLogo.png");
             Table table2 = section.AddTable();
             table2.Borders.Width = Unit.FromPoint(0.01);
             table2.Borders.Color = Colors.Transparent;
 
             // Column für Logo
-            MigraDoc.DocumentObjectModel.Tables.Column columnImage =
+            Column columnImage =
                             table2.AddColumn(
                                 Unit.FromMillimeter(this.pageWidth)
                             );
@@ -535,7 +532,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Reports
 
             // Row
             Row row = table2.AddRow();
-            row.Shading.Color = MigraDoc.DocumentObjectModel.Colors.White;
+            row.Shading.Color = Colors.White;
             Cell cell2 = row.Cells[0];
             cell2.Format.Alignment = ParagraphAlignment.Center;
             // If the logo file is missing, the table row stays empty and the report is still
@@ -545,7 +542,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.Reports
                 Paragraph paragraphImage = cell2.AddParagraph();
                 paragraphImage.Format.Alignment = ParagraphAlignment.Center;
                 //Add the image
-                Image image = paragraphImage.AddImage(imagePath);
+                Image image = paragraphImage.AddImage(ImageSource.FromFile(imagePath));
                 image.Width = "3.8cm";
                 paragraphImage.Format.SpaceAfter = Unit.FromCentimeter(.2);
             }

@@ -1,0 +1,67 @@
+using System;
+using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
+using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
+using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
+using Norvatec.FlowGate500.Domain.Security;
+using Norvatec.FlowGate500.Driver.Contracts;
+using Norvatec.FlowGate500.Infrastructure.AppSettings;
+using Norvatec.FlowGate500.Infrastructure.GlobalNames;
+using Xunit;
+
+namespace FlowGate500.Tests
+{
+    /// <summary>
+    /// What the archive, logbook and diagnosis stories rely on, through the meter on the stand-in.
+    /// Their view models are WPF controls (ViewModelContainerBase), so they cannot run here.
+    /// </summary>
+    [Collection("AppSettings")]
+    public class ArchiveDiagnosisTests
+    {
+        private static IMeter Connect(MeterStandIn standIn)
+        {
+            AppSettingsService.Init();
+            AppSettingsService.AppSettings[Names.PortName].Value = standIn.AppPort;
+            IMeter meter = MeterFactory.CreateFlowsic500ModbusMeter(new User { ID = (int)Users.AnyOwner }, "4444");
+            Assert.Equal(MeterConnectionResult.None, meter.Connect());
+            meter.CreateAllValues(true);
+            return meter;
+        }
+
+        /// <summary>
+        /// The views clear log n with LognClear and show it as the ArchiveType of number n
+        /// (1 event, 2 parameter logbook, ...).
+        /// </summary>
+        [Fact]
+        public void LogClear_EmptiesOnlyTheArchiveOfItsNumber()
+        {
+            using var standIn = new MeterStandIn();
+            using IMeter meter = Connect(standIn);
+            meter.ChangeModeTo(MeterMode.Configuration);
+            Assert.True(meter.WriteValues(new System.Collections.Generic.List<object[]> { new object[] { RegKey.REG_DEVICE_TAG, "Station 9" } }));
+            Assert.True(meter.GetMeterArchiveInfo(ArchiveType.EventLogbook).EntryCount > 0);
+
+            Assert.Equal(0, meter.ExecuteMeterCommand(DeviceCommand.Log1Clear).ReturnedError);
+
+            Assert.Equal(0, meter.GetMeterArchiveInfo(ArchiveType.EventLogbook).EntryCount);
+            Assert.Empty(meter.GetMeterTranslatedArchive(ArchiveType.EventLogbook).EntriesTable.Rows);
+            Assert.True(meter.GetMeterArchiveInfo(ArchiveType.ParameterLogbook).EntryCount > 0);
+        }
+
+        /// <summary>
+        /// The diagnosis reads the reset time back after resetting the summary status and adds the
+        /// time zone to it as a date.
+        /// </summary>
+        [Fact]
+        public void SummaryStatusReset_ReadsItsTimeBackAsADate()
+        {
+            using var standIn = new MeterStandIn();
+            using IMeter meter = Connect(standIn);
+
+            meter.ResetSummaryStatus();
+
+            DateTime reset = Assert.IsType<DateTime>(meter.GetActualValueFromDevice(RegKey.REG_SYS_STATUS_DETAIL_RESET));
+            Assert.InRange(reset, DateTime.UtcNow.AddMinutes(-2), DateTime.UtcNow.AddMinutes(2));
+            Assert.Equal(0L, Convert.ToInt64(meter.GetActualValueFromDevice(RegKey.REG_SYS_STATUS_DETAIL_SUM)));
+        }
+    }
+}
