@@ -285,7 +285,6 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
         public void StartInitReadTemporarilyValues(string userStory)
         {
             this.storiesInInit.Add(userStory);
-            this.temporaryReads[userStory] = new List<string>();
         }
 
         public void SetupReadTemporarilyValues(string userStory, IList<string> regKeys)

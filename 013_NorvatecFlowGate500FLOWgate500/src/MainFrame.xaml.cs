@@ -45,6 +45,8 @@ namespace Norvatec.FlowGate500.FLOWgate500
             
             // This is a static event, so the service holds a reference to this window.
             AppSettingsService.UserSettingsSaved += this.AppSettingsServiceUserSettingsSaved;
+            // The toolbar's connection button asks for the disconnect.
+            this.CommandBindings.Add(new CommandBinding(UI.MainToolBar.ViewModel.MainToolBarViewModel.DisconnectCommand, this.ViewModelOnDisconnectRequest));
         }
 
         /// <summary>

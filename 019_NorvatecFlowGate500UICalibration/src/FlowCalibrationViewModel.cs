@@ -2675,10 +2675,9 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
 
         private bool IsMeterCalibrationModeOn()
         {
-            RegisterInfoSet regInfoSet = this.meter.GetCacheValue(RegKey.REG_SYS_STATUS_DETAIL);
-            // The CalibrationModeError status bit is what tells this view whether the meter is in
-            // calibration mode.
-            bool calibrationMode = StatusBitRegisterHelper.GetCurrentStatus(regInfoSet.ActualValue).CalibrationModeError;
+            // The meter's mode, as SetCalibrationMode judges the change, tells this view whether the
+            // meter is in calibration mode; it is read again after every command.
+            bool calibrationMode = this.meter.Mode == MeterMode.Calibration;
 
             return calibrationMode;
         }

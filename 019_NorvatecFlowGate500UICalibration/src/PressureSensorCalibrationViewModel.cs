@@ -478,13 +478,15 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         #region methods
 
         /// <summary>
-        /// Re-evaluated on every command requery, which reruns the full point validation.
+        /// Re-evaluated on every command requery, which reruns the full point validation. The new
+        /// factor and offset are checked here against their register limits; no input binding
+        /// asks them, so IsValidValue alone would stay false.
         /// </summary>
         private bool AdjustCanExecute(object o)
         {
             var calibrationValid = ValidateCalibrationPoints();
-            var adjustFactorValid = PressureAdjustFactor.IsValidValue;
-            var adjustOffsetValid = pressureAdjustOffset.IsValidValue;
+            var adjustFactorValid = string.IsNullOrEmpty(PressureAdjustFactor["Value"]);
+            var adjustOffsetValid = string.IsNullOrEmpty(pressureAdjustOffset["Value"]);
 
             return adjustFactorValid && adjustOffsetValid && calibrationValid;
         }

@@ -712,8 +712,9 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         {
             bool isValidCalibrationPointList = ValidateCalibrationPoints();
             // Adjust is enabled only when the same checks as the recalculation pass and both
-            // computed trims are valid.
-            bool isValidTrimValues = TemperatureAdjustFactor.IsValidValue && TemperatureAdjustOffset.IsValidValue;
+            // computed trims are valid. The trims are checked here against their register limits;
+            // no input binding asks them, so IsValidValue alone would stay false.
+            bool isValidTrimValues = string.IsNullOrEmpty(TemperatureAdjustFactor["Value"]) && string.IsNullOrEmpty(TemperatureAdjustOffset["Value"]);
 
             return isValidCalibrationPointList && isValidTrimValues;
         }

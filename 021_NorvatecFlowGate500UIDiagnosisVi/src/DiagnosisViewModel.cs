@@ -389,11 +389,14 @@ namespace Norvatec.FlowGate500.UI.Diagnosis.ViewModels
                 new ObservableCollection<StatusEvent>(GetStatusEvents(statusValue));
         }
         /// <summary>
-        /// These registers are polled continuously through the data provider. The reset timestamp
-        /// is among them so the displayed reset time can follow the device.
+        /// These registers are polled continuously through the data provider. The current and
+        /// summary status registers are among them, so the two tables follow the device, and so is
+        /// the reset timestamp, so the displayed reset time can follow it too.
         /// </summary>
         private static readonly IEnumerable<string> ReadContinuousKeys = new List<string>
         {
+            RegKey.REG_SYS_STATUS_DETAIL,
+            RegKey.REG_SYS_STATUS_DETAIL_SUM,
             RegKey.REG_SYS_STATUS_FLOW,
             RegKey.REG_SYS_STATUS_CHECKSUM,
             RegKey.REG_PRESSURE_STATUS,

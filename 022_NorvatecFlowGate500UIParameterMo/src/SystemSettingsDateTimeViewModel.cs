@@ -71,11 +71,16 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels
 
         public override void CommitChanges()
         {
-            // Saves the wrappers only; nothing is sent to the device here, unlike the
-            // identification screens.
+            // Date and time are written through SetDeviceDatetime; only an edited timezone goes to
+            // the device here.
+            var timezoneChanged = RtcTimezone.HasChanged();
             RtcDate.Save();
             RtcTime.Save();
             RtcTimezone.Save();
+            if (timezoneChanged)
+            {
+                WriteTimezone();
+            }
         }
 
         public void SetDeviceDatetime(DateTime datetime, int timezoneOffset)

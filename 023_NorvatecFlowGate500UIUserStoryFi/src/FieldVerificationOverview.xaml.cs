@@ -541,16 +541,22 @@ namespace Norvatec.FlowGate500.UI.UserStory.FieldVerification
       private void SetFieldVerificationDataColumnsOrder()
       {
         int maximumColumnIndex = this.FieldVerificationData.Columns.Count;
-        foreach (DataGridColumn column in this.FieldVerificationData.Columns)
+        // All settings are read before the first column moves: a move shifts other columns, and
+        // their new places are stored at once. Placed from the lowest stored index up, each
+        // column ends at its stored place.
+        var storedColumns = this.FieldVerificationData.Columns
+          .Select(column => new { Column = column, Setting = ApplicationSettingsService.CurrentApplicationSettings
+            .GetSetting(ApplicationSettings.Section.FieldVerification, "DataColumn" + DataGridUtil.GetName(column)) })
+          .Where(stored => stored.Setting != null && stored.Setting.SettingsValue != null)
+          .Select(stored => new { stored.Column, DisplayIndex = (int)stored.Setting.SettingsValue })
+          .OrderBy(stored => stored.DisplayIndex).ToList();
+        foreach (var stored in storedColumns)
         {
-          SectionSetting setting = ApplicationSettingsService.CurrentApplicationSettings
-            .GetSetting(ApplicationSettings.Section.FieldVerification, "DataColumn" + DataGridUtil.GetName(column));
-
-          if (setting != null && setting.SettingsValue != null)
+          DataGridColumn column = stored.Column;
           {
             // The stored value is expected to be the boxed int written by
             // StoreFieldVerificationDataColumnOrder.
-            int displayIndex = (int)setting.SettingsValue;
+            int displayIndex = stored.DisplayIndex;
             // The index is assigned only when it differs, so unchanged columns do not raise
             // ColumnDisplayIndexChanged and are not stored again.
             if (column.DisplayIndex != displayIndex)
@@ -573,7 +579,8 @@ namespace Norvatec.FlowGate500.UI.UserStory.FieldVerification
         this.IsBusy = true;
         this.ViewModel.RecordStart();
         // The handler is attached after recording has started; it drives the timer display on the
-        // button.
+        // button. Removed first, so that every start leaves one subscription.
+        this.ViewModel.MeasurementUpdated -= this.ViewModelOnMeasurementUpdated;
         this.ViewModel.MeasurementUpdated += this.ViewModelOnMeasurementUpdated;
       }
 

@@ -70,6 +70,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                 };
 
             ProgressBar.ButtonAText = ArchiveText.btCancel;
+            // The button row of the progress screen starts collapsed; the cancel button lives there.
+            ProgressBar.ExtendedPanelVisibility = Visibility.Visible;
             ProgressBar.OnProgressBarMessage += ProgressBarOnOnProgressBarMessage;
         }
 

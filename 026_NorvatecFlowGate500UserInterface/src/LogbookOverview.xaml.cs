@@ -112,6 +112,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             AccessGrantedForRoles = new List<UserRole> { UserRole.Administrator, UserRole.Manufacturer, UserRole.MeterTechnician, UserRole.Meterpersonal, UserRole.OperatorComAccess };
 
             ProgressBar.ButtonAText = ArchiveText.btCancel;
+            // The button row of the progress screen starts collapsed; the cancel button lives there.
+            ProgressBar.ExtendedPanelVisibility = Visibility.Visible;
             // The progress overlay's button is the cancel button. Its press arrives here as a
             // progress bar message.
             ProgressBar.OnProgressBarMessage += ProgressBarOnOnProgressBarMessage;

@@ -137,6 +137,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 
             // hides ExportUserControl
             ArchiveExport.Visibility = Visibility.Hidden;
+            // The progress screen starts visible over the toolbar; only a reload shows it.
+            ProgressBar.Hide();
         }
 
 		/// <summary>
@@ -568,6 +570,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             var progressBarString = string.Format("{0:D} / {1:D}", currentPosition, totalcount);
 
             ProgressBar.ProgressBarString = progressBarString;
+            ProgressBar.ProgressBarMaximum = totalcount;
             ProgressBar.ProgressBarValue = currentPosition;
         }
 	}

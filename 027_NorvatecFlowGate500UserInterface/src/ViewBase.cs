@@ -77,7 +77,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Base
             {
                 isBusy = value;
                 OnPropertyChanged("IsBusy");
-                CommandManager.InvalidateRequerySuggested();
+                // Set from worker threads too; the requery only works on the UI thread.
+                Dispatcher.BeginInvoke(new Action(CommandManager.InvalidateRequerySuggested));
             }
         }
 

@@ -153,8 +153,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
 		/// <returns></returns>
 		public override bool Stop()
 		{
-			// This detaches and removes any hosted calibration view before the story closes. For a
-			// meter without a volume corrector it also navigates home.
+			// This detaches and removes any hosted calibration view before the story closes.
 			ShowCalibrationStory(null);
 
 			// Closing is never refused.
@@ -177,8 +176,13 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
 		private void CalibrationEntryEvcInvokeCloseMe(object sender, EventArgs e)
 		{
 			// Escape from a hosted view returns to the tiles, or goes home for a meter without a
-			// volume corrector.
+			// volume corrector. Only here: going home stops this story, and Stop removes the view
+			// again, so navigating from ShowCalibrationStory(null) would never end.
 			ShowCalibrationStory(null);
+			if (!UserSession.ConnectedMeter.IsEVC)
+			{
+				InvokeNavigateToHome(this, new EventArgs());
+			}
 		} // CalibrationEntryEvcInvokeCloseMe()
 		// ----------------------------------------------------------------------------
 		/// <summary>
@@ -321,14 +325,6 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
 					currentUiCalibrationElement = null;
 					OnNavigationStackRemove(new ViewNavigationEventArgs { Index = 1 });
 				}
-
-				// Without a volume corrector the only tile is flow, so going back to the tiles has
-				// no purpose and the user is sent home instead.
-				if (!UserSession.ConnectedMeter.IsEVC)
-				{
-					InvokeNavigateToHome(this, new EventArgs());
-				}
-
 			}
 		} // ShowCalibrationStory(FrameworkElement element)
 		#endregion

@@ -107,9 +107,10 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
       // The tiles bind to the flow calibration view model, not to the container above them.
       FlowCalibrationReadingsTile.DataContext = ViewModelParent;
       FlowCalibrationAdjustmentTile.DataContext = ViewModelParent;
-      // Must follow the ViewModel assignment, because it reads and writes ViewModelParent; it runs
-      // before PropertyChanged is subscribed, so this first call sets the initial button text.
-      UpdateCalibrationButtonText();
+      // Must follow the ViewModel assignment, because it reads and writes ViewModelParent; this
+      // first call sets the initial button text. It is queued until the view is shown, because in
+      // calibration mode it asks through MessageScreen, which waits for a click on it.
+      Dispatcher.BeginInvoke(new Action(UpdateCalibrationButtonText), System.Windows.Threading.DispatcherPriority.Loaded);
 
       ViewModelParent.CoefficientsTransmission += ViewModelParentOnCoefficientsTransmission;
       ViewModelParent.CalibrationModeChangeTrial += ViewModelParentOnCalibrationModeChangeTrial;

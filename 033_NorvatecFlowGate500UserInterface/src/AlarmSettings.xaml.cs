@@ -70,8 +70,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
 
 		private void AlarmSettings_OnLoaded(object sender, RoutedEventArgs e)
 		{
-			// This calls the base binding directly, so the EVC viewer is not started here.
-			base.StartDataBinding(this.UserStoryName);
+			// Starts the view model and the embedded EVC viewer under this view's name.
+			this.StartDataBinding(this.UserStoryName);
 			this.ViewModel.FinalizeDataBinding();
 		}
 

@@ -141,6 +141,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
 
         public void Close()
         {
+            // Lets the editor finish first, e.g. the communication test offers to end test mode.
+            this.childView.Stop();
 
             // With validation errors, writing is not offered: the dialog only allows closing
             // anyway or cancelling.
@@ -182,10 +184,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
             }
             else
             {
-                // The navigation entry at index 1 is removed only on this path, not when the user
-                // closes anyway after a dialog.
                 DisplayTilesPreview();
-                OnNavigationStackRemove(new ViewNavigationEventArgs() { Index = 1 });
             }
         }
 
@@ -269,6 +268,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
             // Throws if the panel is already empty, so this must not run twice without a
             // DisplayChildView in between.
             PanelSetupDetail.Children.RemoveAt(0);
+            OnNavigationStackRemove(new ViewNavigationEventArgs() { Index = 1 });
         }
 
         private void RestartApplication()

@@ -172,11 +172,13 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
             this.ViewModel.StartDataBinding(this.userStoryName);
 
             this.IdentificationDeviceInfoPreviewView.StartDataBinding(this.userStoryName);
-            this.SystemSettingsPreviewView.StartDataBinding(this.userStoryName);
             this.AlarmSettingsPreviewView.StartDataBinding(this.userStoryName);
             this.VolumeCorrectionEVCPreviewView.StartDataBinding(this.userStoryName);
             this.DataArchiveSettingsPreviewView.StartDataBinding(this.userStoryName);
             this.CommunicationPreviewView.StartDataBinding(this.userStoryName);
+            // Last: the alarm, archive and communication view models start the story's reads
+            // anew, which would drop the clock's continuous reads registered before them.
+            this.SystemSettingsPreviewView.StartDataBinding(this.userStoryName);
         }
 
         private void SystemSettingsLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)

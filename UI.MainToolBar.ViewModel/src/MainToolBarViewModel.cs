@@ -15,6 +15,11 @@ namespace Norvatec.FlowGate500.UI.MainToolBar.ViewModel
         public static RoutedCommand ChangeModeCommand = new RoutedCommand();
 
         /// <summary>
+        /// The connection button; the main window handles it (asks, then disconnects and logs in again).
+        /// </summary>
+        public static RoutedCommand DisconnectCommand = new RoutedCommand();
+
+        /// <summary>
         /// The toolbar is created after the login, so the session's meter is the toolbar's.
         /// </summary>
         private readonly IMeter meter = UserSession.ConnectedMeter;

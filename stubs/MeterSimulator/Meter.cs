@@ -53,6 +53,10 @@ namespace MeterSimulator
                 for (int address = archive.Start; address < archive.Start + archive.MaxEntries * archive.EntrySize / 2; address++)
                     _archiveArea[address] = true;
             }
+
+            // The stand-in's hardware lock is open (bit 8 of the detailed status), as on a meter
+            // opened for service, so adjustments can be written.
+            Set("REG_SYS_STATUS_DETAIL", (uint)Get("REG_SYS_STATUS_DETAIL") | (1u << 8));
         }
 
         /// <summary>
