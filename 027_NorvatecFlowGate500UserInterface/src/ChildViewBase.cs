@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Controls;
 using Norvatec.FlowGate500.Domain.Security;
 using Norvatec.FlowGate500.UserInterface.Session;
@@ -35,8 +34,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Base
         {
             get
             {
-                return AccessGrantedForRoles == null || !AccessGrantedForRoles.Any()
-                       || UserRoles.Of(UserSession.LoggedInUser).Any(AccessGrantedForRoles.Contains);
+                return UserRoles.IsAccessGranted(AccessGrantedForRoles, UserSession.LoggedInUser);
             }
         }
 

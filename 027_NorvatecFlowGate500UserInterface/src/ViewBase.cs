@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Norvatec.FlowGate500.Domain.Security;
@@ -61,8 +60,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Base
         {
             get
             {
-                return AccessGrantedForRoles == null || !AccessGrantedForRoles.Any()
-                       || UserRoles.Of(UserSession.LoggedInUser).Any(AccessGrantedForRoles.Contains);
+                return UserRoles.IsAccessGranted(AccessGrantedForRoles, UserSession.LoggedInUser);
             }
         }
 

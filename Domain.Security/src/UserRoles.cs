@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Norvatec.FlowGate500.Domain.Security
 {
@@ -24,6 +25,14 @@ namespace Norvatec.FlowGate500.Domain.Security
         public static IEnumerable<UserRole> Of(Users user)
         {
             return Roles[user];
+        }
+
+        /// <summary>
+        /// True if no roles are given (access for everybody) or the user holds one of them.
+        /// </summary>
+        public static bool IsAccessGranted(IEnumerable<UserRole> grantedRoles, Users user)
+        {
+            return grantedRoles == null || !grantedRoles.Any() || Of(user).Any(grantedRoles.Contains);
         }
     }
 }

@@ -1,10 +1,8 @@
 using System;
-using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
 using Norvatec.FlowGate500.Driver.Contracts;
-using Norvatec.FlowGate500.Infrastructure.AppSettings;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Xunit;
 
@@ -19,9 +17,7 @@ namespace FlowGate500.Tests
     {
         private static IMeter Connect(MeterStandIn standIn)
         {
-            AppSettingsService.Init();
-            AppSettingsService.AppSettings[Names.PortName].Value = standIn.AppPort;
-            IMeter meter = MeterFactory.CreateFlowsic500ModbusMeter(new User { ID = (int)Users.AnyOwner }, "4444");
+            IMeter meter = standIn.CreateMeter(Users.AnyOwner, "4444");
             Assert.Equal(MeterConnectionResult.None, meter.Connect());
             meter.CreateAllValues(true);
             return meter;

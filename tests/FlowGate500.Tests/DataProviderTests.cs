@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
-using Norvatec.FlowGate500.Infrastructure.AppSettings;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Norvatec.FlowGate500.UserInterface.Session;
 using Norvatec.FlowGate500.UserInterface.ViewModel.Contracts;
@@ -44,9 +42,7 @@ namespace FlowGate500.Tests
         public void DataProvider_ReadsAValue_AndAChangedValueIsWrittenToTheMeter()
         {
             using var standIn = new MeterStandIn();
-            AppSettingsService.Init();
-            AppSettingsService.AppSettings[Names.PortName].Value = standIn.AppPort;
-            IMeter meter = MeterFactory.CreateFlowsic500ModbusMeter(new User { ID = (int)Users.Operator }, "1111");
+            IMeter meter = standIn.CreateMeter(Users.Operator, "1111");
             try
             {
                 Assert.Equal(MeterConnectionResult.None, meter.Connect());

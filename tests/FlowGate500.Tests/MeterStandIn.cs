@@ -2,6 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
+using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
+using Norvatec.FlowGate500.Domain.Security;
+using Norvatec.FlowGate500.Infrastructure.AppSettings;
 
 namespace FlowGate500.Tests
 {
@@ -33,6 +37,17 @@ namespace FlowGate500.Tests
         public string AppPort { get; }
 
         public string DevPort { get; }
+
+        /// <summary>
+        /// The meter as the program builds it (MeterFactory), with the settings' serial port set to
+        /// the program end of this cable.
+        /// </summary>
+        public IMeter CreateMeter(Users user, string password)
+        {
+            AppSettingsService.Init();
+            AppSettingsService.AppSettings[Names.PortName].Value = AppPort;
+            return MeterFactory.CreateFlowsic500ModbusMeter(new User { ID = (int)user }, password);
+        }
 
         public void Dispose()
         {

@@ -7,7 +7,6 @@ using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
 using Norvatec.FlowGate500.Driver.Contracts;
-using Norvatec.FlowGate500.Infrastructure.AppSettings;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Xunit;
 
@@ -19,24 +18,17 @@ namespace FlowGate500.Tests
     [Collection("AppSettings")]
     public class MeterTests
     {
-        private static IMeter CreateMeter(MeterStandIn standIn, Users user, string password)
-        {
-            AppSettingsService.Init();
-            AppSettingsService.AppSettings[Names.PortName].Value = standIn.AppPort;
-            return MeterFactory.CreateFlowsic500ModbusMeter(new User { ID = (int)user }, password);
-        }
-
         [Fact]
         public void Connect_LogsInWithTheRightPassword_AndRefusesAWrongOne()
         {
             using var standIn = new MeterStandIn();
-            using (IMeter refused = CreateMeter(standIn, Users.Maintenance, "1234"))
+            using (IMeter refused = standIn.CreateMeter(Users.Maintenance, "1234"))
             {
                 Assert.True(refused.Connect().HasFlag(MeterConnectionResult.ChangePasswordError));
                 Assert.False(refused.IsConnected);
             }
 
-            using IMeter meter = CreateMeter(standIn, Users.Maintenance, "2222");
+            using IMeter meter = standIn.CreateMeter(Users.Maintenance, "2222");
             Assert.Equal(MeterConnectionResult.None, meter.Connect());
             Assert.True(meter.IsConnected);
             Assert.Equal(MeterMode.Normal, meter.Mode);
@@ -46,7 +38,7 @@ namespace FlowGate500.Tests
         public void ConnectedMeter_ReadsContinuously_WritesValues_ExecutesCommands_AndReadsArchives()
         {
             using var standIn = new MeterStandIn();
-            using IMeter meter = CreateMeter(standIn, Users.AnyOwner, "4444");
+            using IMeter meter = standIn.CreateMeter(Users.AnyOwner, "4444");
             Assert.Equal(MeterConnectionResult.None, meter.Connect());
             meter.CreateAllValues(true);
 

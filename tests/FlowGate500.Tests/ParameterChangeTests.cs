@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
-using Norvatec.FlowGate500.Infrastructure.AppSettings;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Norvatec.FlowGate500.UserInterface.Session;
 using Norvatec.FlowGate500.UserInterface.ViewModel.Contracts;
@@ -21,9 +19,7 @@ namespace FlowGate500.Tests
     {
         private static IMeter Connect(MeterStandIn standIn, Users user, string password)
         {
-            AppSettingsService.Init();
-            AppSettingsService.AppSettings[Names.PortName].Value = standIn.AppPort;
-            IMeter meter = MeterFactory.CreateFlowsic500ModbusMeter(new User { ID = (int)user }, password);
+            IMeter meter = standIn.CreateMeter(user, password);
             Assert.Equal(MeterConnectionResult.None, meter.Connect());
             meter.CreateAllValues(true);
             return meter;

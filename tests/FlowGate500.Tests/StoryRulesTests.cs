@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
@@ -90,9 +89,7 @@ namespace FlowGate500.Tests
         public void FieldVerification_RecordsTheChosenQuantities_OnceAndContinuously()
         {
             using var standIn = new MeterStandIn();
-            AppSettingsService.Init();
-            AppSettingsService.AppSettings[Names.PortName].Value = standIn.AppPort;
-            IMeter meter = MeterFactory.CreateFlowsic500ModbusMeter(new User { ID = (int)Users.Operator }, "1111");
+            IMeter meter = standIn.CreateMeter(Users.Operator, "1111");
             try
             {
                 Assert.Equal(MeterConnectionResult.None, meter.Connect());
