@@ -124,9 +124,10 @@ namespace Norvatec.FlowGate500.Driver.Contracts
                                 var rsBuffer = new byte[rs4];
 
                                 regItem.ValRegisterByteRawBuffer.CopyTo(rsBuffer, 0);
-                                // The raw buffer holds the wire bytes reversed (as RegisterInfoSet's
-                                // TypeString16 reads it), so sample k is the little-endian Int16
-                                // counted from the end of the buffer.
+                                // Reversing the whole buffer swaps the bytes inside each word and
+                                // also reverses the word order. Reading little-endian Int16 values
+                                // then yields the amplitudes.
+                                Array.Reverse(rsBuffer);
 
                                 for (var j = 0; j < rs4; j += 2)
                                 {
@@ -139,7 +140,7 @@ namespace Norvatec.FlowGate500.Driver.Contracts
 
                                         row["SAMPLE"] = q++;
                                         row["TIME"] = t;
-                                        row["AMPLITUDE"] = BitConverter.ToInt16(rsBuffer, rs4 - 2 - j);
+                                        row["AMPLITUDE"] = BitConverter.ToInt16(rsBuffer, j);
 
                                         _signalData.Rows.Add(row);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -12,6 +13,8 @@ namespace MeterSimulator
     /// register map (Register and Archive elements), and what it does when they are written:
     /// login check, CMD_* commands, clock, path signal, and its own logbook entries (a parameter
     /// write goes to log 2, or 3 for metrology registers; mode changes and other events to log 1).
+    /// From its clock it writes the measurement-period, daily and monthly archives (4, 5, 6); it
+    /// keeps the detailed status bits in step with its state and latches them into the summary.
     /// Values are big-endian words, high word first; STRING16 is Latin-1, first character high.
     /// </summary>
     internal sealed class Meter
@@ -31,8 +34,11 @@ namespace MeterSimulator
         private readonly bool[] _archiveArea = new bool[65536];
         private readonly Dictionary<string, Register> _registers = new Dictionary<string, Register>();
         private readonly Dictionary<int, Archive> _archives = new Dictionary<int, Archive>();
+        private readonly Dictionary<int, Extremes> _extremes = new Dictionary<int, Extremes>();
         private long _clockOffset;
         private int _user;
+        private DateTime _lastTick;
+        private double _vbAtDayStart;
 
         public Meter(XDocument map)
         {
@@ -57,6 +63,27 @@ namespace MeterSimulator
             // The stand-in's hardware lock is open (bit 8 of the detailed status), as on a meter
             // opened for service, so adjustments can be written.
             Set("REG_SYS_STATUS_DETAIL", (uint)Get("REG_SYS_STATUS_DETAIL") | (1u << 8));
+            ShowStatus();
+            _lastTick = Clock();
+            _vbAtDayStart = Get("REG_COUNTER_VB");
+            for (int log = 4; log <= 6; log++)
+                _extremes[log] = new Extremes(this);
+        }
+
+        /// <summary>
+        /// An operator's input line "REG_KEY value" sets that register, as applying a reference
+        /// pressure or temperature to the device would. Answers what it did.
+        /// </summary>
+        public string Input(string line)
+        {
+            string[] parts = line.Trim().Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 2 || !_registers.TryGetValue(parts[0], out Register register))
+                return "input: REG_KEY value";
+
+            SetDefault(register, parts[1].Trim());
+            foreach (Extremes extremes in _extremes.Values)
+                extremes.Sample();
+            return register.Id + " = " + (register.Type == "STRING16" ? parts[1].Trim() : Get(register).ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -64,6 +91,7 @@ namespace MeterSimulator
         /// </summary>
         public byte[] Handle(byte[] request)
         {
+            Tick();
             byte function = request[0];
             if (function != ReadFunction && function != WriteFunction)
                 return Error(function, 1);
@@ -97,6 +125,7 @@ namespace MeterSimulator
             }
 
             ShowClock();
+            ShowStatus();
             var reply = new byte[2 + 2 * count];
             reply[0] = ReadFunction;
             reply[1] = (byte)(2 * count);
@@ -137,6 +166,7 @@ namespace MeterSimulator
 
             for (int i = 0; i < touched.Count; i++)
                 Act(touched[i], before[i]);
+            ShowStatus();
             return new[] { WriteFunction, (byte)(start >> 8), (byte)start, (byte)(values.Length >> 8), (byte)values.Length };
         }
 
@@ -190,6 +220,7 @@ namespace MeterSimulator
             if (id == "REG_RTC_TIMESTAMP" || id == "REG_RTC_DATE" || id == "REG_RTC_TIME")
             {
                 _clockOffset += (long)(WrittenTime(register).Value - Clock()).TotalSeconds;
+                _lastTick = Clock();
                 AppendEntry(1, 8);
                 return;
             }
@@ -220,7 +251,7 @@ namespace MeterSimulator
                     AppendEntry(1, 9);
                     break;
                 case "CMD_RESET_SUMMARY_STATUS":
-                    Set("REG_SYS_STATUS_DETAIL_SUM", 0);
+                    Set("REG_SYS_STATUS_DETAIL_SUM", Get("REG_SYS_STATUS_DETAIL"));
                     Set("REG_SYS_STATUS_DETAIL_RESET", (Clock() - DateTime.UnixEpoch).TotalSeconds);
                     break;
                 case "CMD_PWR_BAT_1_CHANGE":
@@ -255,6 +286,7 @@ namespace MeterSimulator
                 return;
 
             Set("REG_SYS_STATUS", status & ~3 | (mode == 2 ? 3 : mode));
+            ShowStatus();
             if (old == 2)
                 AppendEntry(1, 5);
             if (old != 0 && mode == 0)
@@ -269,7 +301,7 @@ namespace MeterSimulator
         /// Writes the next entry of log n at REG_LOGn_ENTRY_POS (a ring), laid out by the map's
         /// columns, and counts it in REG_LOGn_ENTRY_CNT and REG_LOGn_ENTRY_ID.
         /// </summary>
-        private void AppendEntry(int log, int code, Register changed = null, uint before = 0)
+        private void AppendEntry(int log, int code, Register changed = null, uint before = 0, DateTime? time = null)
         {
             if (!_archives.TryGetValue(log, out Archive archive) || archive.MaxEntries == 0)
                 return;
@@ -288,7 +320,7 @@ namespace MeterSimulator
                         value = id;
                         break;
                     case "colDATE_TIME":
-                        value = (Clock() - DateTime.UnixEpoch).TotalSeconds;
+                        value = ((time ?? Clock()) - DateTime.UnixEpoch).TotalSeconds;
                         break;
                     case "colENTRY_TYPE":
                         value = code;
@@ -311,6 +343,39 @@ namespace MeterSimulator
                     case "colNEW_VALUE":
                         value = changed == null || secret ? 0 : Raw(changed);
                         break;
+                    case "colVM":
+                        value = Get("REG_COUNTER_VM");
+                        break;
+                    case "colVB":
+                        value = Get("REG_COUNTER_VB");
+                        break;
+                    case "colPRESSURE":
+                        value = Get("REG_PRESSURE_AKT");
+                        break;
+                    case "colTEMPERATURE":
+                        value = Get("REG_TEMPERATURE_AKT");
+                        break;
+                    case "colConversionFactor":
+                        value = Get("REG_EVC_CONVERSION_FACTOR");
+                        break;
+                    case "colPMIN":
+                        value = _extremes[log].PressureMin;
+                        break;
+                    case "colPMAX":
+                        value = _extremes[log].PressureMax;
+                        break;
+                    case "colTMIN":
+                        value = _extremes[log].TemperatureMin;
+                        break;
+                    case "colTMAX":
+                        value = _extremes[log].TemperatureMax;
+                        break;
+                    case "colQMAX":
+                        value = _extremes[log].FlowMax;
+                        break;
+                    case "colVBMAXDAY":
+                        value = _extremes[log].BaseVolumeDayMax * Get("REG_COUNTER_RESOLUTION_BASE");
+                        break;
                     default:
                         value = 0;
                         break;
@@ -328,7 +393,51 @@ namespace MeterSimulator
             Set(prefix + "POS", (position + 1) % archive.MaxEntries);
             Set(prefix + "CNT", Math.Min(Get(prefix + "CNT") + 1, archive.MaxEntries));
             Set(prefix + "ID", id);
-            ShowLogbookFull();
+            ShowStatus();
+        }
+
+        /// <summary>
+        /// Writes the archive entries of every boundary the clock passed since the last look: a
+        /// measurement-period entry each REG_LOG_MEASURE_PERIOD minutes from midnight, a daily one
+        /// at the gas hour (REG_LOG_GAS_HOUR), a monthly one at the gas hour of the first day.
+        /// Each entry is stamped with its boundary; a clock set starts afresh from the new time.
+        /// </summary>
+        private void Tick()
+        {
+            DateTime now = Clock();
+            foreach (Extremes extremes in _extremes.Values)
+                extremes.Sample();
+
+            int period = Math.Max(1, (int)Get("REG_LOG_MEASURE_PERIOD"));
+            for (DateTime end = NextPeriodEnd(_lastTick, period); end <= now; end = NextPeriodEnd(end, period))
+                AppendArchiveEntry(4, 16, end);
+
+            int gasHour = (int)Get("REG_LOG_GAS_HOUR");
+            DateTime day = _lastTick.Date.AddHours(gasHour);
+            for (day = day > _lastTick ? day : day.AddDays(1); day <= now; day = day.AddDays(1))
+            {
+                double vb = Get("REG_COUNTER_VB");
+                _extremes[6].BaseVolumeDayMax = Math.Max(_extremes[6].BaseVolumeDayMax, vb - _vbAtDayStart);
+                _vbAtDayStart = vb;
+                AppendArchiveEntry(5, 17, day);
+            }
+
+            DateTime month = new DateTime(_lastTick.Year, _lastTick.Month, 1).AddHours(gasHour);
+            for (month = month > _lastTick ? month : month.AddMonths(1); month <= now; month = month.AddMonths(1))
+                AppendArchiveEntry(6, 18, month);
+            _lastTick = now;
+        }
+
+        private static DateTime NextPeriodEnd(DateTime after, int period)
+        {
+            DateTime end = after.Date.AddMinutes(((int)after.TimeOfDay.TotalMinutes / period + 1) * period);
+            return end < after.Date.AddDays(1) ? end : after.Date.AddDays(1);
+        }
+
+        private void AppendArchiveEntry(int log, int code, DateTime time)
+        {
+            AppendEntry(log, code, time: time);
+            _extremes[log] = new Extremes(this);
         }
 
         /// <summary>
@@ -342,19 +451,35 @@ namespace MeterSimulator
             Array.Clear(_words, archive.Start, archive.MaxEntries * archive.EntrySize / 2);
             Set("REG_LOG" + log + "_ENTRY_CNT", 0);
             Set("REG_LOG" + log + "_ENTRY_POS", 0);
-            ShowLogbookFull();
-        }
-
-        /// <summary>REG_SYS_STATUS bit3: one of the logbooks 1..3 is full.</summary>
-        private void ShowLogbookFull()
-        {
-            bool full = _archives.Values.Any(a => a.Index <= 3 && a.MaxEntries > 0 && Get("REG_LOG" + a.Index + "_ENTRY_CNT") >= a.MaxEntries);
-            int status = (int)Get("REG_SYS_STATUS");
-            Set("REG_SYS_STATUS", full ? status | 8 : status & ~8);
+            ShowStatus();
         }
 
         /// <summary>
-        /// The signal of the selected channel: silence, then a 200 kHz sine decaying from the
+        /// REG_SYS_STATUS bit3: one of the logbooks 1..3 is full. REG_SYS_STATUS_DETAIL bit 9
+        /// calibration mode, 10 configuration mode (also set in calibration mode), 11 output test
+        /// active (REG_TEST_ACTIVATION), 16 event logbook full, 18 parameter logbook full; every
+        /// detail bit set is latched into REG_SYS_STATUS_DETAIL_SUM.
+        /// </summary>
+        private void ShowStatus()
+        {
+            bool full = _archives.Values.Any(a => a.Index <= 3 && IsFull(a.Index));
+            int status = (int)Get("REG_SYS_STATUS");
+            Set("REG_SYS_STATUS", full ? status | 8 : status & ~8);
+
+            uint detail = (uint)Get("REG_SYS_STATUS_DETAIL") & ~(1u << 9 | 1u << 10 | 1u << 11 | 1u << 16 | 1u << 18);
+            detail |= ((status & 2) != 0 ? 1u << 9 : 0) | ((status & 1) != 0 ? 1u << 10 : 0) | (Get("REG_TEST_ACTIVATION") != 0 ? 1u << 11 : 0)
+                      | (IsFull(1) ? 1u << 16 : 0) | (IsFull(2) ? 1u << 18 : 0);
+            Set("REG_SYS_STATUS_DETAIL", detail);
+            Set("REG_SYS_STATUS_DETAIL_SUM", (uint)Get("REG_SYS_STATUS_DETAIL_SUM") | detail);
+        }
+
+        private bool IsFull(int log)
+        {
+            return _archives.TryGetValue(log, out Archive archive) && archive.MaxEntries > 0 && Get("REG_LOG" + log + "_ENTRY_CNT") >= archive.MaxEntries;
+        }
+
+        /// <summary>
+        /// The signal of the selected channel, each sample a little-endian word: silence, then a 200 kHz sine decaying from the
         /// arrival sample on, sampled at 3 MHz (15 samples a period); arrival, height and the time
         /// of the first sample differ per channel. Samples past REG_SIGNAL_WINSIZE are 0.
         /// </summary>
@@ -372,7 +497,8 @@ namespace MeterSimulator
                 {
                     double t = sample - arrival;
                     double value = sample < window && t >= 0 ? amplitude * Math.Exp(-t / 60) * Math.Sin(2 * Math.PI * t / 15) : 0;
-                    _words[data.Address + i] = (ushort)(short)Math.Round(value);
+                    // The tool reads each sample as a little-endian word: low byte first on the wire.
+                    _words[data.Address + i] = BinaryPrimitives.ReverseEndianness((ushort)(short)Math.Round(value));
                 }
             }
 
@@ -528,6 +654,47 @@ namespace MeterSimulator
             private static double? Limit(string text)
             {
                 return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double value) ? value : (double?)null;
+            }
+        }
+
+        /// <summary>
+        /// The lowest and highest pressure and temperature and the highest flow rate since the
+        /// last entry of an archive, sampled at each request and operator input, and for the
+        /// monthly archive the largest daily increase of the base volume counter (in counts).
+        /// </summary>
+        private sealed class Extremes
+        {
+            private readonly Meter _meter;
+
+            public Extremes(Meter meter)
+            {
+                _meter = meter;
+                PressureMin = PressureMax = meter.Get("REG_PRESSURE_AKT");
+                TemperatureMin = TemperatureMax = meter.Get("REG_TEMPERATURE_AKT");
+                FlowMax = meter.Get("REG_FLOWRATE_ACTUAL");
+            }
+
+            public double PressureMin { get; private set; }
+
+            public double PressureMax { get; private set; }
+
+            public double TemperatureMin { get; private set; }
+
+            public double TemperatureMax { get; private set; }
+
+            public double FlowMax { get; private set; }
+
+            public double BaseVolumeDayMax { get; set; }
+
+            public void Sample()
+            {
+                double pressure = _meter.Get("REG_PRESSURE_AKT");
+                double temperature = _meter.Get("REG_TEMPERATURE_AKT");
+                PressureMin = Math.Min(PressureMin, pressure);
+                PressureMax = Math.Max(PressureMax, pressure);
+                TemperatureMin = Math.Min(TemperatureMin, temperature);
+                TemperatureMax = Math.Max(TemperatureMax, temperature);
+                FlowMax = Math.Max(FlowMax, _meter.Get("REG_FLOWRATE_ACTUAL"));
             }
         }
 

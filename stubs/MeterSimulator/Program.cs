@@ -10,11 +10,14 @@
 //   socat -d -d pty,raw,echo=0,link=/tmp/meter-app pty,raw,echo=0,link=/tmp/meter-dev
 // with the stand-in on /tmp/meter-dev and the program on /tmp/meter-app.
 // Answers function 03 and 16; other function codes get exception 01.
+// Each line "REG_KEY value" on its standard input sets that register, as an operator applying a
+// reference pressure or temperature to the device would (e.g. "REG_PRESSURE_AKT 12.5").
 
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
+using System.Threading;
 using System.Xml.Linq;
 
 namespace MeterSimulator
@@ -36,6 +39,15 @@ namespace MeterSimulator
             using var port = new SerialPort(args[0], 38400, Parity.None, 8, StopBits.One);
             port.Open();
             Console.WriteLine($"MeterSimulator: slave {slave} on {args[0]}, map {mapFile}: ready");
+            new Thread(() =>
+                       {
+                           string line;
+                           while ((line = Console.ReadLine()) != null)
+                           {
+                               lock (meter)
+                                   Console.WriteLine(meter.Input(line));
+                           }
+                       }) { IsBackground = true }.Start();
 
             var frame = new List<byte>();
             var buffer = new byte[512];
@@ -82,7 +94,9 @@ namespace MeterSimulator
 
             var request = new byte[frame.Length - 3];
             Array.Copy(frame, 1, request, 0, request.Length);
-            byte[] reply = meter.Handle(request);
+            byte[] reply;
+            lock (meter)
+                reply = meter.Handle(request);
             var answer = new byte[reply.Length + 3];
             answer[0] = (byte)slave;
             reply.CopyTo(answer, 1);

@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Threading;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
@@ -33,7 +37,7 @@ namespace FlowGate500.Tests
             using var standIn = new MeterStandIn();
             using IMeter meter = Connect(standIn);
             meter.ChangeModeTo(MeterMode.Configuration);
-            Assert.True(meter.WriteValues(new System.Collections.Generic.List<object[]> { new object[] { RegKey.REG_DEVICE_TAG, "Station 9" } }));
+            Assert.True(meter.WriteValues(new List<object[]> { new object[] { RegKey.REG_DEVICE_TAG, "Station 9" } }));
             Assert.True(meter.GetMeterArchiveInfo(ArchiveType.EventLogbook).EntryCount > 0);
 
             Assert.Equal(0, meter.ExecuteMeterCommand(DeviceCommand.Log1Clear).ReturnedError);
@@ -44,20 +48,46 @@ namespace FlowGate500.Tests
         }
 
         /// <summary>
-        /// The diagnosis reads the reset time back after resetting the summary status and adds the
-        /// time zone to it as a date.
+        /// The diagnosis shows the configuration-mode event (detail bit 10) while it lasts and in
+        /// the summary until the summary is reset; it reads the reset time back as a date.
         /// </summary>
         [Fact]
-        public void SummaryStatusReset_ReadsItsTimeBackAsADate()
+        public void ModeEvent_StaysInTheSummaryUntilItsReset_WhoseTimeReadsBackAsADate()
         {
             using var standIn = new MeterStandIn();
             using IMeter meter = Connect(standIn);
+            Func<string, bool> configurationBit = key => (Convert.ToInt64(meter.GetActualValueFromDevice(key)) & 1 << 10) != 0;
+
+            meter.ChangeModeTo(MeterMode.Configuration);
+            Assert.True(configurationBit(RegKey.REG_SYS_STATUS_DETAIL));
+            Assert.True(meter.SetConfigMode(false));
+            Assert.False(configurationBit(RegKey.REG_SYS_STATUS_DETAIL));
+            Assert.True(configurationBit(RegKey.REG_SYS_STATUS_DETAIL_SUM));
 
             meter.ResetSummaryStatus();
 
             DateTime reset = Assert.IsType<DateTime>(meter.GetActualValueFromDevice(RegKey.REG_SYS_STATUS_DETAIL_RESET));
             Assert.InRange(reset, DateTime.UtcNow.AddMinutes(-2), DateTime.UtcNow.AddMinutes(2));
-            Assert.Equal(0L, Convert.ToInt64(meter.GetActualValueFromDevice(RegKey.REG_SYS_STATUS_DETAIL_SUM)));
+            Assert.False(configurationBit(RegKey.REG_SYS_STATUS_DETAIL_SUM));
+        }
+
+        /// <summary>
+        /// The meter's clock set (as the system settings do) a few seconds before the end of a
+        /// measurement period: the period's archive entry is there, stamped with its end.
+        /// </summary>
+        [Fact]
+        public void ClockPastAPeriodEnd_WritesAMeasurementPeriodEntry()
+        {
+            using var standIn = new MeterStandIn();
+            using IMeter meter = Connect(standIn);
+            var end = new DateTime(2026, 3, 10, 10, 0, 0);
+
+            meter.Values[RegKey.REG_RTC_TIMESTAMP].Value = (uint)(end.AddSeconds(-2) - DateTime.UnixEpoch).TotalSeconds;
+            Assert.True(meter.WriteValues(new List<string> { RegKey.REG_RTC_TIMESTAMP }));
+            Thread.Sleep(3000);
+
+            Archive archive = meter.GetMeterTranslatedArchive(ArchiveType.MeasurementPeriodArchive);
+            Assert.Equal(end, Assert.Single(archive.EntriesTable.Rows.Cast<DataRow>())[ArchiveColumnKeys.DateTime]);
         }
     }
 }

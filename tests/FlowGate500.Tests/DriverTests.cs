@@ -174,7 +174,8 @@ namespace FlowGate500.Tests
             Func<string, int> at = ident => driver.GetCacheValue(ident).RegisterNumber;
             link.Put(at(RegKey.REG_SIGNAL_DATAREADY), 1);
             link.Put(at(RegKey.REG_SIGNAL_WINSIZE), 4);
-            link.Put(at(RegKey.REG_SIGNAL_DATA1), 1, 2, 3, 0xFFFC);
+            // Each sample word comes low byte first.
+            link.Put(at(RegKey.REG_SIGNAL_DATA1), 0x0100, 0x0200, 0x0300, 0xFCFF);
 
             ExecutionStatus status = driver.Execute(link, DeviceCommand.AppReadUltraSonicSignal, "2");
 

@@ -49,6 +49,15 @@ namespace FlowGate500.Tests
             return MeterFactory.CreateFlowsic500ModbusMeter(new User { ID = (int)user }, password);
         }
 
+        /// <summary>
+        /// An operator's input line to the stand-in ("REG_KEY value" sets that register).
+        /// </summary>
+        public void Input(string line)
+        {
+            _meter.StandardInput.WriteLine(line);
+            _meter.StandardInput.Flush();
+        }
+
         public void Dispose()
         {
             foreach (Process process in new[] { _meter, _socat })
@@ -76,6 +85,7 @@ namespace FlowGate500.Tests
                           {
                               StartInfo = new ProcessStartInfo(program, arguments)
                                           {
+                                              RedirectStandardInput = true,
                                               RedirectStandardOutput = true,
                                               RedirectStandardError = true,
                                               UseShellExecute = false

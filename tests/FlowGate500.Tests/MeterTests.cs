@@ -73,6 +73,25 @@ namespace FlowGate500.Tests
             Assert.Equal(0.0, Convert.ToDouble(meter.GetActualValueFromDevice(RegKey.REG_COUNTER_VM)));
         }
 
+        /// <summary>
+        /// A sensor adjustment records the live pressure at each point: a reference pressure
+        /// applied to the stand-in (its operator input) is what the meter reads.
+        /// </summary>
+        [Fact]
+        public void AppliedPressure_IsReadByTheMeter()
+        {
+            using var standIn = new MeterStandIn();
+            using IMeter meter = standIn.CreateMeter(Users.Calibration, "6666");
+            Assert.Equal(MeterConnectionResult.None, meter.Connect());
+
+            standIn.Input("REG_PRESSURE_AKT 12.25");
+
+            var deadline = DateTime.UtcNow.AddSeconds(10);
+            while ((float)meter.GetActualValueFromDevice(RegKey.REG_PRESSURE_AKT) != 12.25F && DateTime.UtcNow < deadline)
+                Thread.Sleep(100);
+            Assert.Equal(12.25F, (float)meter.GetActualValueFromDevice(RegKey.REG_PRESSURE_AKT));
+        }
+
         [Fact]
         public void ValueInfoSet_ValidatesRangeAndFormat()
         {
