@@ -406,10 +406,11 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
 
         private bool GetIsWritable()
         {
-            // Write authorization is always required. Config mode adds Mode == Configuration, and the
-            // open lock adds !IsLocked. The result is computed on every read and never cached.
+            // Write authorization is always required. Config mode adds Mode == Configuration or
+            // Calibration (which lies within configuration), and the open lock adds !IsLocked. The
+            // result is computed on every read and never cached.
             return (this.IsWriteAuthorized) 
-                   && (!this.IsWriteConfigModeRequired || (this.IsWriteConfigModeRequired && this.meterStatus.Mode == MeterMode.Configuration))
+                   && (!this.IsWriteConfigModeRequired || (this.IsWriteConfigModeRequired && (this.meterStatus.Mode == MeterMode.Configuration || this.meterStatus.Mode == MeterMode.Calibration)))
                    && (!this.IsWriteOpenLockRequired || (this.IsWriteOpenLockRequired && !this.meterStatus.IsLocked));
         }
 

@@ -2371,9 +2371,9 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         /// <returns>Transmit assessment result</returns>
         private bool CanWriteCoefficients()
         {
-            // Writing needs an unlocked meter that is in EnhancedMaintenance mode. That mode is
-            // what TrySetMaintenanceMode(true) requests.
-            var canWriteCoefficients = !this.meter.Status.IsLocked && this.meter.Mode == MeterMode.Calibration;
+            // Writing needs an unlocked meter in configuration mode, which is what
+            // TrySetMaintenanceMode(true) requests, or in calibration mode, which lies within it.
+            var canWriteCoefficients = !this.meter.Status.IsLocked && (this.meter.Mode == MeterMode.Configuration || this.meter.Mode == MeterMode.Calibration);
             return canWriteCoefficients;
         }
 
@@ -2675,9 +2675,10 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
 
         private bool IsMeterCalibrationModeOn()
         {
-            // The meter's mode, as SetCalibrationMode judges the change, tells this view whether the
-            // meter is in calibration mode; it is read again after every command.
-            bool calibrationMode = this.meter.Mode == MeterMode.Calibration;
+            RegisterInfoSet regInfoSet = this.meter.GetCacheValue(RegKey.REG_SYS_STATUS_DETAIL);
+            // The CalibrationModeError status bit is what tells this view whether the meter is in
+            // calibration mode.
+            bool calibrationMode = StatusBitRegisterHelper.GetCurrentStatus(regInfoSet.ActualValue).CalibrationModeError;
 
             return calibrationMode;
         }
@@ -2821,7 +2822,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         {
             bool success = false;
 
-            var prevCfgMode = this.meter.Mode == MeterMode.Calibration;
+            var prevCfgMode = this.meter.Mode == MeterMode.Configuration || this.meter.Mode == MeterMode.Calibration;
             // As with calibration mode, the meter is only asked when the state differs. The event
             // is raised only for an actual request, so the view can report a failed transition.
             var anyChange = on ^ prevCfgMode;

@@ -74,6 +74,34 @@ namespace FlowGate500.Tests
         }
 
         /// <summary>
+        /// The flow calibration writes its coefficients in configuration mode (what it requests) or
+        /// in calibration mode, and the calibration group may write them; in normal mode not.
+        /// </summary>
+        [Fact]
+        public void CalibrationGroup_WritesTheCoefficients_InConfigurationAndCalibrationModeOnly()
+        {
+            using var standIn = new MeterStandIn();
+            using IMeter meter = standIn.CreateMeter(Users.Calibration, "6666");
+            Assert.Equal(MeterConnectionResult.None, meter.Connect());
+            meter.CreateAllValues(true);
+            IValueInfoSet coefficient = meter.Values[RegKey.REG_CC_USER_0];
+            Assert.False(coefficient.IsWritable);
+
+            foreach (MeterMode mode in new[] { MeterMode.Configuration, MeterMode.Calibration })
+            {
+                meter.ChangeModeTo(mode);
+                Assert.Equal(mode, meter.Mode);
+                Assert.True(coefficient.IsWritable);
+                float value = mode == MeterMode.Configuration ? 0.5F : 0.25F;
+                Assert.True(meter.WriteValues(new List<object[]> { new object[] { RegKey.REG_CC_USER_0, value } }));
+                Assert.Equal(value, meter.GetActualValueFromDevice(RegKey.REG_CC_USER_0));
+            }
+
+            meter.ChangeModeTo(MeterMode.Normal);
+            Assert.False(coefficient.IsWritable);
+        }
+
+        /// <summary>
         /// A sensor adjustment records the live pressure at each point: a reference pressure
         /// applied to the stand-in (its operator input) is what the meter reads.
         /// </summary>
