@@ -190,7 +190,16 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
                 var reg = this.adapter.GetCacheValue(key);
                 if (reg != null && this.values.Contains(key) && reg.Initialized)
                 {
-                    this.values[key].Value = this.adapter.TranslateFromCacheToGuiValue(reg.ValueConversion, reg.ActualValue);
+                    var value = this.adapter.TranslateFromCacheToGuiValue(reg.ValueConversion, reg.ActualValue);
+                    var held = this.values[key].Value;
+                    // The set keeps a held value with the same text, e.g. the string an editor
+                    // saved; it is cleared first so that the set holds the register's type.
+                    if (held != null && value != null && held.GetType() != value.GetType())
+                    {
+                        this.values[key].Value = null;
+                    }
+
+                    this.values[key].Value = value;
                 }
             }
 

@@ -35,8 +35,8 @@ namespace FlowGate500.Tests
         }
 
         /// <summary>
-        /// A value read through DataProvider from the meter stand-in, changed, written back and read
-        /// again from the device.
+        /// A value read through DataProvider from the meter stand-in, edited as text, written back
+        /// and read again: the meter's values and the editor hold the register's type again.
         /// </summary>
         [Fact]
         public void DataProvider_ReadsAValue_AndAChangedValueIsWrittenToTheMeter()
@@ -47,23 +47,26 @@ namespace FlowGate500.Tests
             {
                 Assert.Equal(MeterConnectionResult.None, meter.Connect());
                 meter.CreateAllValues(true);
+                meter.ChangeModeTo(MeterMode.Configuration);
                 UserSession.ConnectedMeter = meter;
-                string key = RegKey.REG_LCD_SWITCHOFF_TIME;
+                string key = RegKey.REG_FLOW_WRN_LIMIT_HI;
                 var provider = new DataProvider(new List<string> { key }, new List<string>());
                 provider.StartDataBinding("DataProviderTests");
 
                 ValueInfo value = provider.GetMeterValue(key);
-                Assert.Equal(60, Convert.ToInt32(value.Value));
-                Assert.Equal(3600, value.Max);
+                Assert.Equal(150F, value.Value);
+                Assert.Equal(10000, value.Max);
                 Assert.True(value.IsWriteAuthorized);
-                value.Value = "3700";
+                value.Value = "10001";
                 Assert.Equal("VALIDATION_ERROR_VALUE_TOO_HIGH", value["Value"]);
 
-                value.Value = 120;
+                value.Value = "12.5";
                 value.Save();
                 Assert.True(meter.WriteValues(new List<string> { key }));
-                Assert.Equal(120, Convert.ToInt32(meter.GetActualValueFromDevice(key)));
-                Assert.Equal(120, Convert.ToInt32(new DataProvider(new List<string> { key }, new List<string>()).GetMeterValue(key).Value));
+                Assert.Equal(12.5F, meter.GetActualValueFromDevice(key));
+                Assert.Equal(12.5F, meter.Values[key].Value);
+                Assert.Equal(12.5F, value.Value);
+                Assert.Equal(12.5F, new DataProvider(new List<string> { key }, new List<string>()).GetMeterValue(key).Value);
             }
             finally
             {
