@@ -511,6 +511,7 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
 
         private void RaiseConnectionError()
         {
+            this.status.IsConnected = false;
             this.ConnectionError?.Invoke(this, EventArgs.Empty);
         }
 

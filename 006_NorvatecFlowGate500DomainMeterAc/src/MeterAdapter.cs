@@ -517,6 +517,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
             // still use both of them.
             this.Disconnect();
             this.actionProcessor.Dispose();
+            this.deviceDriver.OnWork -= this.MeterAdapter_OnWork;
             this.deviceDriver.Dispose();
         }
 

@@ -73,6 +73,7 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
         private List<Tuple<DeviceCommand, string, string>> commands = new List<Tuple<DeviceCommand, string, string>>();
         private Version version = new Version();
         private volatile bool stoppAllProcesses;
+        private int stopRequests;
         private volatile bool stopArchiveDownload;
 
         public event EventHandler<OnDriverEventArgs> OnError;
@@ -103,13 +104,22 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
         public long TotalSteps { get; set; }
 
         /// <summary>
-        /// Aborts the long jobs (register collections, value lists, archives, path signal). Single
-        /// register reads and writes still run, so a logout can be sent after a stop.
+        /// Setting it aborts the long jobs (register collections, value lists, archives, path
+        /// signal) that are running then. Single register reads and writes still run, so a logout
+        /// can be sent after a stop. The repository hands this driver to every meter, so a job
+        /// begun after the stop, e.g. another meter's read cycle, runs.
         /// </summary>
         public bool StoppAllProcesses
         {
             get { return stoppAllProcesses; }
-            set { stoppAllProcesses = value; }
+            set
+            {
+                stoppAllProcesses = value;
+                if (value)
+                {
+                    Interlocked.Increment(ref stopRequests);
+                }
+            }
         }
 
         #region Register map
@@ -745,9 +755,10 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
 
             int result = TransitionError.None;
             var updated = new List<RegisterInfoSet>();
+            int stops = stopRequests;
             foreach (object[] block in blocks)
             {
-                if (StoppAllProcesses)
+                if (stopRequests != stops)
                 {
                     result = ErrorAborted;
                     break;
@@ -994,9 +1005,10 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
             RaiseWork(EventActions.WriteRegisterCollection, EventActionResults.Start, new object[] { CurrentStep, TotalSteps });
 
             int result = TransitionError.None;
+            int stops = stopRequests;
             foreach (object[] item in valueList)
             {
-                if (StoppAllProcesses)
+                if (stopRequests != stops)
                 {
                     result = ErrorAborted;
                     break;
@@ -1085,6 +1097,7 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
         /// </summary>
         private int ReadPathSignal(ICommunicationDriver commDriver, int signalNumber)
         {
+            int stops = stopRequests;
             int error = SetDeviceValue(commDriver, RegKey.REG_SIGNAL_GETCHANNEL, signalNumber).TransitionError;
 
             for (int poll = 0; error == TransitionError.None; poll++)
@@ -1096,7 +1109,7 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
                     break;
                 }
 
-                if (StoppAllProcesses)
+                if (stopRequests != stops)
                 {
                     error = ErrorAborted;
                 }
@@ -1182,6 +1195,7 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
         private Archive DownloadArchive(ICommunicationDriver commDriver, ArchiveType archiveType, bool translate, out int error)
         {
             stopArchiveDownload = false;
+            int stops = stopRequests;
             ArchiveInfo info = ReadArchiveInfo(commDriver, archiveType, out error);
             if (info == null)
             {
@@ -1210,7 +1224,7 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
 
             while (done < count)
             {
-                if (stopArchiveDownload || StoppAllProcesses)
+                if (stopArchiveDownload || stopRequests != stops)
                 {
                     error = ErrorAborted;
                     break;
@@ -1329,16 +1343,12 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
         }
 
         /// <summary>
-        /// Stops running jobs and drops the subscribers; the loaded map stays, because the driver
-        /// repository hands the same driver to the next session.
+        /// Holds nothing to release: the driver repository hands this driver to every meter, so
+        /// the loaded map and the other meters' subscribers stay. The disposing meter has stopped
+        /// its jobs (Disconnect) and drops its own subscription.
         /// </summary>
         public void Dispose()
         {
-            StoppAllProcesses = true;
-            OnWork = null;
-            OnError = null;
-            OnStartDriver = null;
-            OnShutDownDriver = null;
         }
 
         private static EventActionResults Result(int error)

@@ -50,6 +50,15 @@ namespace FlowGate500.Tests
         }
 
         /// <summary>
+        /// Ends the stand-in, as if the meter were unplugged; the cable stays.
+        /// </summary>
+        public void StopMeter()
+        {
+            _meter.Kill(true);
+            _meter.WaitForExit();
+        }
+
+        /// <summary>
         /// An operator's input line to the stand-in ("REG_KEY value" sets that register).
         /// </summary>
         public void Input(string line)

@@ -6,6 +6,7 @@ using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
+using Norvatec.FlowGate500.Infrastructure.AppSettings;
 using Norvatec.FlowGate500.Driver.Contracts;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Xunit;
@@ -118,6 +119,55 @@ namespace FlowGate500.Tests
             while ((float)meter.GetActualValueFromDevice(RegKey.REG_PRESSURE_AKT) != 12.25F && DateTime.UtcNow < deadline)
                 Thread.Sleep(100);
             Assert.Equal(12.25F, (float)meter.GetActualValueFromDevice(RegKey.REG_PRESSURE_AKT));
+        }
+
+        /// <summary>
+        /// Every meter shares the driver the repository holds: a stale meter's dispose (the login
+        /// dialog drops an abandoned connect attempt) leaves the newer one reading and notifying;
+        /// when that meter's link is lost, its status turns to not connected.
+        /// </summary>
+        [Fact]
+        public void DisposingOneMeter_LeavesAnotherWorking_UntilItsLinkIsLost()
+        {
+            using var first = new MeterStandIn();
+            using var second = new MeterStandIn();
+            IMeter stale = first.CreateMeter(Users.AnyOwner, "4444");
+            Assert.Equal(MeterConnectionResult.None, stale.Connect());
+            using IMeter meter = second.CreateMeter(Users.AnyOwner, "4444");
+            // A short timeout makes the lost link reach the error limit soon; the settings
+            // collection outlives the test, so the timeout is set back.
+            AppSettingsService.AppSettings[Names.NormalTimeoutInMS].Value = 500;
+            try
+            {
+                Assert.Equal(MeterConnectionResult.None, meter.Connect());
+            }
+            finally
+            {
+                AppSettingsService.AppSettings[Names.NormalTimeoutInMS].Value = 2000;
+            }
+
+            meter.CreateAllValues(true);
+            meter.SetupReadAlwaysValues(new List<string> { RegKey.REG_FLOWRATE_ACTUAL });
+
+            stale.Dispose();
+
+            var delivered = new ManualResetEventSlim();
+            meter.Values.ItemPropertyChanged += (sender, e) =>
+            {
+                if (((IValueInfoSet)sender).Key == RegKey.REG_FLOWRATE_ACTUAL && Equals(((IValueInfoSet)sender).Value, 99.5F))
+                    delivered.Set();
+            };
+            second.Input("REG_FLOWRATE_ACTUAL 99.5");
+            Assert.True(delivered.Wait(TimeSpan.FromSeconds(10)));
+
+            var lost = new ManualResetEventSlim();
+            var changed = new List<string>();
+            meter.ConnectionError += (sender, e) => lost.Set();
+            ((INotifyPropertyChanged)meter.Status).PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            second.StopMeter();
+            Assert.True(lost.Wait(TimeSpan.FromSeconds(30)));
+            Assert.False(meter.IsConnected);
+            Assert.Contains("IsConnected", changed);
         }
 
         [Fact]
