@@ -50,6 +50,14 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Base
             InitializeComponent();
             DataContext = this;
 
+            // RangesAvailable raises nothing, so the box and the list choice re-read it whenever a
+            // caller gives the control another ValueInfo.
+            DataContextChanged += (sender, e) =>
+            {
+                ValueBox.GetBindingExpression(VisibilityProperty).UpdateTarget();
+                RangeChoice.GetBindingExpression(VisibilityProperty).UpdateTarget();
+            };
+
             // Throws if TextBoxUnitSmallStyle is found neither in this control's resources nor in
             // the application's. A resource of another type leaves the style null.
             UnitDisplayStyle = FindResource("TextBoxUnitSmallStyle") as Style;
