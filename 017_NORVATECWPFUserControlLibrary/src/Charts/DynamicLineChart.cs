@@ -10,8 +10,10 @@ namespace NORVATEC.WPFUserControlLibrary.Charts {
     using System.Windows.Threading;
 
     /// <summary>
-    /// Einfaches Liniendiagramm: zeichnet jede PointSerie als Linie mit Markierungen. Die Achsen
-    /// werden auf den Bereich aller Punkte skaliert und mit Minimum und Maximum beschriftet.
+    /// Einfaches Liniendiagramm: zeichnet jede PointSerie als Linie mit Markierungen, jede Grenze
+    /// (LimitSeries) als senkrechte Linie. Die Achsen werden auf den Bereich aller Punkte skaliert
+    /// (die X-Achse auf AxisXMinimum bis AxisXMaximum, wenn gegeben) und mit Minimum und Maximum
+    /// beschriftet, die X-Achse in AxisXSteps Abschnitten.
     /// </summary>
     public class DynamicLineChart : Canvas {
         /// <summary>Platz für die Beschriftung links und unten, sowie Rand oben und rechts</summary>
@@ -20,6 +22,10 @@ namespace NORVATEC.WPFUserControlLibrary.Charts {
         private const double MarginTopRight = 10;
 
         public static readonly DependencyProperty PointSeriesProperty = DependencyProperty.Register("PointSeries", typeof(IEnumerable<PointSerie>), typeof(DynamicLineChart), new PropertyMetadata(null, OnPointSeriesChanged));
+        public static readonly DependencyProperty LimitSeriesProperty = DependencyProperty.Register("LimitSeries", typeof(IEnumerable<PointSerie>), typeof(DynamicLineChart), new PropertyMetadata(null, OnPointSeriesChanged));
+        public static readonly DependencyProperty AxisXMinimumProperty = DependencyProperty.Register("AxisXMinimum", typeof(double), typeof(DynamicLineChart), new PropertyMetadata(0.0, OnPointSeriesChanged));
+        public static readonly DependencyProperty AxisXMaximumProperty = DependencyProperty.Register("AxisXMaximum", typeof(double), typeof(DynamicLineChart), new PropertyMetadata(0.0, OnPointSeriesChanged));
+        public static readonly DependencyProperty AxisXStepsProperty = DependencyProperty.Register("AxisXSteps", typeof(int), typeof(DynamicLineChart), new PropertyMetadata(1, OnPointSeriesChanged));
 
         /// <summary>Sammlungen, deren Änderungen ein Neuzeichnen auslösen</summary>
         private readonly List<INotifyCollectionChanged> observed = new List<INotifyCollectionChanged>();
@@ -42,6 +48,35 @@ namespace NORVATEC.WPFUserControlLibrary.Charts {
         public IEnumerable<PointSerie> PointSeries {
             get { return (IEnumerable<PointSerie>) this.GetValue(PointSeriesProperty); }
             set { this.SetValue(PointSeriesProperty, value); }
+        }
+
+        /// <summary>
+        /// Grenzen (z.B. Qmin und Qmax): jeder Punkt wird als senkrechte Linie bei seinem X-Wert gezeichnet.
+        /// </summary>
+        public IEnumerable<PointSerie> LimitSeries {
+            get { return (IEnumerable<PointSerie>) this.GetValue(LimitSeriesProperty); }
+            set { this.SetValue(LimitSeriesProperty, value); }
+        }
+
+        /// <summary>
+        /// Bereich der X-Achse; ist das Maximum nicht grösser als das Minimum, gilt der Bereich der Punkte.
+        /// </summary>
+        public double AxisXMinimum {
+            get { return (double) this.GetValue(AxisXMinimumProperty); }
+            set { this.SetValue(AxisXMinimumProperty, value); }
+        }
+
+        public double AxisXMaximum {
+            get { return (double) this.GetValue(AxisXMaximumProperty); }
+            set { this.SetValue(AxisXMaximumProperty, value); }
+        }
+
+        /// <summary>
+        /// Anzahl der beschrifteten Abschnitte der X-Achse.
+        /// </summary>
+        public int AxisXSteps {
+            get { return (int) this.GetValue(AxisXStepsProperty); }
+            set { this.SetValue(AxisXStepsProperty, value); }
         }
 
         private static void OnPointSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
@@ -101,6 +136,24 @@ namespace NORVATEC.WPFUserControlLibrary.Charts {
                 }
             }
 
+            IEnumerable<PointSerie> limitSeries = this.LimitSeries ?? new PointSerie[0];
+            this.Observe(limitSeries);
+
+            foreach (PointSerie serie in limitSeries) {
+                this.Observe(serie);
+            }
+
+            // The axis range the view model computes, where it gives one, replaces the range of the points.
+            if (this.AxisXMaximum > this.AxisXMinimum) {
+                minX = this.AxisXMinimum;
+                maxX = this.AxisXMaximum;
+            }
+
+            // Without points the Y range is the zero line, widened below.
+            if (minY > maxY) {
+                minY = maxY = 0;
+            }
+
             double width = this.ActualWidth - MarginLeft - MarginTopRight;
             double height = this.ActualHeight - MarginBottom - MarginTopRight;
 
@@ -127,8 +180,19 @@ namespace NORVATEC.WPFUserControlLibrary.Charts {
             this.Children.Add(new Line { X1 = MarginLeft, Y1 = bottom, X2 = MarginLeft + width, Y2 = bottom, Stroke = Brushes.Black });
             this.AddLabel(maxY, 0, MarginTopRight - 8);
             this.AddLabel(minY, 0, bottom - 8);
-            this.AddLabel(minX, MarginLeft, bottom + 2);
-            this.AddLabel(maxX, MarginLeft + width - 30, bottom + 2);
+            int steps = Math.Max(1, this.AxisXSteps);
+
+            // The last label ends at the end of the axis.
+            for (int i = 0; i <= steps; i++) {
+                this.AddLabel(minX + (maxX - minX) * i / steps, MarginLeft + width * i / steps - (i == steps ? 30 : 0), bottom + 2);
+            }
+
+            foreach (PointSerie serie in limitSeries) {
+                foreach (Point point in serie) {
+                    double x = MarginLeft + (point.X - minX) * scaleX;
+                    this.Children.Add(new Line { X1 = x, Y1 = MarginTopRight, X2 = x, Y2 = bottom, Stroke = new SolidColorBrush(serie.Color), StrokeThickness = serie.Thickness, ToolTip = serie.Name });
+                }
+            }
 
             foreach (PointSerie serie in pointSeries) {
                 Polyline line = new Polyline { Stroke = new SolidColorBrush(serie.Color), StrokeThickness = serie.Thickness };
