@@ -107,6 +107,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
       // The tiles bind to the flow calibration view model, not to the container above them.
       FlowCalibrationReadingsTile.DataContext = ViewModelParent;
       FlowCalibrationAdjustmentTile.DataContext = ViewModelParent;
+      // The diagnosis log tab is shown while the flow calibration runs.
+      logTab.SetBinding(VisibilityProperty, new Binding("DiagnosticVisibility") { Source = ViewModelParent });
       // Must follow the ViewModel assignment, because it reads and writes ViewModelParent; this
       // first call sets the initial button text. It is queued until the view is shown, because in
       // calibration mode it asks through MessageScreen, which waits for a click on it.
