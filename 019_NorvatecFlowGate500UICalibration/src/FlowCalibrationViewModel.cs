@@ -2512,6 +2512,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
             this.SysStatusFlow.PropertyChanged += (sender, args) =>
             {
                 this.FlowStatusSummary = this.GetFlowStatusSummary(this.SysStatusFlow);
+                this.OnPropertyChanged("FlowStatusSummary");
             };
 
             // The cached values are only an initial fill. They are overwritten by the direct
