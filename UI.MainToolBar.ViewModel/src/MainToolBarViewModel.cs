@@ -2,13 +2,15 @@ using System.ComponentModel;
 using System.Windows.Input;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
+using Norvatec.FlowGate500.UI.ParameterModification.ViewModels;
 using Norvatec.FlowGate500.UserInterface.Session;
 
 namespace Norvatec.FlowGate500.UI.MainToolBar.ViewModel
 {
     /// <summary>
     /// The main toolbar of the session's meter: its mode and the command that switches between
-    /// operation and configuration mode.
+    /// operation and configuration mode, its lock, logbook and power states, serial number and
+    /// metrology CRC.
     /// </summary>
     public class MainToolBarViewModel : INotifyPropertyChanged
     {
@@ -30,9 +32,14 @@ namespace Norvatec.FlowGate500.UI.MainToolBar.ViewModel
             {
                 meter.PropertyChanged += (sender, e) =>
                 {
-                    if (e.PropertyName == "Mode")
-                        OnPropertyChanged("Mode");
+                    if (e.PropertyName == "Mode" || e.PropertyName == "IsLocked" || e.PropertyName == "IsRecordLogFilled")
+                        OnPropertyChanged(e.PropertyName);
                 };
+
+                // The power states are read and worked out as the power management screen does;
+                // its mode and status registers stay read for the toolbar.
+                PowerManagement = new SystemSettingsPowerManagementViewModel();
+                PowerManagement.StartDataBinding("MainToolBar");
             }
         }
 
@@ -41,6 +48,31 @@ namespace Norvatec.FlowGate500.UI.MainToolBar.ViewModel
         public MeterMode Mode
         {
             get { return meter != null ? meter.Mode : MeterMode.Normal; }
+        }
+
+        public bool IsLocked
+        {
+            get { return meter != null && meter.Status.IsLocked; }
+        }
+
+        public bool IsRecordLogFilled
+        {
+            get { return meter != null && meter.Status.IsRecordLogFilled; }
+        }
+
+        /// <summary>
+        /// Mains or battery supply and the states of both batteries; null without a meter.
+        /// </summary>
+        public SystemSettingsPowerManagementViewModel PowerManagement { get; private set; }
+
+        public IValueInfoSet SerialNumber
+        {
+            get { return meter != null ? meter.GetDeviceSerial() : null; }
+        }
+
+        public IValueInfoSet MetrologyCrc
+        {
+            get { return meter != null ? meter.Values[RegKey.REG_MEROLOGY_CRC] : null; }
         }
 
         /// <summary>
