@@ -57,6 +57,22 @@ namespace Norvatec.FlowGate500.UI.UserStory.FieldVerification
         this.Title = FieldVerificationText.TitleFieldVerificationOverview;
 
         this.CurrentMeasurementDescription = FieldVerificationText.CurrentMeasurementLineText;
+
+        // The quantities are shown with the caption the export writes: abbreviation, subscript and
+        // unit.
+        foreach (var recordValue in this.ViewModel.RecordValues)
+        {
+          var unit = this.LocalizeUnit(recordValue.ValueInfoData.Unit);
+          recordValue.Caption = RegionalAbbreviations.GetAbbreviation(UserSession.IsEvcMeter, recordValue.RegKey, UserSession.LcdRegion)
+            + RegionalAbbreviations.GetSubscript(UserSession.IsEvcMeter, recordValue.RegKey, UserSession.LcdRegion)
+            + (string.IsNullOrEmpty(unit) ? string.Empty : " [" + unit + "]");
+        }
+
+        foreach (var column in this.CurrentMeasurementRow.Columns.Concat(this.FieldVerificationData.Columns).Where(c => this.ViewModel.RecordValues.Contains(DataGridUtil.GetName(c))))
+        {
+          column.Header = this.ViewModel.RecordValues[DataGridUtil.GetName(column)].Caption;
+        }
+
         // The IsEVC flag decides which readings control fills the container: the EVC variant or
         // the standard one.
         if (this.ViewModel.IsEVC)

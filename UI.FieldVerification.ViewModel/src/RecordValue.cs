@@ -18,6 +18,8 @@ namespace Norvatec.FlowGate500.UI.FieldVerification.ViewModel
 
         public ValueInfo ValueInfoData { get; set; }
 
+        public string Caption { get; set; }
+
         public bool IsChecked
         {
             get { return isChecked; }
