@@ -439,6 +439,11 @@ namespace Norvatec.FlowGate500.UI.UserStory.FieldVerification
         this.CommandToolBar.ToolbarBFunction3 = this.RecordCommandToggle;
         this.CommandToolBar.ButtonToolbarBFunction3.Style = (Style)FindResource("IconButtonStartRecording");
 
+        // Remove all recorded rows
+        this.CommandToolBar.ToolbarBFunction4ButtonHeader = FieldVerificationText.ToolBarButtonRowClearAll;
+        this.CommandToolBar.ToolbarBFunction4 = new RelayCommand((object param) => this.RemoveAllRowsExecuted(), this.RemoveAllRowsCanExecute);
+        this.CommandToolBar.ToolbarBFunction4ButtonStyle = (Style)FindResource("IconButtonRemoveAll");
+
         // Finish Report
         this.CommandToolBar.FinishToolBarHeader = FieldVerificationText.ToolBarHeaderFinish;
         this.CommandToolBar.FinishFunction1ButtonHeader = FieldVerificationText.ToolBarButtonFinishReport;
