@@ -849,10 +849,12 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
 
             if (ViewModel != null)
             {
-                // Temporary polling is cleared and then restored to the actual flow rate alone,
-                // leaving only that value polled after recording.
+                // Temporary polling is cleared and then restored to the actual flow rate; the view
+                // model's status polling, cleared with it as it has the same name, is started again.
                 ViewModel.ClearReadTemporarilyValues("Diagnosis");
                 this.ViewModel.SetupReadTemporarilyValues("Diagnosis", new List<string>() { RegKey.REG_FLOWRATE_ACTUAL });
+                this.ViewModel.StartDataBinding(this.UserStoryName);
+                this.ViewModel.FinalizeDataBinding();
             }
         }
 
