@@ -16,8 +16,8 @@ namespace Norvatec.FlowGate500.Domain.Security
             { Users.Maintenance, new[] { UserRole.Everybody, UserRole.MaintenanceViewer, UserRole.Maintenance, UserRole.Meterpersonal, UserRole.OperatorComAccess, UserRole.Customer, UserRole.AdvancedOperator } },
             { Users.ServiceTechnician, new[] { UserRole.Everybody, UserRole.MaintenanceUser, UserRole.Maintenance, UserRole.MeterTechnician, UserRole.Customer, UserRole.AdvancedOperator, UserRole.ServiceLevel2 } },
             { Users.AnyOwner, new[] { UserRole.Everybody, UserRole.Owner, UserRole.Manager, UserRole.Administrator, UserRole.Customer, UserRole.ExpertUser } },
-            { Users.NORVATECMaintenance, new[] { UserRole.Everybody, UserRole.Owner, UserRole.Manager, UserRole.Norvatec, UserRole.Expert, UserRole.ServiceLevel3 } },
-            { Users.Calibration, new[] { UserRole.Everybody, UserRole.Owner, UserRole.Calibrator, UserRole.Expert } },
+            { Users.NORVATECMaintenance, new[] { UserRole.Everybody, UserRole.Owner, UserRole.Manager, UserRole.Norvatec, UserRole.Manufacturer, UserRole.Expert, UserRole.ServiceLevel3 } },
+            { Users.Calibration, new[] { UserRole.Everybody, UserRole.Owner, UserRole.Calibrator, UserRole.Expert, UserRole.MeterTechnician } },
             { Users.NXT_TMS, new[] { UserRole.Everybody, UserRole.Service, UserRole.Manufacturer, UserRole.ManufacturerDeviceService, UserRole.Norvatec, UserRole.Expert } },
             { Users.SERVICE, new[] { UserRole.Everybody, UserRole.Service, UserRole.ServiceLevel2, UserRole.ServiceLevel3, UserRole.Administrator, UserRole.Expert, UserRole.Norvatec } }
         };

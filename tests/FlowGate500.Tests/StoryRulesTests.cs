@@ -19,7 +19,7 @@ using Xunit;
 namespace FlowGate500.Tests
 {
     /// <summary>
-    /// Rules of the cartridge exchange and field verification stories that run without WPF.
+    /// Rules of the cartridge exchange, logbook and field verification stories that run without WPF.
     /// </summary>
     [Collection("AppSettings")]
     public class StoryRulesTests
@@ -78,6 +78,20 @@ namespace FlowGate500.Tests
                 FileStorageService.FileNameDialog = null;
                 File.Delete(file);
             }
+        }
+
+        /// <summary>
+        /// The logbooks (the roles 026 LogbookOverview grants) are open to every user group but
+        /// the display-only one, the maker's maintenance and the calibration group included.
+        /// </summary>
+        [Fact]
+        public void Logbooks_AreGrantedToEveryGroupButDisplay()
+        {
+            var logbookRoles = new[] { UserRole.Administrator, UserRole.Manufacturer, UserRole.MeterTechnician, UserRole.Meterpersonal, UserRole.OperatorComAccess };
+
+            var granted = Enum.GetValues(typeof(Users)).Cast<Users>().Distinct().Where(user => UserRoles.IsAccessGranted(logbookRoles, user));
+
+            Assert.Equal(new[] { Users.Operator, Users.Maintenance, Users.ServiceTechnician, Users.AnyOwner, Users.NORVATECMaintenance, Users.Calibration, Users.NXT_TMS, Users.SERVICE }, granted);
         }
 
         /// <summary>
