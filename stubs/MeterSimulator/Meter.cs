@@ -125,7 +125,6 @@ namespace MeterSimulator
             }
 
             ShowClock();
-            ShowStatus();
             var reply = new byte[2 + 2 * count];
             reply[0] = ReadFunction;
             reply[1] = (byte)(2 * count);
@@ -451,14 +450,14 @@ namespace MeterSimulator
             Array.Clear(_words, archive.Start, archive.MaxEntries * archive.EntrySize / 2);
             Set("REG_LOG" + log + "_ENTRY_CNT", 0);
             Set("REG_LOG" + log + "_ENTRY_POS", 0);
-            ShowStatus();
         }
 
         /// <summary>
         /// REG_SYS_STATUS bit3: one of the logbooks 1..3 is full. REG_SYS_STATUS_DETAIL bit 9
         /// calibration mode, 10 configuration mode (also set in calibration mode), 11 output test
         /// active (REG_TEST_ACTIVATION), 16 event logbook full, 18 parameter logbook full; every
-        /// detail bit set is latched into REG_SYS_STATUS_DETAIL_SUM.
+        /// detail bit set is latched into REG_SYS_STATUS_DETAIL_SUM. Worked out where the state
+        /// changes: after each write, a mode change and a new logbook entry.
         /// </summary>
         private void ShowStatus()
         {
