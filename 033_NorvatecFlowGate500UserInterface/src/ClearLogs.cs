@@ -28,19 +28,14 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
         }
         private void ClearLogsCommandCanExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
         {
-            // The Clear button stays disabled while neither this view model nor the hosted EVC part
-            // reports that logs can be cleared.
-            e.CanExecute = this.ViewModel.CanExecuteClearLogs() || (this.ClearLogsEVC.ChildView != null && ((EVC.ClearLogsEVC)this.ClearLogsEVC.ChildView).ClearLogsCommandCanExecute());
+            // The Clear button stays disabled while the view model reports that logs cannot be
+            // cleared.
+            e.CanExecute = this.ViewModel.CanExecuteClearLogs();
         }
 
         private void ClearLogsCommandExecuted(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
             this.ViewModel.ClearLogs();
-            // The EVC part exists only with an EVC meter.
-            if (this.ClearLogsEVC.ChildView != null)
-            {
-                ((EVC.ClearLogsEVC)this.ClearLogsEVC.ChildView).ClearLogsCommandExecuted();
-            }
         }
     }
 }
