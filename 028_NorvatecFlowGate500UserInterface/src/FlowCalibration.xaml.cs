@@ -473,11 +473,12 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
       switch (e.Result)
       {
         case TransmissionResult.Succeeded:
-          // After coefficients are written, the calibration point grid and polynomial selection
-          // stay disabled for the rest of this view; nothing here enables them again.
+          // After coefficients are written, the calibration point grid, polynomial selection and
+          // virtual-Qmin check box stay disabled for the rest of this view; nothing here enables them again.
           MessageScreen.ShowMessageScreen(CalibrationText.MsgWriteCoefficientsSuccessfully, MessageType.Successful, "OK");
           FlowCalibrationAdjustmentTile.DataGridCalibrationPoints.IsEnabled = false;
           FlowCalibrationAdjustmentTile.PolynomialSelection.IsEnabled = false;
+          FlowCalibrationAdjustmentTile.CheckBoxUseVirtualQmin.IsEnabled = false;
           break;
 
         case TransmissionResult.Failed:
