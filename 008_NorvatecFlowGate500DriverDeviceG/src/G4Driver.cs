@@ -591,7 +591,8 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
 
         private double CounterValue(ValueConversionType valueConversionType, object counts)
         {
-            return Convert.ToDouble(counts, CultureInfo.InvariantCulture) * CounterResolution(valueConversionType);
+            double resolution = CounterResolution(valueConversionType);
+            return Math.Round(Convert.ToDouble(counts, CultureInfo.InvariantCulture) * resolution, CounterDecimals(resolution));
         }
 
         private double CounterResolution(ValueConversionType valueConversionType)

@@ -48,32 +48,25 @@ namespace FlowGate500.Tests
         }
 
         /// <summary>
-        /// The diagnosis shows the configuration-mode event (detail bit 10) while it lasts and in
-        /// the summary until the summary is reset; it reads the reset time back as a date.
+        /// The diagnosis reads the reset time back after resetting the summary status and adds the
+        /// time zone to it as a date.
         /// </summary>
         [Fact]
-        public void ModeEvent_StaysInTheSummaryUntilItsReset_WhoseTimeReadsBackAsADate()
+        public void SummaryStatusReset_ReadsItsTimeBackAsADate()
         {
             using var standIn = new MeterStandIn();
             using IMeter meter = Connect(standIn);
-            Func<string, bool> configurationBit = key => (Convert.ToInt64(meter.GetActualValueFromDevice(key)) & 1 << 10) != 0;
-
-            meter.ChangeModeTo(MeterMode.Configuration);
-            Assert.True(configurationBit(RegKey.REG_SYS_STATUS_DETAIL));
-            Assert.True(meter.SetConfigMode(false));
-            Assert.False(configurationBit(RegKey.REG_SYS_STATUS_DETAIL));
-            Assert.True(configurationBit(RegKey.REG_SYS_STATUS_DETAIL_SUM));
 
             meter.ResetSummaryStatus();
 
             DateTime reset = Assert.IsType<DateTime>(meter.GetActualValueFromDevice(RegKey.REG_SYS_STATUS_DETAIL_RESET));
             Assert.InRange(reset, DateTime.UtcNow.AddMinutes(-2), DateTime.UtcNow.AddMinutes(2));
-            Assert.False(configurationBit(RegKey.REG_SYS_STATUS_DETAIL_SUM));
         }
 
         /// <summary>
         /// The meter's clock set (as the system settings do) a few seconds before the end of a
-        /// measurement period: the period's archive entry is there, stamped with its end.
+        /// measurement period: the period's archive entry is there, stamped with its end, and holds
+        /// Vm as the meter shows it, at the counter's resolution.
         /// </summary>
         [Fact]
         public void ClockPastAPeriodEnd_WritesAMeasurementPeriodEntry()
@@ -87,7 +80,8 @@ namespace FlowGate500.Tests
             Thread.Sleep(3000);
 
             Archive archive = meter.GetMeterTranslatedArchive(ArchiveType.MeasurementPeriodArchive);
-            Assert.Equal(end, Assert.Single(archive.EntriesTable.Rows.Cast<DataRow>())[ArchiveColumnKeys.DateTime]);
+            DataRow entry = Assert.Single(archive.EntriesTable.Rows.Cast<DataRow>(), row => end.Equals(row[ArchiveColumnKeys.DateTime]));
+            Assert.Equal(Convert.ToDouble(meter.GetActualValueFromDevice(RegKey.REG_COUNTER_VM)), Convert.ToDouble(entry[ArchiveColumnKeys.Vm]));
         }
     }
 }

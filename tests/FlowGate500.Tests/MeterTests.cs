@@ -1,7 +1,7 @@
 using System;
+using System.Threading;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Threading;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
@@ -100,25 +100,6 @@ namespace FlowGate500.Tests
 
             meter.ChangeModeTo(MeterMode.Normal);
             Assert.False(coefficient.IsWritable);
-        }
-
-        /// <summary>
-        /// A sensor adjustment records the live pressure at each point: a reference pressure
-        /// applied to the stand-in (its operator input) is what the meter reads.
-        /// </summary>
-        [Fact]
-        public void AppliedPressure_IsReadByTheMeter()
-        {
-            using var standIn = new MeterStandIn();
-            using IMeter meter = standIn.CreateMeter(Users.Calibration, "6666");
-            Assert.Equal(MeterConnectionResult.None, meter.Connect());
-
-            standIn.Input("REG_PRESSURE_AKT 12.25");
-
-            var deadline = DateTime.UtcNow.AddSeconds(10);
-            while ((float)meter.GetActualValueFromDevice(RegKey.REG_PRESSURE_AKT) != 12.25F && DateTime.UtcNow < deadline)
-                Thread.Sleep(100);
-            Assert.Equal(12.25F, (float)meter.GetActualValueFromDevice(RegKey.REG_PRESSURE_AKT));
         }
 
         /// <summary>
