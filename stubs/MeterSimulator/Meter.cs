@@ -398,7 +398,7 @@ namespace MeterSimulator
         /// <summary>
         /// Writes the archive entries of every boundary the clock passed since the last look: a
         /// measurement-period entry each REG_LOG_MEASURE_PERIOD minutes from midnight, a daily one
-        /// at the gas hour (REG_LOG_GAS_HOUR), a monthly one at the gas hour of the first day.
+        /// at the gas hour (REG_LOG_GAS_HOUR), a monthly one at the gas hour of the gas day (REG_LOG_GAS_DAY).
         /// Each entry is stamped with its boundary; a clock set starts afresh from the new time.
         /// </summary>
         private void Tick()
@@ -421,7 +421,7 @@ namespace MeterSimulator
                 AppendArchiveEntry(5, 17, day);
             }
 
-            DateTime month = new DateTime(_lastTick.Year, _lastTick.Month, 1).AddHours(gasHour);
+            DateTime month = new DateTime(_lastTick.Year, _lastTick.Month, (int)Get("REG_LOG_GAS_DAY")).AddHours(gasHour);
             for (month = month > _lastTick ? month : month.AddMonths(1); month <= now; month = month.AddMonths(1))
                 AppendArchiveEntry(6, 18, month);
             _lastTick = now;
