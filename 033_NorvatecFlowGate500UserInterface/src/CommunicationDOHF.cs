@@ -29,8 +29,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
         /// </summary>
         public string PreviewInformation
         {
-            // Preview is a fixed resource text, because this view shows no device values of its
-            // own.
+            // Preview is a fixed resource text, not the meter factor that this view edits.
             get { return ParameterChangeText.TableCommunicationHFPulses; }
         }
     }
