@@ -35,10 +35,9 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
         public const int ErrorBadParameter = 205;
 
         /// <summary>
-        /// Most registers one Modbus read (FC 03) and one write (FC 16) may carry.
+        /// Most registers one Modbus read (FC 03) may carry.
         /// </summary>
         public const int MaxWordsPerRead = 125;
-        public const int MaxWordsPerWrite = 123;
 
         private const string TypeString16 = "TypeString16";
         private const int SignalReadyPolls = 50;
@@ -651,15 +650,9 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
                 return regSet;
             }
 
-            int error = TransitionError.None;
-            for (int word = 0; word < regSet.RegisterSize && error == TransitionError.None; word += MaxWordsPerWrite)
-            {
-                int count = Math.Min(MaxWordsPerWrite, regSet.RegisterSize - word);
-                var chunk = new byte[count * 2];
-                Array.Copy(wire, word * 2, chunk, 0, chunk.Length);
-                object result = commDriver.SetValue(regSet.RegisterNumber + word, chunk);
-                error = result == null ? CommError(commDriver) : Convert.ToInt32(result);
-            }
+            // The communication driver splits a long write into frames.
+            object result = commDriver.SetValue(regSet.RegisterNumber, wire);
+            int error = result == null ? CommError(commDriver) : Convert.ToInt32(result);
 
             if (error == TransitionError.None)
             {
