@@ -1,53 +1,22 @@
-using System.Collections.Generic;
 using Norvatec.FlowGate500.Driver.Contracts;
-using Norvatec.FlowGate500.Infrastructure.GlobalNames;
+using Norvatec.FlowGate500.UI.ParameterModification.ViewModels;
+using Norvatec.FlowGate500.UserInterface.Session;
 using Norvatec.FlowGate500.UserInterface.ViewModel.Contracts;
-using Norvatec.FlowGate500.UserInterface.ViewModelBase;
 
 namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
 {
     /// <summary>
-    /// The meter values of the calibration report headers, read once when the report is built
-    /// (the header part of the parameter change report's view model).
+    /// The meter values of the calibration report headers: those of the parameter change report,
+    /// read once when the report is built, and the decoded type key.
     /// </summary>
-    public class CalibrationReportHeaderViewModel : ViewModelContainerBase
+    public class CalibrationReportHeaderViewModel : ParameterChangeReportViewModel
     {
-        private readonly DataProvider dataProvider;
+        public DeviceTypeKey DeviceTypeDecoded { get; private set; }
 
-        private readonly List<string> readOnceKeys = new List<string>
+        public ValueInfo MetrologyCRC
         {
-            RegKey.REG_DEVICE_SERIAL,
-            RegKey.REG_DEVICE_TYPEKEY,
-            RegKey.REG_FIRMWARE_VERSION,
-            RegKey.REG_FIRMWARE_CRC,
-            RegKey.REG_MEROLOGY_CRC,
-            RegKey.REG_PARAMETER_CRC_ADJUST,
-            RegKey.REG_RTC_DATE,
-            RegKey.REG_RTC_TIME
-        };
-
-        public CalibrationReportHeaderViewModel()
-        {
-            dataProvider = new DataProvider(readOnceKeys, new List<string>());
+            get { return MerologyCRC; }
         }
-
-        public ValueInfo DeviceSerial { get; set; }
-
-        public DeviceTypeKey DeviceTypeDecoded { get; set; }
-
-        public ValueInfo DeviceTypeKey { get; set; }
-
-        public ValueInfo FirmwareCRC { get; set; }
-
-        public ValueInfo FirmwareVersion { get; set; }
-
-        public ValueInfo MetrologyCRC { get; set; }
-
-        public ValueInfo ParameterAdjustCRC { get; set; }
-
-        public ValueInfo RtcDate { get; set; }
-
-        public ValueInfo RtcTime { get; set; }
 
         /// <summary>
         /// Reads the values; they stay null until this has run.
@@ -56,17 +25,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         {
             base.StartDataBinding(userStoryName);
             FinalizeDataBinding();
-            dataProvider.StartDataBinding(userStoryName);
-
-            DeviceSerial = dataProvider.GetMeterValue(RegKey.REG_DEVICE_SERIAL);
-            DeviceTypeKey = dataProvider.GetMeterValue(RegKey.REG_DEVICE_TYPEKEY);
-            FirmwareVersion = dataProvider.GetMeterValue(RegKey.REG_FIRMWARE_VERSION);
-            FirmwareCRC = dataProvider.GetMeterValue(RegKey.REG_FIRMWARE_CRC);
-            ParameterAdjustCRC = dataProvider.GetMeterValue(RegKey.REG_PARAMETER_CRC_ADJUST);
-            MetrologyCRC = dataProvider.GetMeterValue(RegKey.REG_MEROLOGY_CRC);
-            RtcDate = dataProvider.GetMeterValue(RegKey.REG_RTC_DATE);
-            RtcTime = dataProvider.GetMeterValue(RegKey.REG_RTC_TIME);
-            DeviceTypeDecoded = dataProvider.GetMeter().GetCacheDeviceTypeKey();
+            DeviceTypeDecoded = UserSession.ConnectedMeter.GetCacheDeviceTypeKey();
         }
     }
 }
