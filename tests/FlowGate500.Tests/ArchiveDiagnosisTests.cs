@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
-using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
 using Norvatec.FlowGate500.Driver.Contracts;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
@@ -19,14 +18,6 @@ namespace FlowGate500.Tests
     [Collection("AppSettings")]
     public class ArchiveDiagnosisTests
     {
-        private static IMeter Connect(MeterStandIn standIn)
-        {
-            IMeter meter = standIn.CreateMeter(Users.AnyOwner, "4444");
-            Assert.Equal(MeterConnectionResult.None, meter.Connect());
-            meter.CreateAllValues(true);
-            return meter;
-        }
-
         /// <summary>
         /// The views clear log n with LognClear and show it as the ArchiveType of number n
         /// (1 event, 2 parameter logbook, ...).
@@ -35,7 +26,7 @@ namespace FlowGate500.Tests
         public void LogClear_EmptiesOnlyTheArchiveOfItsNumber()
         {
             using var standIn = new MeterStandIn();
-            using IMeter meter = Connect(standIn);
+            using IMeter meter = standIn.ConnectMeter(Users.AnyOwner, "4444");
             meter.ChangeModeTo(MeterMode.Configuration);
             Assert.True(meter.WriteValues(new List<object[]> { new object[] { RegKey.REG_DEVICE_TAG, "Station 9" } }));
             Assert.True(meter.GetMeterArchiveInfo(ArchiveType.EventLogbook).EntryCount > 0);
@@ -55,7 +46,7 @@ namespace FlowGate500.Tests
         public void SummaryStatusReset_ReadsItsTimeBackAsADate()
         {
             using var standIn = new MeterStandIn();
-            using IMeter meter = Connect(standIn);
+            using IMeter meter = standIn.ConnectMeter(Users.AnyOwner, "4444");
 
             meter.ResetSummaryStatus();
 
@@ -72,7 +63,7 @@ namespace FlowGate500.Tests
         public void ClockPastAPeriodEnd_WritesAMeasurementPeriodEntry()
         {
             using var standIn = new MeterStandIn();
-            using IMeter meter = Connect(standIn);
+            using IMeter meter = standIn.ConnectMeter(Users.AnyOwner, "4444");
             var end = new DateTime(2026, 3, 10, 10, 0, 0);
 
             meter.Values[RegKey.REG_RTC_TIMESTAMP].Value = (uint)(end.AddSeconds(-2) - DateTime.UnixEpoch).TotalSeconds;

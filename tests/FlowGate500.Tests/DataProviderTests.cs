@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
-using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Norvatec.FlowGate500.UserInterface.Session;
@@ -42,11 +41,9 @@ namespace FlowGate500.Tests
         public void DataProvider_ReadsAValue_AndAChangedValueIsWrittenToTheMeter()
         {
             using var standIn = new MeterStandIn();
-            IMeter meter = standIn.CreateMeter(Users.Operator, "1111");
+            IMeter meter = standIn.ConnectMeter(Users.Operator, "1111");
             try
             {
-                Assert.Equal(MeterConnectionResult.None, meter.Connect());
-                meter.CreateAllValues(true);
                 meter.ChangeModeTo(MeterMode.Configuration);
                 UserSession.ConnectedMeter = meter;
                 string key = RegKey.REG_FLOW_WRN_LIMIT_HI;

@@ -5,7 +5,9 @@ using System.Threading;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
+using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Infrastructure.AppSettings;
+using Xunit;
 
 namespace FlowGate500.Tests
 {
@@ -47,6 +49,17 @@ namespace FlowGate500.Tests
             AppSettingsService.Init();
             AppSettingsService.AppSettings[Names.PortName].Value = AppPort;
             return MeterFactory.CreateFlowsic500ModbusMeter(new User { ID = (int)user }, password);
+        }
+
+        /// <summary>
+        /// That meter connected, with its values created.
+        /// </summary>
+        public IMeter ConnectMeter(Users user, string password)
+        {
+            IMeter meter = CreateMeter(user, password);
+            Assert.Equal(MeterConnectionResult.None, meter.Connect());
+            meter.CreateAllValues(true);
+            return meter;
         }
 
         /// <summary>

@@ -39,9 +39,7 @@ namespace FlowGate500.Tests
         public void ConnectedMeter_ReadsContinuously_WritesValues_ExecutesCommands_AndReadsArchives()
         {
             using var standIn = new MeterStandIn();
-            using IMeter meter = standIn.CreateMeter(Users.AnyOwner, "4444");
-            Assert.Equal(MeterConnectionResult.None, meter.Connect());
-            meter.CreateAllValues(true);
+            using IMeter meter = standIn.ConnectMeter(Users.AnyOwner, "4444");
 
             // Continuous reading delivers the flow rate into the values.
             var delivered = new ManualResetEventSlim();
@@ -82,9 +80,7 @@ namespace FlowGate500.Tests
         public void CalibrationGroup_WritesTheCoefficients_InConfigurationAndCalibrationModeOnly()
         {
             using var standIn = new MeterStandIn();
-            using IMeter meter = standIn.CreateMeter(Users.Calibration, "6666");
-            Assert.Equal(MeterConnectionResult.None, meter.Connect());
-            meter.CreateAllValues(true);
+            using IMeter meter = standIn.ConnectMeter(Users.Calibration, "6666");
             IValueInfoSet coefficient = meter.Values[RegKey.REG_CC_USER_0];
             Assert.False(coefficient.IsWritable);
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
-using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
 using Norvatec.FlowGate500.Infrastructure.GlobalNames;
 using Norvatec.FlowGate500.UserInterface.Session;
@@ -17,14 +16,6 @@ namespace FlowGate500.Tests
     [Collection("AppSettings")]
     public class ParameterChangeTests
     {
-        private static IMeter Connect(MeterStandIn standIn, Users user, string password)
-        {
-            IMeter meter = standIn.CreateMeter(user, password);
-            Assert.Equal(MeterConnectionResult.None, meter.Connect());
-            meter.CreateAllValues(true);
-            return meter;
-        }
-
         /// <summary>
         /// The user management screen writes REG_ENABLE_USER with bit 0 for Maintenance, 1 for
         /// ServiceTechnician, 2 for NORVATECMaintenance and 3 for Calibration, and lists the users
@@ -34,7 +25,7 @@ namespace FlowGate500.Tests
         public void UserEnableBitField_SelectsTheUsersTheMeterOffers()
         {
             using var standIn = new MeterStandIn();
-            IMeter meter = Connect(standIn, Users.AnyOwner, "4444");
+            IMeter meter = standIn.ConnectMeter(Users.AnyOwner, "4444");
             try
             {
                 UserSession.ConnectedMeter = meter;
@@ -67,7 +58,7 @@ namespace FlowGate500.Tests
         public void DateTime_WrittenAsTheMetersTimestamp_SetsItsClock()
         {
             using var standIn = new MeterStandIn();
-            using IMeter meter = Connect(standIn, Users.Operator, "1111");
+            using IMeter meter = standIn.ConnectMeter(Users.Operator, "1111");
 
             DateTime utc = new DateTime(2031, 5, 20, 14, 30, 0).AddHours(-2);
             meter.Values[RegKey.REG_RTC_TIMESTAMP].Value = (uint)(utc - new DateTime(1970, 1, 1)).TotalSeconds;

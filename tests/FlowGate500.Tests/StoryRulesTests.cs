@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
-using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
 using Norvatec.FlowGate500.Driver.Device.G4;
 using Norvatec.FlowGate500.Infrastructure.AppSettings;
@@ -103,11 +102,9 @@ namespace FlowGate500.Tests
         public void FieldVerification_RecordsTheChosenQuantities_OnceAndContinuously()
         {
             using var standIn = new MeterStandIn();
-            IMeter meter = standIn.CreateMeter(Users.Operator, "1111");
+            IMeter meter = standIn.ConnectMeter(Users.Operator, "1111");
             try
             {
-                Assert.Equal(MeterConnectionResult.None, meter.Connect());
-                meter.CreateAllValues(true);
                 UserSession.ConnectedMeter = meter;
 
                 var viewModel = new FieldVerificationViewModel();
