@@ -19,9 +19,10 @@ namespace Norvatec.FlowGate500.Domain.Math
             this object bitSource,
             int bitPosition)
         {
-            // Negative signed inputs make Convert.ToUInt64 throw an OverflowException instead of
-            // being read as two's complement bits.
-            UInt64 valueToEvaluate = Convert.ToUInt64(bitSource);
+            // Signed inputs are read as their two's complement bits.
+            UInt64 valueToEvaluate = (bitSource is Int16 || bitSource is Int32 || bitSource is Int64)
+                ? unchecked((UInt64)Convert.ToInt64(bitSource))
+                : Convert.ToUInt64(bitSource);
             UInt64 bit = 1;
             // Put the 1 value on the correct position.
             bit <<= bitPosition;

@@ -50,7 +50,7 @@ namespace FlowGate500.Tests
             Assert.True(BitHelper.IsBitSet((ushort)0x0005, 2));
             Assert.False(BitHelper.IsBitSet((ushort)0x0005, 1));
             Assert.True(BitHelper.IsBitSet(UInt64.MaxValue, 63));
-            Assert.Throws<OverflowException>(() => BitHelper.IsBitSet((short)-1, 0));
+            Assert.True(BitHelper.IsBitSet((short)-1, 15));
         }
     }
 }
