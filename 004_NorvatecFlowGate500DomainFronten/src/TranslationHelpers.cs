@@ -41,7 +41,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.I18n
                 if ( !string.IsNullOrEmpty( retval.ToString() ) )
                     retval.Append( ' ' );
                 var translatedItem = resourceManager.GetString( translatableItem );
-                incompletedTranslation = string.IsNullOrEmpty( translatedItem );
+                incompletedTranslation = incompletedTranslation || string.IsNullOrEmpty( translatedItem );
                 // An untranslated word appends nothing, so "A B" with only B known gives "B" when
                 // complete translation isn't required.
                 if ( !incompletedTranslation || !isCompleteTranslationRequired )
