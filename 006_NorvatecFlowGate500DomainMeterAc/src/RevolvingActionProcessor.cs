@@ -20,6 +20,8 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
         private MeterAction action = MeterAction.Idle;
 
+        private readonly object actionLock = new object();
+
         private Thread meterActionThread;
 
         /// <summary>
@@ -47,7 +49,10 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
             {
                 // The new action is picked up on the worker's next cycle. The trigger wakes it
                 // early from its one-second idle wait.
-                action = value;
+                lock (actionLock)
+                {
+                    action = value;
+                }
                 ((AutoResetEvent)actionTrigger).Set();
                 var timeout = 0;
                 // Only the combined value Idle|ContinuouslyRead (0x21) gets a 2500 ms limit. Every
@@ -110,19 +115,19 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
                 switch (action)
                 {
                     case MeterAction.Connect:
-                        action = meterAdapter.ConnectAction();
+                        CompleteAction(MeterAction.Connect, meterAdapter.ConnectAction());
                         break;
 
                     case MeterAction.SynchronizeRegisters:
-                        action = meterAdapter.SynchronizeRegisterAction();
+                        CompleteAction(MeterAction.SynchronizeRegisters, meterAdapter.SynchronizeRegisterAction());
                         break;
 
                     case MeterAction.DownloadParameters:
-                        action = meterAdapter.DownloadParametersAction();
+                        CompleteAction(MeterAction.DownloadParameters, meterAdapter.DownloadParametersAction());
                         break;
 
                     case MeterAction.PrepareContinuousRead:
-                        action = meterAdapter.PrepareReadAction();
+                        CompleteAction(MeterAction.PrepareContinuousRead, meterAdapter.PrepareReadAction());
                         break;
 
                     case MeterAction.ContinuouslyRead:
@@ -132,7 +137,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
                         break;
 
                     case MeterAction.ExecuteCommand:
-                        action = meterAdapter.ExecuteAction();
+                        CompleteAction(MeterAction.ExecuteCommand, meterAdapter.ExecuteAction());
                         break;
 
                     case MeterAction.CloseConnection:
@@ -166,6 +171,17 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
             // Ending the wait in WaitOnActionCompletion depends on this being cleared.
             meterActionThread = null;
+        }
+
+        private void CompleteAction(MeterAction started, MeterAction result)
+        {
+            lock (actionLock)
+            {
+                if (action == started)
+                {
+                    action = result;
+                }
+            }
         }
 
         private bool WaitOnActionCompletion(int waitOnStatus, long timeoutInMS)

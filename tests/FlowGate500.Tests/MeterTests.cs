@@ -1,9 +1,11 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter;
 using Norvatec.FlowGate500.Domain.BusinessLogic.Meter.Contracts;
+using Norvatec.FlowGate500.Domain.MeterAccess;
 using Norvatec.FlowGate500.Domain.MeterAccess.Contracts;
 using Norvatec.FlowGate500.Domain.Security;
 using Norvatec.FlowGate500.Infrastructure.AppSettings;
@@ -145,6 +147,67 @@ namespace FlowGate500.Tests
             Assert.True(lost.Wait(TimeSpan.FromSeconds(30)));
             Assert.False(meter.IsConnected);
             Assert.Contains("IsConnected", changed);
+        }
+        /// <summary>
+        /// A close asked for while the worker is still connecting (the login dialog cancelled) is
+        /// carried out once the connect step returns; the step's own next action does not replace
+        /// it.
+        /// </summary>
+        [Fact]
+        public async Task CloseAskedForWhileConnecting_IsCarriedOut()
+        {
+            // The worker takes the user language from the settings, as at the program's start.
+            AppSettingsService.Init();
+            var adapter = new GatedAdapter();
+            var processor = new RevolvingActionProcessor(adapter);
+            var connecting = Task.Run(() => processor.Action = MeterAction.Connect);
+            Assert.True(adapter.Connecting.Wait(TimeSpan.FromSeconds(5)));
+            var closing = Task.Run(() => processor.Action = MeterAction.CloseConnection);
+            Assert.True(SpinWait.SpinUntil(() => processor.Action == MeterAction.CloseConnection, 5000));
+            adapter.ConnectDone.Set();
+            await Task.WhenAll(connecting, closing).WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Equal(1, adapter.Closes);
+            Assert.Equal(0, adapter.Synchronizations);
+            processor.Dispose();
+        }
+
+        private class GatedAdapter : IActionProcessorAdapter
+        {
+            public readonly ManualResetEventSlim Connecting = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim ConnectDone = new ManualResetEventSlim();
+            public int Closes;
+            public int Synchronizations;
+
+            public MeterAction ConnectAction()
+            {
+                Connecting.Set();
+                ConnectDone.Wait();
+                return MeterAction.SynchronizeRegisters;
+            }
+
+            public MeterAction SynchronizeRegisterAction()
+            {
+                Interlocked.Increment(ref Synchronizations);
+                return MeterAction.PrepareContinuousRead;
+            }
+
+            public MeterAction CloseConnectionAction()
+            {
+                Interlocked.Increment(ref Closes);
+                return MeterAction.Idle;
+            }
+
+            public MeterAction PrepareReadAction() => MeterAction.ContinuouslyRead;
+
+            public MeterAction ContinuousReadAction()
+            {
+                Thread.Sleep(1);
+                return MeterAction.ContinuouslyRead;
+            }
+
+            public MeterAction DownloadParametersAction() => MeterAction.PrepareContinuousRead;
+
+            public MeterAction ExecuteAction() => MeterAction.ContinuouslyRead;
         }
 
         [Fact]
