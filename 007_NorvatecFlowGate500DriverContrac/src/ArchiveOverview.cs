@@ -26,7 +26,7 @@ namespace Norvatec.FlowGate500.Driver.Contracts
             IsInitialized = false;
             RegisterInfoSet registerSet = deviceDriver.GetCacheValue(RegKey.REG_LOG_STATUS);
 
-            if (registerSet.TransitionError == 0)
+            if (registerSet != null && registerSet.TransitionError == 0)
             {
                 ArchivStatus = Convert.ToUInt32(registerSet.ActualValue);
 
