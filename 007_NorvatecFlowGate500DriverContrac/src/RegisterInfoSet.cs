@@ -50,14 +50,13 @@ namespace Norvatec.FlowGate500.Driver.Contracts
 
         /// <summary>
         /// The value is stored in ValAct unless SpecialDatatypeFl500 names a special type. A null
-        /// SpecialDatatypeFl500 is not equal to the empty string, so it goes to the switch and
-        /// throws there.
+        /// SpecialDatatypeFl500 is treated like the empty string.
         /// </summary>
         public object ActualValue
         {
             get
             {
-                if (SpecialDatatypeFl500 == string.Empty)
+                if (string.IsNullOrEmpty(SpecialDatatypeFl500))
                 {
                     return ValAct;
                 }
@@ -84,7 +83,7 @@ namespace Norvatec.FlowGate500.Driver.Contracts
 
             set
             {
-                if (SpecialDatatypeFl500 == string.Empty)
+                if (string.IsNullOrEmpty(SpecialDatatypeFl500))
                 {   
                     ValAct = value;
                     return;
