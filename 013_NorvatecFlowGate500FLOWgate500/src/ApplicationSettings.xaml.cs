@@ -103,7 +103,7 @@ namespace Norvatec.FlowGate500.FLOWgate500
                 // exist never enables Save.
                 if (Directory.Exists(FolderText.Text))
                 {
-                    if ((string)AppSettingsService.AppSettings[Names.MeterExportRootPath].Value != FolderText.Text)
+                    if (AppSettingsService.AppSettings[Names.MeterExportRootPath].Value as string != FolderText.Text)
                     {
                         isSettingsChanged = true;
                     }
