@@ -419,11 +419,6 @@ namespace Norvatec.FlowGate500.Infrastructure.AppSettings
 
         public static void SaveCurrentUserSettings()
         {
-            if (File.Exists(FileName))
-            {
-                File.Delete(FileName);
-            }
-
             try
             {
                 using (AppSettingsDataTable table = new AppSettingsDataTable())
@@ -444,7 +439,16 @@ namespace Norvatec.FlowGate500.Infrastructure.AppSettings
                         Directory.CreateDirectory(dirname);
                     }
 
-                    table.WriteXml(FileName);
+                    string tempFileName = FileName + ".tmp";
+                    table.WriteXml(tempFileName);
+                    if (File.Exists(FileName))
+                    {
+                        File.Replace(tempFileName, FileName, null);
+                    }
+                    else
+                    {
+                        File.Move(tempFileName, FileName);
+                    }
                 }
 
                 RaiseEventUserSettingsSaved(EventArgs.Empty);
