@@ -106,6 +106,11 @@ namespace Norvatec.FlowGate500.Infrastructure.AppSettings
         public static bool StoreDeviceSettings()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
+            if (deviceInfos == null)
+            {
+                return false;
+            }
+
             TextWriter writer = new StreamWriter(settingsFile);
             HandleEncryptedData(EncryptionMode.Encrypt);
             serializer.Serialize(writer, deviceInfos);
