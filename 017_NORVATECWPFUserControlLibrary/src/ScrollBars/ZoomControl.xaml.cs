@@ -154,8 +154,10 @@ namespace NORVATEC.WPFUserControlLibrary.ScrollBars {
         /// Wenn der Split bewegt wird, aktualisieren und Event auslösen um neue Position mitzuteilen.
         /// </summary>
         private void DragDelta(object sender, DragDeltaEventArgs e) {
-            // A drag does not recompute the zoom values, so these are the ones stored by the last
-            // CalculateZoomPosition call.
+            // The zoom values are recomputed from the new splitter positions before the event is
+            // raised.
+            this.CalculateZoomPosition();
+
             ZoomArgs newEventArgs = new ZoomArgs {
                 RoutedEvent = DragZoomEvent,
                 RangeMax = this.Maximum,
@@ -439,9 +441,9 @@ namespace NORVATEC.WPFUserControlLibrary.ScrollBars {
 
                             // Each part gets SplitterMinSize plus its share as a star value, so
                             // the three values add up to total plus 30.
-                            innerGrid.RowDefinitions[1].Height = new GridLength(SplitterMinSize + start, GridUnitType.Star);
+                            innerGrid.RowDefinitions[1].Height = new GridLength(SplitterMinSize + (total - end), GridUnitType.Star);
                             innerGrid.RowDefinitions[2].Height = new GridLength(SplitterMinSize + (end - start), GridUnitType.Star);
-                            innerGrid.RowDefinitions[3].Height = new GridLength(SplitterMinSize + (total - end), GridUnitType.Star);
+                            innerGrid.RowDefinitions[3].Height = new GridLength(SplitterMinSize + start, GridUnitType.Star);
                         }
                     }
                 }
