@@ -2530,10 +2530,10 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
             this.AxisXSteps = 10;
             // The chart axis extends 20 % of the flow range beyond both limits, and the lower
             // bound is clamped at 0. Example: Qmin 10, Qmax 110 gives an extension of 20, axis
-            // 0..130. Convert.ToInt16 rounds, and throws an OverflowException above 32767.
+            // 0..130. Convert.ToInt32 rounds to the nearest whole number.
             float qChartExtension = (qmax - qmin) * 0.2F;
-            this.AxisXMinimum = Convert.ToInt16((qmin - qChartExtension > 0) ? qmin - qChartExtension : 0);
-            this.AxisXMaximum = Convert.ToInt16(qmax + qChartExtension);
+            this.AxisXMinimum = Convert.ToInt32((qmin - qChartExtension > 0) ? qmin - qChartExtension : 0);
+            this.AxisXMaximum = Convert.ToInt32(qmax + qChartExtension);
 
             // chart maximum and minim values
             this.VolumeFlowRateLimits = new System.Collections.ObjectModel.ObservableCollection<PointSerie>();
