@@ -28,7 +28,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
 
             if (isZero) // coefficient is 0.0
             {
-                result = String.Format("{0:0}", coefficient);
+                result = String.Format("{0:+0;-0;+0}", coefficient);
             }
             else if (isScientificNotationRequired)
             {
@@ -56,15 +56,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
 
         public static string FormatTerm(float coefficient, String variable)
         {
-            var result = FormatCoefficient(coefficient);
-            // A zero is written without a sign; it gets one here, or "+1.0000" and "0/Q" would
-            // read as 1.00000/Q.
-            if (!result.StartsWith("+") && !result.StartsWith("-"))
-            {
-                result = "+" + result;
-            }
-
-            result += variable;
+            var result = FormatCoefficient(coefficient) + variable;
             return result;
         }
     }

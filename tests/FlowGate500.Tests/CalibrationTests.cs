@@ -57,7 +57,7 @@ namespace FlowGate500.Tests
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             try
             {
-                Assert.Equal("0", PolynomialFormatter.FormatCoefficient(0F));
+                Assert.Equal("+0", PolynomialFormatter.FormatCoefficient(0F));
                 Assert.Equal("+1.5000", PolynomialFormatter.FormatCoefficient(1.5F));
                 Assert.Equal("-5.0E-5", PolynomialFormatter.FormatCoefficient(-0.00005F));
                 // Order Q², Q, constant, /Q, /Q²; a zero term must not run into the number before it.
