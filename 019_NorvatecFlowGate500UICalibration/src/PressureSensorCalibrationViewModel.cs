@@ -371,6 +371,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         public void RecordStart()
         {
             var calibrationPoint = new CalibrationPoint();
+            recordingCalibrationPoint = calibrationPoint;
             calibrationPoint.Measurement = CurrentMeasurement;
 
             CurrentMeasurement.Begin = DateTime.Now;
@@ -385,26 +386,35 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
             TimerCallback timerDelegate = AttachNewRecordToCurrentMeasurement;
             // System.Threading.Timer fires on a thread-pool thread, first at once (due time 0) and
             // then every 1000 ms. So the measurement gets a second record right after the one
-            // attached above. The callback does not read the meter passed as state.
-            RecordTimer = new Timer(timerDelegate, meter, 0, 1000);
+            // attached above. The measurement passed as state lets a late tick see that its run
+            // has ended.
+            RecordTimer = new Timer(timerDelegate, CurrentMeasurement, 0, 1000);
 
         }
 
         public void RecordStop()
         {
-            // Relies on the point added by RecordStart still being the last one in the collection.
-            var calibrationPoint = CalibrationPoints.Last();
+            // Uses the point added by RecordStart, wherever it now sits in the collection.
+            var calibrationPoint = recordingCalibrationPoint;
             RecordTimer.Dispose();
 
             // The point keeps a clone. Nulling CurrentMeasurement makes the getter create a fresh
             // one for the next recording run.
-            var newMeasurement = (IMeasurement) CurrentMeasurement.Clone();
-            CurrentMeasurement = null;
+            IMeasurement newMeasurement;
+            lock (measurementLock)
+            {
+                newMeasurement = (IMeasurement) CurrentMeasurement.Clone();
+                CurrentMeasurement = null;
+            }
+
+            // When the point was removed during the run, only the run itself is ended.
+            if (!CalibrationPoints.Contains(calibrationPoint))
+                return;
 
             calibrationPoint.Measurement = newMeasurement;
-            // Numbers the point by its position as the last item, since RecordStart gave it no
+            // Numbers the point by its position in the collection, since RecordStart gave it no
             // number.
-            calibrationPoint.PointNumber = CalibrationPoints.Count;
+            calibrationPoint.PointNumber = CalibrationPoints.IndexOf(calibrationPoint) + 1;
         }
 
         public bool RemoveAllRowsCanExecute(object o)
@@ -506,7 +516,13 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         /// </summary>
         private void AttachNewRecordToCurrentMeasurement(object state)
         {
-            CurrentMeasurement.AttachRecord(Convert.ToSingle(Pressure.Value));
+            lock (measurementLock)
+            {
+                if (!ReferenceEquals(state, currentMeasurement)) return;
+
+                CurrentMeasurement.AttachRecord(Convert.ToSingle(Pressure.Value));
+            }
+
             OnMeasurementUpdated();
         }
 
@@ -773,6 +789,8 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
 
         private readonly IMeter meter;
 
+        private readonly object measurementLock = new object();
+
         private readonly IEnumerable<string> readContinuousKeys;
 
         private readonly IEnumerable<string> readOnceKeys;
@@ -795,6 +813,8 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         private ObservableCollection<Point> correctionCurvePoints;
 
         private Measurement currentMeasurement;
+
+        private CalibrationPoint recordingCalibrationPoint;
 
         /// <summary>
         /// One instance is reused for the lifetime of the view model and handed to
