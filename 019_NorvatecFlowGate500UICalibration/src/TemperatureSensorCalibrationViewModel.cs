@@ -32,6 +32,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         private const string SeriesNameAsFound = "AsFound";
 
         private readonly DataProvider dataProvider;
+        private readonly object measurementLock = new object();
         private readonly IEnumerable<string> readContinuousKeys;
         private readonly IEnumerable<string> readOnceKeys;
 
@@ -41,6 +42,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         private int calibrationPointsSelectedIndex;
         private ObservableCollection<Point> correctionCurvePoints;
         private Measurement currentMeasurement;
+        private CalibrationPoint recordingCalibrationPoint;
         private int axisXMaximum;
         private int axisXMinimum;
         private int axisXSteps;
@@ -574,6 +576,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         {
             // Create Calibration Point
             var calibrationPoint = new CalibrationPoint();
+            recordingCalibrationPoint = calibrationPoint;
             calibrationPoint.Measurement = CurrentMeasurement;
 
             CurrentMeasurement.Begin = DateTime.Now;
@@ -588,7 +591,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
             // System.Threading.Timer callbacks run on a thread-pool thread, first at once and then
             // every 200 ms. Records are attached and MeasurementUpdated is raised on that thread,
             // not the UI thread.
-            RecordTimer = new Timer(callback, meter, 0, 200);
+            RecordTimer = new Timer(callback, CurrentMeasurement, 0, 200);
         }
 
         /// <summary>
@@ -605,19 +608,26 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
                 RecordTimer.Dispose();
             }
 
-            // This assumes the point being recorded is the last row. It throws
-            // InvalidOperationException if the list is empty.
-            CalibrationPoint calibrationPoint = CalibrationPoints.Last();
+            // Uses the point added by RecordStart, wherever it now sits in the collection.
+            CalibrationPoint calibrationPoint = recordingCalibrationPoint;
 
             // The clone gives the point a snapshot that no later timer tick can extend. Clearing
             // CurrentMeasurement makes the getter create a fresh one for the next recording.
-            IMeasurement newMeasurement = (IMeasurement)CurrentMeasurement.Clone();
+            IMeasurement newMeasurement;
+            lock (measurementLock)
+            {
+                newMeasurement = (IMeasurement)CurrentMeasurement.Clone();
 
-            CurrentMeasurement = null;
+                CurrentMeasurement = null;
+            }
+
+            // When the point was removed during the run, only the run itself is ended.
+            if (!CalibrationPoints.Contains(calibrationPoint))
+                return;
 
             calibrationPoint.Measurement = newMeasurement;
-            // Count after the earlier Add is the 1-based position of the last row.
-            calibrationPoint.PointNumber = CalibrationPoints.Count;
+            // The 1-based position of the point in the collection.
+            calibrationPoint.PointNumber = CalibrationPoints.IndexOf(calibrationPoint) + 1;
         }
 
         /// <summary>
@@ -736,10 +746,15 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
         {
             float sensorValue = GetActualTemperatureFromDevice();
 
-            if (CurrentMeasurement == null)
-                CurrentMeasurement = new Measurement();
+            lock (measurementLock)
+            {
+                if (!ReferenceEquals(state, currentMeasurement)) return;
 
-            CurrentMeasurement.AttachRecord(sensorValue);
+                if (CurrentMeasurement == null)
+                    CurrentMeasurement = new Measurement();
+
+                CurrentMeasurement.AttachRecord(sensorValue);
+            }
 
             OnMeasurementUpdated();
         }
