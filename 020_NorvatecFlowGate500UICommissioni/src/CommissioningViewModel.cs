@@ -20,9 +20,9 @@ namespace Norvatec.FlowGate500.UI.Commissioning.ViewModel
         {
             get
             {
-                // False when no data provider is set; otherwise the current meter's own flag
-                // decides.
-                return this.dataProvider != null && this.dataProvider.GetMeter().IsEVC;
+                // False when no data provider or no meter is available; otherwise the current
+                // meter's own flag decides.
+                return this.dataProvider != null && this.dataProvider.GetMeter() != null && this.dataProvider.GetMeter().IsEVC;
             }
         }
 
