@@ -97,6 +97,7 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels.EVC
         {
             // Rebinding refetches the algorithm value. Nothing is added to any list, so repeated
             // calls do not accumulate.
+            this.dataProvider.StartDataBinding(userStoryName);
             this.FillDataObjects();
         }
 
