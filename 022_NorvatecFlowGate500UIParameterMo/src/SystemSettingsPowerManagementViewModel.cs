@@ -249,6 +249,7 @@ namespace Norvatec.FlowGate500.UI.ParameterModification.ViewModels
                 this.isExternalPowerSupplyActive = value;
                 this.IsBatteryPowerSupplyActive = !value;
                 this.OnPropertyChanged("IsExternalPowerSupplyActive");
+                this.OnPropertyChanged("ResetButton1Label");
             }
         }
 
