@@ -551,6 +551,7 @@ namespace Norvatec.FlowGate500.UI.UserStory.FieldVerification
             this.OverlayDialog.Visibility = Visibility.Collapsed;
             break;
           default:
+            this.OverlayDialog.Visibility = Visibility.Collapsed;
             this.ViewModel.ClearAllMeasurements();
             break;
         }
@@ -611,6 +612,7 @@ namespace Norvatec.FlowGate500.UI.UserStory.FieldVerification
       private void StopRecord()
       {
         this.ViewModel.RecordStop();
+        this.ViewModel.MeasurementUpdated -= this.ViewModelOnMeasurementUpdated;
         // IsBusy is cleared only after the view model has stopped, which re-enables the other
         // commands.
         this.IsBusy = false;
