@@ -78,6 +78,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Base
             ViewModel.AllTextLabelsHidden = allTextLabelsHidden;
             ViewModel.AllInputTextHidden = allInputTextHidden;
             ViewModel.AllTexts = initTexts;
+            ViewModel.OnMessageScreenDialog -=  ViewModelOnMessageScreenDialog;
             ViewModel.OnMessageScreenDialog +=  ViewModelOnMessageScreenDialog;
             this.Visibility = Visibility.Visible;
             // Running queued work at Background priority lets input, rendering and the button
