@@ -373,16 +373,16 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Base
         #region Public Methods and Operators
 
         /// <summary>
-        /// The outer item runs on the UI thread. Visibility is set directly there, while the text,
-        /// value and IsProgressVisible resets queue again. So the control is hidden before its text
-        /// and value are cleared. Hidden keeps the control's layout space.
+        /// The outer item runs on the UI thread. Visibility, text and value are set directly there,
+        /// so setters queued after this call land after them, while the IsProgressVisible reset
+        /// queues again. Hidden keeps the control's layout space.
         /// </summary>
         public void Hide()
         {
             Dispatcher.BeginInvoke((Action)(() =>
                 {
-                    ProgressBarString = "";
-                    ProgressBarValue = 0;
+                    SetValue(ProgressBarStringProperty, "");
+                    SetValue(ProgressBarValueProperty, 0.0);
 
                     this.Visibility = Visibility.Hidden;
                     IsProgressVisible = Visibility.Hidden;
@@ -391,16 +391,15 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Base
 
         public void Show()
         {
-            // This is queued at Render priority, below the Normal priority used by Hide and by the
-            // setters. Waiting Normal-priority items run first, even ones queued after this call.
-            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render,
-                        (Action)(() =>
+            // This is queued at the same Normal priority used by Hide and by the setters, so
+            // items run in the order they were queued.
+            Dispatcher.BeginInvoke((Action)(() =>
                             {
                                 // This clears the text and value left from the previous run. The
-                                // resets go through the setters and queue again, so they land
-                                // after the visibility change.
-                                ProgressBarString = "";
-                                ProgressBarValue = 0;
+                                // resets are written directly, so setters queued after this call
+                                // land after them.
+                                SetValue(ProgressBarStringProperty, "");
+                                SetValue(ProgressBarValueProperty, 0.0);
 
                                 
 
