@@ -168,6 +168,13 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Base
         /// </summary>
         private void ValueDisplay_OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            ValueInfo oldValueInfo = e.OldValue as ValueInfo;
+
+            if (oldValueInfo != null)
+            {
+                oldValueInfo.PropertyChanged -= SourceValueInfo_PropertyChanged;
+            }
+
             ValueInfo valueInfo = ValueDisplay.DataContext as ValueInfo;
 
             if (valueInfo == null)
