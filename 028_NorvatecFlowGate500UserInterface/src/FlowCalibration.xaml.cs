@@ -140,7 +140,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
       // Keeps the diagnosis log scrolled to its newest row. The DataGrid's first visual child is
       // expected to be a Decorator wrapping the ScrollViewer; if the template differs, the casts
       // yield null and nothing scrolls.
-      if (CalibrationlogDatagrid.Items.Count > 0)
+      if (CalibrationlogDatagrid.Items.Count > 0 && e.Row.GetIndex() == CalibrationlogDatagrid.Items.Count - 1)
       {
         var border = VisualTreeHelper.GetChild(CalibrationlogDatagrid, 0) as Decorator;
         if (border != null)
