@@ -50,6 +50,11 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Calibration
                 {
                     List<string[]> clipboardData = ClipboardHelper.ParseClipboardData();
 
+                    if (DataGridCalibrationPoints.CurrentColumn == null)
+                    {
+                        return;
+                    }
+
                     var selectedColumn = DataGridCalibrationPoints.CurrentColumn.DisplayIndex;
                     // The row index comes from the generated row container of the current item, so
                     // it follows the displayed row order.
