@@ -296,7 +296,7 @@ namespace Norvatec.FlowGate500.UserInterface.Commissioning
         private bool CanExecuteNext(object obj)
         {
             // Next is disabled while the current tab has validation errors.
-            return !HasValidationErrors && this.GetNextAvailableTabIndex(Tabs.SelectedIndex) < Tabs.Items.Count;
+            return !HasValidationErrors && this.GetNextAvailableTabIndex(Tabs.SelectedIndex) >= 0;
         }
 
         /// <summary>
@@ -373,15 +373,8 @@ namespace Norvatec.FlowGate500.UserInterface.Commissioning
         /// </summary>
         private void Close()
         {
-            // Stop Data Binding
-            foreach (ChildViewBase c in UIHelper.FindChildren<ChildViewBase>(Tabs))
-            {
-                c.Stop();
-            }
-
             // With validation errors, only "close anyway" (result 0) and cancel are offered;
-            // writing is not possible. Child bindings were already stopped above, whichever button
-            // is chosen.
+            // writing is not possible. Child bindings are stopped only when the screen is left.
             if (this.ContainsUnwrittenChanges && this.ContainsWritableValues && this.HasValidationErrors)
             {
                 this.OverlayDialog.Visibility = Visibility.Visible;
@@ -390,6 +383,7 @@ namespace Norvatec.FlowGate500.UserInterface.Commissioning
                 {
                     this.OverlayDialog.Visibility = Visibility.Collapsed;
 
+                    this.StopChildDataBinding();
                     this.InvokeNavigateToHome(this, null);
                 }
 
@@ -404,11 +398,13 @@ namespace Norvatec.FlowGate500.UserInterface.Commissioning
                 {
                     this.OverlayDialog.Visibility = Visibility.Collapsed;
 
+                    this.StopChildDataBinding();
                     this.InvokeNavigateToHome(this, null);
                 }
                 else if (dialogResult == 1)
                 {
                     this.CommitChanges();
+                    this.StopChildDataBinding();
                     this.InvokeNavigateToHome(this, null);
                 }
                 
@@ -416,7 +412,20 @@ namespace Norvatec.FlowGate500.UserInterface.Commissioning
             }
 
             // Reached only when there is nothing writable left unwritten, so no prompt is shown.
+            this.StopChildDataBinding();
             this.InvokeNavigateToHome(this, null);
+        }
+
+        /// <summary>
+        ///     Stops the data binding of all child views of the tabs.
+        /// </summary>
+        private void StopChildDataBinding()
+        {
+            // Stop Data Binding
+            foreach (ChildViewBase c in UIHelper.FindChildren<ChildViewBase>(Tabs))
+            {
+                c.Stop();
+            }
         }
 
         /// <summary>
@@ -543,10 +552,10 @@ namespace Norvatec.FlowGate500.UserInterface.Commissioning
                 }
                 else
                 {
-                    // The tab being left is invalid, so the selection goes back to lastIndex. This
-                    // raises SelectionChanged again. lastIndex starts at -1 and is only set after
-                    // a valid leave.
-                    this.Tabs.SelectedIndex = this.lastIndex;
+                    // The tab being left is invalid, so the selection goes back to lastIndex, or to
+                    // the tab being left while lastIndex is still -1. This raises SelectionChanged
+                    // again. lastIndex starts at -1 and is only set after a valid leave.
+                    this.Tabs.SelectedIndex = this.lastIndex >= 0 ? this.lastIndex : this.Tabs.Items.IndexOf(e.RemovedItems[0]);
                 }
             }
 
