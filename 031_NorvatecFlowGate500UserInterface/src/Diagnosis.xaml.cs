@@ -467,6 +467,11 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Diagnosis
         /// <param name="e">RunWorkerCompletedEventArgs should be set to indicate result.</param>
         private void DataGathererRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                this.IsCanceledByUser = true;
+            }
+
             this.CompleteDiagnosis();
         }
 
