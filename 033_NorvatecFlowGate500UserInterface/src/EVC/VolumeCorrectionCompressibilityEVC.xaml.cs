@@ -185,7 +185,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange.EVC
 
             // When DensitySource is hidden, both density inputs stay collapsed; they were already
             // reverted by the caller.
-            if (DensitySource.Visibility == Visibility.Visible)
+            if (DensitySource.Visibility == Visibility.Visible && ViewModel.DensitySource.Value != null)
             {
                 DensitySourceTypes type = (DensitySourceTypes)int.Parse(ViewModel.DensitySource.Value.ToString());
                 // Relative and absolute density exclude each other: the shown one is kept and the
