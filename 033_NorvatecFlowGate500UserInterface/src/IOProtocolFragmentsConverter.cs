@@ -16,12 +16,11 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
         {
             // A null value throws here, before the emptiness check below is reached.
             string protocolString = value.ToString();
-            // For strings shorter than two characters only the fallback return value becomes
-            // "8N1"; the substring below still reads the short string, fails, and the catch
-            // returns "8N1".
+            // For strings shorter than two characters both the string read below and the
+            // fallback return value become "8N1".
             if (protocolString.Length < 2)
             {
-                value = "8N1";
+                value = protocolString = "8N1";
             }
             if (String.IsNullOrEmpty(protocolString))
             {
