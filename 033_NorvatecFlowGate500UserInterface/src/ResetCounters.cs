@@ -42,6 +42,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
             // Local counters are written and their updates resumed before the nested EVC view
             // commits its own.
             this.ViewModel.CounterVm.EnablePeriodUpdates();
+            this.ViewModel.CounterReverse.EnablePeriodUpdates();
             this.ResetCountersEVC.CommitChanges();
         }
 
