@@ -54,7 +54,7 @@ namespace Norvatec.FlowGate500.UserInterface.ViewModel.Contracts
                 {
                     if (readContinuously)
                     {
-                        if (createFifoData)
+                        if (createFifoData && UserSession.ConnectedMeter.Values.Contains(regKey))
                         {
                             // A zero or omitted span falls back to the 60-minute default.
                             if (fifoDataTimeSpan.Equals(TimeSpan.Zero))
