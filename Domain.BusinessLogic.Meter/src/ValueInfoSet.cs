@@ -42,7 +42,7 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
             // handler.
             this.meterStatus = meterStatus;  
   
-            ((INotifyPropertyChanged)this.meterStatus).PropertyChanged += this.MeterStatusOnPropertyChanged;
+            this.meterStatus.PropertyChanged += this.MeterStatusOnPropertyChanged;
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.I18n
             string retval = null;
             // All matches are scanned and the last one wins; null means no row fits. The EVC flag
             // matches the "True"/"False" text, and the region matches plain integer digits.
-            foreach ( DataRow row in ( (DataTable) data ).AsEnumerable().Where( row => row[data.ColumnNameEVC].ToString() == isEvc.ToString()
+            foreach ( DataRow row in data.AsEnumerable().Where( row => row[data.ColumnNameEVC].ToString() == isEvc.ToString()
                 && row[data.ColumnNameRegisterKey].ToString() == regKey
                 && row[data.ColumnNameLCDRegion].ToString() == lcdRegion.ToString( "0" ) ) )
             {
@@ -26,7 +26,7 @@ namespace Norvatec.FlowGate500.Domain.Frontend.I18n
         {
             string retval = null;
             // Same match rules as GetAbbreviation: the last matching row wins and null means none.
-            foreach ( DataRow row in ( (DataTable) data ).AsEnumerable().Where( row => row[data.ColumnNameEVC].ToString() == isEvc.ToString()
+            foreach ( DataRow row in data.AsEnumerable().Where( row => row[data.ColumnNameEVC].ToString() == isEvc.ToString()
                 && row[data.ColumnNameRegisterKey].ToString() == regKey
                 && row[data.ColumnNameLCDRegion].ToString() == lcdRegion.ToString( "0" ) ) )
             {

@@ -94,7 +94,7 @@ namespace Norvatec.FlowGate500.Domain.Math
             {
                 case 5: // 5-degree polynomial of the form y = ax^2 + bx + c + d/x + e/x^2
                     afunc[0] = 0.0f;
-                    afunc[1] = (float)(x * x);
+                    afunc[1] = x * x;
                     afunc[2] = x;
                     afunc[3] = 1.0f;
                     afunc[4] = (float)1.0f / x;
@@ -103,7 +103,7 @@ namespace Norvatec.FlowGate500.Domain.Math
 
                 case 4: // 4-degree polynomial of the form y = ax^2 + bx + c + d/x
                     afunc[0] = 0.0f;
-                    afunc[1] = (float)(x * x);
+                    afunc[1] = x * x;
                     afunc[2] = x;
                     afunc[3] = 1.0f;
                     afunc[4] = (float)1.0f / x;
@@ -111,7 +111,7 @@ namespace Norvatec.FlowGate500.Domain.Math
 
                 case 3: // 3-degree polynomial of the form y = ax^2 + bx + c
                     afunc[0] = 0.0f;
-                    afunc[1] = (float)(x * x);
+                    afunc[1] = x * x;
                     afunc[2] = x;
                     afunc[3] = 1.0f;
                     break;
@@ -318,9 +318,9 @@ namespace Norvatec.FlowGate500.Domain.Math
 
             for (i = 1; i <= ndat; i++)
             {
-                FlowNormalPoly((float)x[i], afunc, ma);
+                FlowNormalPoly(x[i], afunc, ma);
 
-                ym = (float)(y[i]);
+                ym = y[i];
                 // Subtracting the fixed terms' contributions leaves only the flagged terms to be
                 // fitted.
                 if (mfit < ma)
@@ -370,14 +370,14 @@ namespace Norvatec.FlowGate500.Domain.Math
             chisq = 0.0f;
             for (i = 1; i <= ndat; i++)
             {
-                FlowNormalPoly((float)x[i], afunc, ma);
+                FlowNormalPoly(x[i], afunc, ma);
                 sum = 0.0f;
 
                 for (j = 1; j <= ma; j++)
                     sum += a[j] * afunc[j];
 
 
-                chisq += (float)(((float)y[i] - (float)sum / sig[i]) * ((float)y[i] - (float)sum / sig[i]));
+                chisq += (float)((y[i] - (float)sum / sig[i]) * (y[i] - (float)sum / sig[i]));
                 covsrt(covar, ma, ia, mfit);
             }
         }

@@ -152,9 +152,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         /// <returns>The next action.</returns>
         public MeterAction DownloadParametersAction()
         {
-            // The cast requires the driver to return a List<object[]>. Any other IList
-            // implementation would throw InvalidCastException here.
-            IList<object[]> parameterList = (List<object[]>)this.deviceDriver.GetPackedParameterListToDownload();
+            IList<object[]> parameterList = this.deviceDriver.GetPackedParameterListToDownload();
 
             // A return value of 0 from DownloadRegisterCollection means success. Any other value,
             // or a null list, sends the cycle back to Idle.
@@ -184,7 +182,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
         {
             // Rebuilding the table resets the index to 0, so an index from an older, longer table
             // can never point past the end of the new one.
-            this.continuousReadList = (List<object[]>)this.deviceDriver.GetContinuousAndStandardReadTable();
+            this.continuousReadList = this.deviceDriver.GetContinuousAndStandardReadTable();
             this.continuousReadIndex = 0;
             return MeterAction.ContinuouslyRead;
         }
@@ -729,7 +727,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
             // The cast assumes ExecuteAction has already run DownloadArchive and stored an object
             // array whose first element is the archive. Here ReturnedData is not null-checked,
             // unlike GetMeterArchiveInfo.
-            return (Archive)((object[])this.execStatus.ReturnedData)[0];
+            return (Archive)this.execStatus.ReturnedData[0];
         }
 
         /// <summary>
@@ -744,9 +742,9 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
             this.Action = MeterAction.ExecuteCommand;
             // Returns null when the command produced no data, for example when it has not run yet.
-            if ((object[])this.execStatus.ReturnedData != null)
+            if (this.execStatus.ReturnedData != null)
             {
-                return (ArchiveInfo)((object[])this.execStatus.ReturnedData)[0];
+                return (ArchiveInfo)this.execStatus.ReturnedData[0];
             }
 
             return null;
@@ -764,7 +762,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
             this.execParameters = new object[] { Convert.ToString(signalNumber) };
 
             this.Action = MeterAction.ExecuteCommand;
-            return (PathSignal)((object[])this.execStatus.ReturnedData)[0];
+            return (PathSignal)this.execStatus.ReturnedData[0];
         }
 
         /// <summary>
@@ -781,9 +779,9 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
 
             this.Action = MeterAction.ExecuteCommand;
 
-            if ((object[])this.execStatus.ReturnedData != null)
+            if (this.execStatus.ReturnedData != null)
             {
-                return (Archive)((object[])this.execStatus.ReturnedData)[0];
+                return (Archive)this.execStatus.ReturnedData[0];
             }
 
             return null;

@@ -107,7 +107,7 @@ namespace Norvatec.FlowGate500.Driver.Contracts
                             }
                             else
                             {
-                                ValRegisterByteRawBuffer[ValRegisterByteRawBuffer.Length - i - 1] = (byte)0;
+                                ValRegisterByteRawBuffer[ValRegisterByteRawBuffer.Length - i - 1] = 0;
                             }
                         }
 

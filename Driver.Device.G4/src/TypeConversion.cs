@@ -376,7 +376,7 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
                         buf = new byte[2];
                         // Byte.Parse ignores iFrmPro and uses the current culture.
                         buf[0] = Byte.Parse((string)value);
-                        buf[1] = (byte)0 ;
+                        buf[1] = 0 ;
                         break;
                     case TypeCode.UInt16:
                         buf = BitConverter.GetBytes(UInt16.Parse((string)value, iFrmPro));

@@ -1633,7 +1633,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
                 if (!b_IsUnitSystemMetric)
                 {
                     // convert only if needed and we remain with m³/h
-                    this.unitConverter.ConvertValueByUnit((object)actCalibPoint, "ft³/h", out object convertedValue, "m³/h", false);
+                    this.unitConverter.ConvertValueByUnit(actCalibPoint, "ft³/h", out object convertedValue, "m³/h", false);
                     if (convertedValue != null)
                     {
                         actCalibPoint = Convert.ToSingle(convertedValue);
@@ -1707,7 +1707,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
                 if (!b_IsUnitSystemMetric)
                 {
                     // convert only if needed and we remain with m³/h
-                    this.unitConverter.ConvertValueByUnit((object)actCalibPoint, "ft³/h", out object convertedValue, "m³/h", false);
+                    this.unitConverter.ConvertValueByUnit(actCalibPoint, "ft³/h", out object convertedValue, "m³/h", false);
                     if (convertedValue != null)
                     {
                         actCalibPoint = Convert.ToSingle(convertedValue);
@@ -2889,7 +2889,7 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
                     if (!b_IsUnitSystemMetric)
                     {
                         // convert only if needed and we remain with m³/h
-                        this.unitConverter.ConvertValueByUnit((object)u_virt, "ft³/h", out object convertedValue, "m³/h", false);
+                        this.unitConverter.ConvertValueByUnit(u_virt, "ft³/h", out object convertedValue, "m³/h", false);
                         if (convertedValue != null)
                         {
                             u_virt = Convert.ToSingle(convertedValue);

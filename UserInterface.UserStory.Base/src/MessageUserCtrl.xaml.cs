@@ -29,7 +29,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Base
         {
             if (!CheckAccess())
             {
-                return (int)Dispatcher.Invoke(new Func<int>(() => ShowMessageScreen(message, type, buttonA, buttonB, buttonC, buttonD, parameter)));
+                return Dispatcher.Invoke(new Func<int>(() => ShowMessageScreen(message, type, buttonA, buttonB, buttonC, buttonD, parameter)));
             }
 
             MessageText.Text = message;

@@ -115,7 +115,7 @@ namespace FlowGate500.Tests
             G4Driver writer = LoadDriver(file);
             foreach (var value in values)
             {
-                object written = value.Value is char ? (object)(int)(char)value.Value : value.Value;
+                object written = value.Value is char ? (int)(char)value.Value : value.Value;
                 Assert.Equal(0, writer.SetDeviceValue(link, value.Key, written).TransitionError);
             }
 

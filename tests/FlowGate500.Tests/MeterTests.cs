@@ -142,7 +142,7 @@ namespace FlowGate500.Tests
             var lost = new ManualResetEventSlim();
             var changed = new List<string>();
             meter.ConnectionError += (sender, e) => lost.Set();
-            ((INotifyPropertyChanged)meter.Status).PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            meter.Status.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             second.StopMeter();
             Assert.True(lost.Wait(TimeSpan.FromSeconds(30)));
             Assert.False(meter.IsConnected);
