@@ -19,8 +19,8 @@ namespace MeterSimulator
     /// </summary>
     internal sealed class Meter
     {
-        private const byte ReadFunction = 0x03;
-        private const byte WriteFunction = 0x10;
+        internal const byte ReadFunction = 0x03;
+        internal const byte WriteFunction = 0x10;
 
         /// <summary>Password register per user id 1..6 (design: Users enum values).</summary>
         private static readonly string[] PasswordRegisters =

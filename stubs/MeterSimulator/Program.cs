@@ -79,9 +79,9 @@ namespace MeterSimulator
         {
             if (frame.Count < 2)
                 return false;
-            if (frame[1] == 0x03)
+            if (frame[1] == Meter.ReadFunction)
                 return frame.Count >= 8;
-            if (frame[1] == 0x10)
+            if (frame[1] == Meter.WriteFunction)
                 return frame.Count >= 7 && frame.Count >= 9 + frame[6];
             return false;
         }
