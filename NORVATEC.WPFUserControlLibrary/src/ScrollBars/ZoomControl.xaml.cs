@@ -154,8 +154,10 @@ namespace NORVATEC.WPFUserControlLibrary.ScrollBars {
         /// Wenn der Split bewegt wird, aktualisieren und Event auslösen um neue Position mitzuteilen.
         /// </summary>
         private void DragDelta(object sender, DragDeltaEventArgs e) {
-            // The zoom values are recomputed from the new splitter positions before the event is
-            // raised.
+            // The splitter has just changed the sizes, which leaves the grid unmeasured; a layout
+            // pass gives the parts their new sizes, from which the zoom values are recomputed
+            // before the event is raised.
+            this.UpdateLayout();
             this.CalculateZoomPosition();
 
             ZoomArgs newEventArgs = new ZoomArgs {
