@@ -141,7 +141,7 @@ namespace Norvatec.FlowGate500.Domain.MeterAccess
                         break;
 
                     case MeterAction.CloseConnection:
-                        action = meterAdapter.CloseConnectionAction();
+                        CompleteAction(MeterAction.CloseConnection, meterAdapter.CloseConnectionAction());
                         // Clears the flag before raising OnErrorIdle, so the close-and-notify
                         // happens once per shutdown request.
                         if (OverflowErrorThresholdShutdown)
