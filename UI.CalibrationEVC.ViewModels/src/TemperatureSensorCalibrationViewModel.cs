@@ -750,9 +750,6 @@ namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
             {
                 if (!ReferenceEquals(state, currentMeasurement)) return;
 
-                if (CurrentMeasurement == null)
-                    CurrentMeasurement = new Measurement();
-
                 CurrentMeasurement.AttachRecord(sensorValue);
             }
 
