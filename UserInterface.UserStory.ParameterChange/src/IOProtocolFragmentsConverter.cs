@@ -14,17 +14,13 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.ParameterChange
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // A null value throws here, before the emptiness check below is reached.
+            // A null value throws here.
             string protocolString = value.ToString();
-            // For strings shorter than two characters both the string read below and the
-            // fallback return value become "8N1".
+            // For strings shorter than two characters, empty ones included, both the string read
+            // below and the fallback return value become "8N1".
             if (protocolString.Length < 2)
             {
                 value = protocolString = "8N1";
-            }
-            if (String.IsNullOrEmpty(protocolString))
-            {
-                throw new NotSupportedException("ProtocolFragmentsConverter value must not be empty.");
             }
 
             // Any failure, including an unknown or null parameter or a string too short for the
