@@ -647,7 +647,7 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
                             }
                         }
                         // True here only means the zip worker was started; the table files are
-                        // created beside the archive and removed after zipping finishes.
+                        // created beside the archive and removed once it has been saved.
                         rValue = ZipFiles(fileName, fileNames, true);
                         return rValue;
                     }
@@ -1197,6 +1197,7 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
                     // archive and is only traced.
                     zip.Comment = string.Format("This zip archive was created by the FLOWgate500 '{0}'", Dns.GetHostName());
                     zip.Save(ZipOutputArchivName);
+                    e.Result = true;
                 }
             }
             catch (Exception ex)
@@ -1213,9 +1214,8 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
         private static void ZipFilesRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Deletes the dictionary values, which are the files actually written to disk, not the
-            // keys. Runs even when the zip step failed, because ZipFilesDoWork swallows its
-            // exceptions and the completed event still fires.
-            if (ZipFileRemoveAllSources)
+            // keys, and only once the archive has been saved, so a failed zip keeps its sources.
+            if (ZipFileRemoveAllSources && e.Result != null)
             {
                 if (ZipFileNameDictionary.Keys.Count > 0)
                 {

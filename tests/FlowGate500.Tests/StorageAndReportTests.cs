@@ -75,6 +75,13 @@ namespace FlowGate500.Tests
                 Assert.Equal("Key;Value", reader.ReadLine());
                 Assert.Equal("REG_A;42", reader.ReadLine());
             }
+
+            // An archive that cannot be saved, here because a folder holds its name, keeps the sources.
+            Directory.CreateDirectory(Path.Combine(root, "Taken.zip"));
+            FileStorageService.FileNameDialog = (folder, proposal, extensions) => Path.Combine(root, "Taken.zip");
+            Assert.True(FileStorageService.StoreDataSetByExtension(1234, "Diagnostic", true, NewDataSet(), instructions));
+            Thread.Sleep(1000);
+            Assert.True(File.Exists(source));
         }
 
         [Fact]
