@@ -682,6 +682,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
                     {
                         // Beim initialisieren der Unit gab es einen Fehler, Datei schreiben fehlgeschlagen
                         ShowUploadResultMessageScreen(false, false);
+                        MeterViewModel.ExecuteMeterCommand(DeviceCommand.ChangeToOperationMode);
 
                         // Both upload failure paths still pass through the finally block, so
                         // OnEndOfLocalProcess fires and the busy and progress flags are cleared.
@@ -802,6 +803,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
                         // matched), nothing is written and no result message is shown. The finally
                         // block still raises OnEndOfLocalProcess, so IsBusy is reset, but
                         // cartridgeDataNew is left as it was.
+                        MeterViewModel.ExecuteMeterCommand(DeviceCommand.ChangeToOperationMode);
                         return;
                     }
 
@@ -863,8 +865,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
                 cartridgeDataNew.FirmwareCRC = Convert.ToInt32(
                     MeterViewModel.MeterValues[RegKey.REG_FIRMWARE_CRC].Value);
 
-                // Config mode is left only after the new cartridge's identification and CRCs have
-                // been read for the report.
+                // On success, config mode is left only after the new cartridge's identification and
+                // CRCs have been read for the report.
                 MeterViewModel.ExecuteMeterCommand(DeviceCommand.ChangeToOperationMode);
 
                 cartridgeDataNew.IsValid = true;
@@ -872,6 +874,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.CarExchange
             catch (Exception e)
             {
                 Tracer.Trace(Category.Exception, "CartridgeExchange", "UpLoadRegisters", "Fehler beim Upload:" + e.Message);
+                MeterViewModel.ExecuteMeterCommand(DeviceCommand.ChangeToOperationMode);
             }
             finally
             {
