@@ -280,10 +280,10 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             MeterViewModel.MeterOnChanged += MeterEventHandlerDownloadAll;
             
             // The maximum is the sum of the three entry counts, matching the combined position the
-            // download-all handler reports.
-            ProgressBar.ProgressBarMaximum = archiveInfos[ArchiveType.DailyArchive].EntryCount +
-                                             archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryCount +
-                                             archiveInfos[ArchiveType.MonthlyArchive].EntryCount;
+            // download-all handler reports; an archive without info adds 0, as there.
+            ProgressBar.ProgressBarMaximum = (archiveInfos[ArchiveType.DailyArchive] == null ? 0 : archiveInfos[ArchiveType.DailyArchive].EntryCount) +
+                                             (archiveInfos[ArchiveType.MeasurementPeriodArchive] == null ? 0 : archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryCount) +
+                                             (archiveInfos[ArchiveType.MonthlyArchive] == null ? 0 : archiveInfos[ArchiveType.MonthlyArchive].EntryCount);
             ProgressBar.Show ();
 
             var thread = new Thread ( DownloadAllArchives )
@@ -481,17 +481,17 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
 			    this.CanUpdateLogBook = true;
 			}
                         IsBusy = false;
-                        // On an error the counters go back to zero, so a later Done or ExecuteDeviceCommand event
-                        // cannot finish the run with offsets carried over from this one.
-                        logbooksDownloaded = 0;
+                        // The failed archive counts as one of the three, so the run still finishes
+                        // when the others are done.
+                        logbooksDownloaded++;
                         previousEntriesDownloaded = 0;
                         entriesDownloaded = 0;
                     }
                     break;
                 case EventActions.ExecuteDeviceCommand:
                     // The download-all run is finished only after the three archives (measurement
-                    // period, daily, monthly) have each reported Ok, so the handler unsubscribes
-                    // and hides the progress screen only at a count of three or more.
+                    // period, daily, monthly) have each reported Done or Error, so the handler
+                    // unsubscribes and hides the progress screen only at a count of three or more.
                     if (CanUpdateLogBook && logbooksDownloaded >= 3)
             {
                         MeterViewModel.MeterOnChanged -= MeterEventHandlerDownloadAll;

@@ -472,11 +472,10 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             MeterViewModel.MeterOnChanged -= MeterEventHandlerDownloadAll;
             MeterViewModel.MeterOnChanged += MeterEventHandlerDownloadAll;
 
-            // Assumes archiveInfos and all three entries are non-null. A missing entry here
-            // throws, while the progress handler treats null as zero entries.
-            ProgressBar.ProgressBarMaximum = archiveInfos[(int)ArchiveType.EventLogbook].EntryCount
-                                             + archiveInfos[(int)ArchiveType.ParameterLogbook].EntryCount
-                                             + archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryCount;
+            // A logbook without info counts as zero entries, as in the progress handler.
+            ProgressBar.ProgressBarMaximum = (archiveInfos[(int)ArchiveType.EventLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.EventLogbook].EntryCount)
+                                             + (archiveInfos[(int)ArchiveType.ParameterLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.ParameterLogbook].EntryCount)
+                                             + (archiveInfos[(int)ArchiveType.MetrologyLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryCount);
             ProgressBar.Show();
 
             // Cancel relies on downloadCanceled and CancelArchiveDownload to stop this thread.
@@ -721,22 +720,22 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                     Tracer.Trace(Tracer.Domain.None, ToString(), "MeterEventHandler.EventActionResults.Error", e.ToString());
                     if (!downloadCanceled)
                     {
-                        // An error still arms completion, but the counters are reset. The run then
-                        // only completes if three further Done events arrive.
+                        // An error still arms completion, and the failed logbook counts as one of
+                        // the three, so the run completes when the others are done.
                         CanUpdateLogBook = true;
                     }
                    
                     IsBusy = false;
 
-                    logbooksDownloaded = 0;
+                    logbooksDownloaded++;
                     previousEntriesDownloaded = 0;
                     entriesDownloaded = 0;
                 }
             }
             else if (e.EventAction == EventActions.ExecuteDeviceCommand)
             {
-                // Completes only after three Done events. The counter resets on error or cancel,
-                // so a partial run leaves the handler subscribed until the next Download All.
+                // Completes only after three Done or Error events. The counter resets on cancel,
+                // so a cancelled run leaves the handler subscribed until the next Download All.
                 if (CanUpdateLogBook && (logbooksDownloaded >= 3))
                 {
                     MeterViewModel.MeterOnChanged -= MeterEventHandlerDownloadAll;
