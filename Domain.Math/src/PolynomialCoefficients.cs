@@ -225,15 +225,15 @@ namespace Norvatec.FlowGate500.Domain.Math
                 indxc[i] = icol;
 
 
-                // The error code is recorded only when ShowErrorMessages is true. The division
-                // below still runs and produces infinity or NaN.
+                // The error code is always recorded, the trace only when ShowErrorMessages is
+                // true. The division below still runs and produces infinity or NaN.
                 if (a[icol][icol] == 0.0)
                 {
                     if (m_sMessage)
                     {
                         Tracer.Trace(100001, "PolynomCoefficients", "gaussj2", "Singular Matrix");
-                        m_iError = 1;
                     }
+                    m_iError = 1;
                 }
 
                 pivinv = 1.0f / a[icol][icol];
@@ -299,13 +299,13 @@ namespace Norvatec.FlowGate500.Domain.Math
                 if (ia[j] != 0) mfit++;
             if (mfit == 0)
             {
-                // As in gaussj2, code 2 is set only when messages are enabled, and the fit still
-                // continues.
+                // As in gaussj2, code 2 is always set, the trace only when messages are enabled,
+                // and the fit still continues.
                 if (m_sMessage)
                 {
                     Tracer.Trace(100002, "PolynomCoefficients", "lfit", "No parameters to be fitted");
-                    m_iError = 2;
                 }
+                m_iError = 2;
             }
 
             for (j = 1; j <= mfit; j++)

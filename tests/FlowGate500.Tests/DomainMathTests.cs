@@ -31,12 +31,11 @@ namespace FlowGate500.Tests
         public void Calculate_ErrorPaths()
         {
             var (x, y) = Quadratic(6);
-            var fit = new PolynomialCoefficients { ShowErrorMessages = true };
-            // No term flagged for fitting.
-            Assert.Equal(2, fit.Calculate(x, y, 6, new float[] { 0, 0, 0, 0 }, 3, 1f, 0f));
-            // A calculation mode other than 0 computes no basis, the result is not a number.
+            // The codes come back also with ShowErrorMessages off, its default. No term flagged for fitting:
+            Assert.Equal(2, new PolynomialCoefficients().Calculate(x, y, 6, new float[] { 0, 0, 0, 0 }, 3, 1f, 0f));
+            // A calculation mode other than 0 computes no basis, the matrix is singular and the result not a number.
             float[] coeff = { 0, 1, 1 };
-            new PolynomialCoefficients().Calculate(x, y, 6, coeff, 2, 1f, 0f, 1);
+            Assert.Equal(1, new PolynomialCoefficients().Calculate(x, y, 6, coeff, 2, 1f, 0f, 1));
             Assert.True(float.IsNaN(coeff[1]));
             // Too many points or terms for the fixed tables.
             var (bx, by) = Quadratic(110);
