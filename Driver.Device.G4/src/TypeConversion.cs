@@ -58,11 +58,10 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
 
             if( msbIsFirstInBytes )
             {
-                // The whole buffer is reversed, not just the value's bytes, so with an offset the
-                // value is read from the mirrored position: the bytes that started at offset end
-                // up at nB.Length - offset - size. The offset only lines up when it is 0 or the
-                // buffer holds exactly the value.
-                nB = nB.Reverse().ToArray(); //invert
+                // Only the value's own bytes, from offset on, are reversed and then read from 0.
+                int size = type == TypeCode.Byte ? 1 : 2 * ConverToModbusRegCount( objDest.GetType() );
+                nB = nB.Skip( offset ).Take( size ).Reverse().ToArray(); //invert
+                offset = 0;
             }
 
             switch( type )
@@ -187,10 +186,8 @@ namespace Norvatec.FlowGate500.Driver.Device.G4
                         break;
                     case TypeCode.Int64:
                         byte[] b64 = new byte[8];
-                        // Only 4 of the 8 bytes are copied, so the upper half of the Int64 is
-                        // always zero and the result is the unsigned 32-bit value at valStartIdx.
-                        // Example: bytes FF FF FF FF give 4294967295, not -1.
-                        Array.Copy(valBuf, valStartIdx, b64, 0, 4);
+                        // All 8 bytes of the Int64 are copied. Example: bytes FF x 8 give -1.
+                        Array.Copy(valBuf, valStartIdx, b64, 0, 8);
                         retVal = BitConverter.ToInt64(b64, 0);
                         break;
                     case TypeCode.Single:

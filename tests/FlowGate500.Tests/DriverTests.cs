@@ -137,6 +137,16 @@ namespace FlowGate500.Tests
         }
 
         [Fact]
+        public void TypeConversion_ReadsTheWholeValueWhereItStarts()
+        {
+            Assert.Equal(-1L, TypeConversion.ConvertBytesToObject(typeof(long), Enumerable.Repeat((byte)0xFF, 8).ToArray(), 0));
+            // Most significant byte first, in a buffer longer than the value.
+            object value = (short)0;
+            TypeConversion.BytesToObject(ref value, new byte[] { 0x12, 0x34, 0xAA, 0xBB }, 0);
+            Assert.Equal((short)0x1234, value);
+        }
+
+        [Fact]
         public void Packing_BlocksHoldAtMost125WordsOfConsecutiveRegisters()
         {
             G4Driver driver = LoadDriver();
