@@ -37,8 +37,7 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
         /// </summary>
         public ValueInfoSet(IMeterStatus meterStatus)
         {
-            // The meter status must implement INotifyPropertyChanged, or this cast throws. The
-            // subscription lets the status reference this instance for as long as it holds the
+            // The subscription lets the status reference this instance until Dispose removes the
             // handler.
             this.meterStatus = meterStatus;  
   
@@ -353,7 +352,8 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
         public void Dispose()
         {
             // Assigning through the setters raises PropertyChanged for Value and Unit when they
-            // change, so listeners see these cleared.
+            // change, so listeners see these cleared. The meter status lets go of this instance.
+            this.meterStatus.PropertyChanged -= this.MeterStatusOnPropertyChanged;
             this.FifoData = null;
             this.Value = null;
             this.Unit = null;

@@ -243,6 +243,12 @@ namespace FlowGate500.Tests
             Assert.True(value.IsWritable);
             value.IsWriteAuthorized = false;
             Assert.False(value.IsWritable);
+
+            // A disposed value no longer follows the meter status.
+            value.Dispose();
+            changed.Clear();
+            status.Mode = MeterMode.Normal;
+            Assert.Empty(changed);
         }
 
         [Fact]
