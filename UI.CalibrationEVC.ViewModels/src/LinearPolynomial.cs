@@ -1,7 +1,7 @@
 namespace Norvatec.FlowGate500.UI.CalibrationEVC.ViewModels
 {
     // Linear polynomial
-    public class LinearPolynomial : Polynomial5Terms
+    public class LinearPolynomial : Polynomial5Terms, IPolynomial
     {
         public LinearPolynomial(float offset, float factor) : base(0, 0, offset, factor, 0)
         {

@@ -81,6 +81,8 @@ namespace FlowGate500.Tests
             var inDevice = new LinearPolynomial(1, 2);
             var correction = new LinearPolynomial(4, 3);
             Assert.Equal(3 * 2.0 + 4, correction.F(2), 6);
+            // Also as an IPolynomial, where the line gives its offset at 0.
+            Assert.Equal(4.0, ((IPolynomial)correction).F(0), 6);
             correction.Recalibrate(inDevice);
             Assert.Equal(6F, correction.Factor);
             Assert.Equal(7F, correction.Offset);
