@@ -347,10 +347,9 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
                 DirectoryInfo info = new DirectoryInfo(defaultPath);
                 if (!info.Exists)
                 {
-                    // Adjusts rights on the parent of the common application data folder (the
-                    // argument is treated as a file path) and creates the export folder only if
-                    // that folder exists.
-                    if (CheckAndModifyPathSecurity(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData)))
+                    // Checks the common application data folder, the parent of the export folder,
+                    // and creates the export folder only if that folder exists and is writable.
+                    if (CheckAndModifyPathSecurity(defaultPath))
                     {
                         // Try to create
                         info.Create();
@@ -688,31 +687,11 @@ namespace Norvatec.FlowGate500.Infrastructure.StorageService
  	        try   
 	        {	
                 file = new FileInfo(sPath);
-                // The parent directory of the given path is the one checked and changed, not the
-                // path itself.
+                // The parent directory of the given path is the one checked, not the path itself.
+                // Its access list and attributes are left as they are.
                 directory = new DirectoryInfo(file.DirectoryName);
 	        }
 	        catch	{}
-
-            try
-            {
-                if (directory != null)
-                {
-                    if (directory.Exists)
-                    {
-                        DirectorySecurity Security = directory.GetAccessControl(AccessControlSections.Owner);
-
-                        // Grants the current user full control; any failure, e.g. missing rights
-                        // to change the ACL, is silently ignored.
-                        Security.AddAccessRule(new FileSystemAccessRule(sLogin, FileSystemRights.FullControl, AccessControlType.Allow));
-
-                        directory.SetAccessControl(Security);
-                        // Replacing all attributes with Archive also clears ReadOnly and Hidden.
-                        directory.Attributes = FileAttributes.Archive;                 
-                    }
-                }
-            }
-            catch	{}
             try
             {
                 if (file != null)
