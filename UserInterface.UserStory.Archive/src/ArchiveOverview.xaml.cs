@@ -280,10 +280,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             MeterViewModel.MeterOnChanged += MeterEventHandlerDownloadAll;
             
             // The maximum is the sum of the three entry counts, matching the combined position the
-            // download-all handler reports; an archive without info adds 0, as there.
-            ProgressBar.ProgressBarMaximum = (archiveInfos[ArchiveType.DailyArchive] == null ? 0 : archiveInfos[ArchiveType.DailyArchive].EntryCount) +
-                                             (archiveInfos[ArchiveType.MeasurementPeriodArchive] == null ? 0 : archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryCount) +
-                                             (archiveInfos[ArchiveType.MonthlyArchive] == null ? 0 : archiveInfos[ArchiveType.MonthlyArchive].EntryCount);
+            // download-all handler reports.
+            ProgressBar.ProgressBarMaximum = TotalEntryCount();
             ProgressBar.Show ();
 
             var thread = new Thread ( DownloadAllArchives )
@@ -446,15 +444,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                             // 100 daily entries, position 40 in the next archive shows as 140.
                             int actualPosition = Convert.ToInt32(parameter[0]) + previousEntriesDownloaded;
 
-                            int totalCount = 0;
-
-                            // An archive whose info could not be read adds 0 to the total instead
-                            // of failing.
-                            totalCount += archiveInfos[ArchiveType.DailyArchive] == null ? 0 : archiveInfos[ArchiveType.DailyArchive].EntryCount;
-                            totalCount += archiveInfos[ArchiveType.MeasurementPeriodArchive] == null ? 0 : archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryCount;
-                            totalCount += archiveInfos[ArchiveType.MonthlyArchive] == null ? 0 : archiveInfos[ArchiveType.MonthlyArchive].EntryCount;
-
-                            SetProgressBarProgress(actualPosition, totalCount);
+                            SetProgressBarProgress(actualPosition, TotalEntryCount());
                         }
                         IsBusy = true;
                     }
@@ -557,6 +547,14 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             var remSTr = string.Format("{0:D} / {1:D}", currentPosition, totalcount);
             ProgressBar.ProgressBarString = remSTr;
             ProgressBar.ProgressBarValue = currentPosition;
+        }
+
+        private int TotalEntryCount()
+        {
+            // An archive whose info could not be read adds 0 to the total instead of failing.
+            return (archiveInfos[ArchiveType.DailyArchive] == null ? 0 : archiveInfos[ArchiveType.DailyArchive].EntryCount) +
+                   (archiveInfos[ArchiveType.MeasurementPeriodArchive] == null ? 0 : archiveInfos[ArchiveType.MeasurementPeriodArchive].EntryCount) +
+                   (archiveInfos[ArchiveType.MonthlyArchive] == null ? 0 : archiveInfos[ArchiveType.MonthlyArchive].EntryCount);
         }
 
         private void UpdateNavigationStack(ArchiveType archiveType)

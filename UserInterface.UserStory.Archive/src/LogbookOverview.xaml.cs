@@ -472,10 +472,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             MeterViewModel.MeterOnChanged -= MeterEventHandlerDownloadAll;
             MeterViewModel.MeterOnChanged += MeterEventHandlerDownloadAll;
 
-            // A logbook without info counts as zero entries, as in the progress handler.
-            ProgressBar.ProgressBarMaximum = (archiveInfos[(int)ArchiveType.EventLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.EventLogbook].EntryCount)
-                                             + (archiveInfos[(int)ArchiveType.ParameterLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.ParameterLogbook].EntryCount)
-                                             + (archiveInfos[(int)ArchiveType.MetrologyLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryCount);
+            ProgressBar.ProgressBarMaximum = TotalEntryCount();
             ProgressBar.Show();
 
             // Cancel relies on downloadCanceled and CancelArchiveDownload to stop this thread.
@@ -683,18 +680,7 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                         entriesDownloaded = Convert.ToInt32(tempParams[0]);
                         var receivedCount = Convert.ToInt32(tempParams[0]) +
                                             previousEntriesDownloaded;
-                        // Sums the device counts, with null treated as 0. For example, counts of
-                        // 120, 40 and 10 give 170 across all three logbooks.
-                        var totallCount = 0
-                                          + (archiveInfos[(int)ArchiveType.EventLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.EventLogbook].EntryCount)
-                                          + (archiveInfos[(int)ArchiveType.ParameterLogbook] == null
-                                                 ? 0
-                                                 : archiveInfos[(int)ArchiveType.ParameterLogbook].EntryCount)
-                                          + (archiveInfos[(int)ArchiveType.MetrologyLogbook] == null
-                                                 ? 0
-                                                 : archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryCount);
-
-                        SetProgressBarProgress(receivedCount, totallCount);
+                        SetProgressBarProgress(receivedCount, TotalEntryCount());
                     }
 
                     IsBusy = true;
@@ -831,6 +817,17 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
             var progressText = string.Format("{0:D} / {1:D}", currentPosition, totalcount);
             ProgressBar.ProgressBarString = progressText;
             ProgressBar.ProgressBarValue = currentPosition;
+        }
+
+        /// <summary>
+        /// Sums the device counts of the three logbooks, with null treated as 0. For example,
+        /// counts of 120, 40 and 10 give 170.
+        /// </summary>
+        private int TotalEntryCount()
+        {
+            return (archiveInfos[(int)ArchiveType.EventLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.EventLogbook].EntryCount)
+                   + (archiveInfos[(int)ArchiveType.ParameterLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.ParameterLogbook].EntryCount)
+                   + (archiveInfos[(int)ArchiveType.MetrologyLogbook] == null ? 0 : archiveInfos[(int)ArchiveType.MetrologyLogbook].EntryCount);
         }
 
         /// <summary>
