@@ -352,9 +352,10 @@ namespace Norvatec.FlowGate500.Domain.BusinessLogic.Meter
         public void Dispose()
         {
             // Assigning through the setters raises PropertyChanged for Value and Unit when they
-            // change, so listeners see these cleared. The meter status lets go of this instance.
+            // change, so listeners see these cleared. The FifoData setter ignores null, so its
+            // field is cleared directly. The meter status lets go of this instance.
             this.meterStatus.PropertyChanged -= this.MeterStatusOnPropertyChanged;
-            this.FifoData = null;
+            this.fifoData = null;
             this.Value = null;
             this.Unit = null;
             this.Range = null;

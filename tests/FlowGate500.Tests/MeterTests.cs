@@ -244,11 +244,13 @@ namespace FlowGate500.Tests
             value.IsWriteAuthorized = false;
             Assert.False(value.IsWritable);
 
-            // A disposed value no longer follows the meter status.
+            // A disposed value no longer follows the meter status and lets go of its fifo data.
+            value.FifoData = new Norvatec.FlowGate500.Infrastructure.GlobalTypes.FifoData(10);
             value.Dispose();
             changed.Clear();
             status.Mode = MeterMode.Normal;
             Assert.Empty(changed);
+            Assert.Null(value.FifoData);
         }
 
         [Fact]
