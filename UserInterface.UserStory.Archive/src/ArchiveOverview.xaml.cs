@@ -300,8 +300,8 @@ namespace Norvatec.FlowGate500.UserInterface.UserStory.Archive
                 // A tile without archive info keeps the previous maximum of the progress bar.
                 ProgressBar.ProgressBarMaximum = archiveInfos[archiveType].EntryCount;
             }
-            //if id not stored already in this view
-            if (!archives.ContainsKey(archiveType) || archives[archiveType].EntriesTable.Rows.Count != archiveInfos[archiveType].EntryCount)
+            //if id not stored already in this view; without archive info the buffered archive is shown
+            if (!archives.ContainsKey(archiveType) || (archiveInfos[archiveType] != null && archives[archiveType].EntriesTable.Rows.Count != archiveInfos[archiveType].EntryCount))
             {
                 // Same removal before adding, so one progress event is not handled twice for the
                 // same tile download.
